@@ -1,0 +1,682 @@
+using Microsoft.Toolkit.Uwp.Notifications;
+using RenviLix.UserControl_Mascot.Achievement;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+
+namespace RenviLix
+{
+	/// <summary>
+	/// Holds the usage counters and achievement progress as static state. It checks achievements
+	/// and milestone badges against them and saves after each change.
+	/// </summary>
+	internal class AchievementHelper
+	{
+		private static UserRecordDictionary _UserRecord;
+
+		private static AchievementData _UserAchievementData;
+
+		public static AchievementWindow achievementWindow;
+
+		public static UserRecordDictionary UserRecord
+		{
+			get
+			{
+				// An empty dictionary is treated like a missing one. The counter allows six init
+				// calls, but Init_UserRecord loads only on its first call, so later calls return
+				// the current value.
+				bool flag = AchievementHelper._UserRecord == null || AchievementHelper._UserRecord.Items.Count == 0;
+				if (flag)
+				{
+					bool flag2 = AchievementHelper.retryCount_UserRecord <= 5;
+					if (flag2)
+					{
+						AchievementHelper.retryCount_UserRecord++;
+						AchievementHelper.Init_UserRecord();
+					}
+				}
+				return AchievementHelper._UserRecord;
+			}
+			set
+			{
+				AchievementHelper._UserRecord = value;
+			}
+		}
+
+		public static AchievementData UserAchievementData
+		{
+			get
+			{
+				// An empty item list is treated like missing data. Init_UserAchievementData loads
+				// only on its first call.
+				bool flag = AchievementHelper._UserAchievementData == null || AchievementHelper._UserAchievementData.UserAchievementItemList.Count == 0;
+				if (flag)
+				{
+					bool flag2 = AchievementHelper.retryCount_UserAchievementData <= 5;
+					if (flag2)
+					{
+						AchievementHelper.retryCount_UserAchievementData++;
+						AchievementHelper.Init_UserAchievementData();
+					}
+				}
+				return AchievementHelper._UserAchievementData;
+			}
+			set
+			{
+				AchievementHelper._UserAchievementData = value;
+			}
+		}
+
+		public static void UserRecordValueChange(object sender, EventArgs e)
+		{
+			try
+			{
+				// Any other EventArgs type gives null here, and the resulting error is caught and
+				// logged in CompareAchievement.
+				UserRecordDictionary.UserRecordEventArgs convertEvent = e as UserRecordDictionary.UserRecordEventArgs;
+				AchievementHelper.CompareAchievement(convertEvent, false);
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Usage data is saved on every event, before anything is checked. Only UpdateItem events
+		/// are checked, and a missing counter reads as 0. With isResetStatus, achievements whose
+		/// condition no longer holds lose Accomplished and IsUnlocked; without it, nothing is
+		/// cleared here.
+		/// </summary>
+		public static void CompareAchievement(UserRecordDictionary.UserRecordEventArgs convertEvent, bool isResetStatus)
+		{
+			try
+			{
+				JsonHelper.SaveUserUsageData(AchievementHelper.UserRecord);
+				bool flag = convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem;
+				if (flag)
+				{
+					long num;
+					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out num);
+					foreach (AchievementItem item in AchievementHelper.UserAchievementData.UserAchievementItemList)
+					{
+						AchievementConditionClass achievementConditionClass;
+						bool flag2 = item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass);
+						if (flag2)
+						{
+							item.TriggerUICounter += 1;
+							// The Times types compare the counter with TargetCompletedtimes.
+							// MaxValue uses TargetValue as a floor and minValue uses it as a
+							// ceiling.
+							bool flag3 = achievementConditionClass.TargetType == AchievementCondition_TargetType.EqualsMax || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times;
+							if (flag3)
+							{
+								bool flag4 = num >= achievementConditionClass.TargetCompletedtimes;
+								if (flag4)
+								{
+									AchievementHelper.UpdateAndSaveAchievement(item);
+								}
+								else
+								{
+									bool flag5 = isResetStatus;
+									if (flag5)
+									{
+										item.Accomplished = false;
+										item.IsUnlocked = false;
+									}
+								}
+							}
+							else
+							{
+								bool flag6 = achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue;
+								if (flag6)
+								{
+									bool flag7 = num >= achievementConditionClass.TargetValue;
+									if (flag7)
+									{
+										AchievementHelper.UpdateAndSaveAchievement(item);
+									}
+									else
+									{
+										bool flag8 = isResetStatus;
+										if (flag8)
+										{
+											item.Accomplished = false;
+											item.IsUnlocked = false;
+										}
+									}
+								}
+								else
+								{
+									bool flag9 = achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue;
+									if (flag9)
+									{
+										bool flag10 = num <= achievementConditionClass.TargetValue;
+										if (flag10)
+										{
+											AchievementHelper.UpdateAndSaveAchievement(item);
+										}
+										else
+										{
+											bool flag11 = isResetStatus;
+											if (flag11)
+											{
+												item.Accomplished = false;
+												item.IsUnlocked = false;
+											}
+										}
+									}
+									else
+									{
+										Logger.WriteLog(1, "Error : Unhandled AchievementCondition_TargetType : {0}", new object[]
+										{
+											achievementConditionClass.TargetType.ToString()
+										});
+									}
+								}
+							}
+						}
+					}
+					// Badges are rechecked only when the changed counter feeds the badge score.
+					bool flag12 = AchievementDataList.MilestoneCondition_TagList.Contains(convertEvent.Usage_Dictionary_Key);
+					if (flag12)
+					{
+						AchievementHelper.CompareMilstone();
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Walks badges in list order and stops at the first one below 100, so a later badge is
+		/// never unlocked while an earlier one falls short. Each newly unlocked badge shows a toast
+		/// and is saved at once.
+		/// </summary>
+		public static void CompareMilstone()
+		{
+			try
+			{
+				foreach (AchievementBadgeItem achievementBadgeItem in AchievementHelper.UserAchievementData.AchievementBadgeItemList)
+				{
+					bool flag = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) == 100;
+					if (!flag)
+					{
+						break;
+					}
+					bool isUnlocked = achievementBadgeItem.isUnlocked;
+					if (!isUnlocked)
+					{
+						AchievementHelper.ShowToast(achievementBadgeItem);
+						achievementBadgeItem.isUnlocked = true;
+						JsonHelper.SaveUserAchievementData(AchievementHelper.UserAchievementData);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Rechecks every tag used by any achievement, with reset on, so stored progress is brought
+		/// back in line with the counters. Each tag also saves the usage data once.
+		/// </summary>
+		public static void RefreshAchievement()
+		{
+			try
+			{
+				foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+				{
+					UserUsageRecord_Tag user_Tag = (UserUsageRecord_Tag)obj;
+					bool flag = AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag));
+					if (flag)
+					{
+						AchievementHelper.CompareAchievement(new UserRecordDictionary.UserRecordEventArgs(UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem, user_Tag), true);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Looks the item up by name in the current list, so a toast fires only on the first change
+		/// to Accomplished. Only Accomplished is set; IsUnlocked is left as it is.
+		/// </summary>
+		private static void UpdateAndSaveAchievement(AchievementItem achievement)
+		{
+			try
+			{
+				AchievementItem achievementItem = AchievementHelper.UserAchievementData.UserAchievementItemList.FirstOrDefault((AchievementItem x) => x.AchievementName == achievement.AchievementName);
+				bool flag = achievementItem != null && !achievementItem.Accomplished;
+				if (flag)
+				{
+					achievementItem.Accomplished = true;
+					AchievementHelper.ShowToast(achievement);
+					Logger.WriteLog(4, "成就達成 : {0}", new object[]
+					{
+						achievement.AchievementName.ToString()
+					});
+					JsonHelper.SaveUserAchievementData(AchievementHelper.UserAchievementData);
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		private static void ShowToast(AchievementItem achievement)
+		{
+			// Runs on the thread pool so building and showing the toast does not hold the caller.
+			// Errors are logged inside because nothing observes the task. The XML is kept so that
+			// a failed show logs what was sent.
+			System.Threading.Tasks.Task.Run(delegate()
+			{
+				string content = string.Empty;
+				try
+				{
+					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Title_{0}", achievement.AchievementName));
+					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Achievements");
+					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					// The localized content has a "[task name]" placeholder, filled here with the
+					// title.
+					text = text.Replace("[task name]", @string);
+					// The argument is the achievement name, which comes back in the activation
+					// arguments when the toast is clicked.
+					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument(achievement.AchievementName.ToString());
+					content = toastContentBuilder.Content.GetContent();
+					toastContentBuilder.Show();
+				}
+				catch (Exception ex)
+				{
+					Logger.WriteLog(1, "Error : {0}\n Xml data : {1}", new object[]
+					{
+						ex.ToString(),
+						content
+					});
+				}
+			});
+		}
+
+		private static void ShowToast(AchievementBadgeItem achievementBadgeItem)
+		{
+			System.Threading.Tasks.Task.Run(delegate()
+			{
+				try
+				{
+					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Badge_{0}", achievementBadgeItem.BadgeLevel));
+					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
+					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					text = text.Replace("[task name]", @string);
+					new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument("Milestone").Show();
+				}
+				catch (Exception ex)
+				{
+					Logger.WriteLog(1, "Error : {0}", new object[]
+					{
+						ex.ToString()
+					});
+				}
+			});
+		}
+
+		/// <summary>
+		/// The classification comes from the part of the tag name before the first underscore.
+		/// Unknown prefixes give none.
+		/// </summary>
+		public static Achievement_Classification GetAchievementClassifiaction(UserUsageRecord_Tag userUsageRecord_Tag)
+		{
+			try
+			{
+				string text = userUsageRecord_Tag.ToString().Split(new char[]
+				{
+					'_'
+				})[0];
+				switch (text)
+				{
+				case "CM":
+					return Achievement_Classification.ContextMenu;
+				case "OMNI":
+					return Achievement_Classification.OMNI;
+				case "SysInfo":
+					return Achievement_Classification.SystemStatus;
+				case "SC":
+					return Achievement_Classification.StyleChange;
+				case "PI":
+					return Achievement_Classification.PetInteractive;
+				case "SM":
+					return Achievement_Classification.SlotMachine;
+				case "SP":
+					return Achievement_Classification.ShootingPlane;
+				case "WAM":
+					return Achievement_Classification.WhackAMole;
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+			return Achievement_Classification.none;
+		}
+
+		/// <summary>
+		/// Returns a score from 0 to 100: up to 30 for open days, 30 for achievements with
+		/// IsUnlocked, and 40 for weighted points. Ceiling rounding means any progress earns at
+		/// least 1 in a share. Only exactly 100 counts as reached. On error, the partial sum so far
+		/// is returned.
+		/// </summary>
+		public static int CalBadgePoint(AchievementBadgeUserControl achievementBadgeUserControl, int openDays_Target, int unlockCount_Target, int point_Target)
+		{
+			int result = 0;
+			try
+			{
+				long num = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_OpenDays, out num);
+				int num2 = (from x in AchievementHelper.UserAchievementData.UserAchievementItemList
+				where x.IsUnlocked
+				select x).Count<AchievementItem>();
+				long num3 = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out num3);
+				// Use time is stored in seconds, so 7200 gives 2 hours.
+				double num4 = (double)num3 / 3600.0;
+				long num5 = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out num5);
+				long num6 = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_WalkAround_WAM_HitTimes, out num6);
+				long num7 = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out num7);
+				// Points are hours ×20, feeds ×80, whack-a-mole hits ×3 and destroy interactions
+				// ×3. For example, 2 hours and 1 feed give 40 + 80 = 120; against a target of 300
+				// that share is ceil(120 / 300 × 40) = 16.
+				double num8 = num4 * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)num5 * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)num6 * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)num7 * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
+				// isSQTest fills the open-day and point shares, but not the unlock share. A target
+				// of 0 gives the full share here, since any non-negative count meets it.
+				bool flag = num >= (long)openDays_Target || AchievementHelper.isSQTest;
+				if (flag)
+				{
+					result += 30;
+				}
+				else
+				{
+					// For example, 3 of 10 open days gives ceil(9.0) = 9.
+					result += (int)Math.Ceiling((double)num / (double)openDays_Target * 30.0);
+				}
+				bool flag2 = num2 >= unlockCount_Target;
+				if (flag2)
+				{
+					result += 30;
+				}
+				else
+				{
+					result += (int)Math.Ceiling((double)num2 / (double)unlockCount_Target * 30.0);
+				}
+				bool flag3 = num8 >= (double)point_Target || AchievementHelper.isSQTest;
+				if (flag3)
+				{
+					result += 40;
+				}
+				else
+				{
+					result += (int)Math.Ceiling(num8 / (double)point_Target * 40.0);
+				}
+				bool flag4 = achievementBadgeUserControl != null;
+				if (flag4)
+				{
+					// Optionally pushes the score to the given badge control's progress bar.
+					achievementBadgeUserControl.ProcessBarValue = (double)result;
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Rebuilds progress from the predefined lists. Definitions always come from
+		/// AchievementDataList; only IsUnlocked and Accomplished carry over by name, or isUnlocked
+		/// by badge level. Saved entries with no predefined match are dropped, and the merged data
+		/// is saved back.
+		/// </summary>
+		public static void Init_UserAchievementData()
+		{
+			try
+			{
+				bool flag = AchievementHelper.isUserAchievementData_Inited;
+				if (!flag)
+				{
+					// Set before loading, so a failed load is not retried.
+					AchievementHelper.isUserAchievementData_Inited = true;
+					AchievementData achievementData = JsonHelper.LoadUserAchievementData("", true);
+					bool flag2 = achievementData == null;
+					if (flag2)
+					{
+						achievementData = new AchievementData();
+					}
+					List<AchievementItem> list3 = achievementData.UserAchievementItemList;
+					bool flag4 = list3 == null;
+					if (flag4)
+					{
+						list3 = new List<AchievementItem>();
+					}
+					List<AchievementItem> list4 = new List<AchievementItem>();
+					foreach (AchievementItem predefineAchievement in AchievementDataList.AchievementItemList)
+					{
+						bool flag5 = list3.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
+						if (flag5)
+						{
+							AchievementItem userAchievementItem = list3.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
+							AchievementItem item = new AchievementItem(predefineAchievement.AchievementName, predefineAchievement.AchievementClassifies, predefineAchievement.AchievementCondition, predefineAchievement.AchievementAward)
+							{
+								IsUnlocked = userAchievementItem.IsUnlocked,
+								Accomplished = userAchievementItem.Accomplished
+							};
+							list4.Add(item);
+						}
+						else
+						{
+							// A new achievement starts as the predefined instance itself.
+							list4.Add(predefineAchievement);
+						}
+					}
+					List<AchievementBadgeItem> list7 = achievementData.AchievementBadgeItemList;
+					bool flag6 = list7 == null;
+					if (flag6)
+					{
+						list7 = new List<AchievementBadgeItem>();
+					}
+					List<AchievementBadgeItem> list8 = new List<AchievementBadgeItem>();
+					foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
+					{
+						bool flag7 = list7.Any((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
+						if (flag7)
+						{
+							AchievementBadgeItem achievementBadgeItem2 = list7.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
+							AchievementBadgeItem achievementBadgeItem3 = new AchievementBadgeItem(achievementBadgeItem.BadgeLevel, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target, achievementBadgeItem.AchievementAward)
+							{
+								isUnlocked = achievementBadgeItem2.isUnlocked
+							};
+							list8.Add(achievementBadgeItem3);
+						}
+						else
+						{
+							list8.Add(achievementBadgeItem);
+						}
+					}
+					AchievementHelper._UserAchievementData = new AchievementData(list4, list8);
+					JsonHelper.SaveUserAchievementData(AchievementHelper._UserAchievementData);
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Loads the counters and adds any enum tag that is missing: usage tags start at 0 and
+		/// score tags at five zeros. It saves only when something was added. The flag is set before
+		/// loading, so this runs at most once.
+		/// </summary>
+		public static void Init_UserRecord()
+		{
+			try
+			{
+				bool flag = AchievementHelper.isUserRecord_Inited;
+				if (!flag)
+				{
+					AchievementHelper.isUserRecord_Inited = true;
+					UserRecordDictionary userRecordDictionary = JsonHelper.LoadUserUsageData();
+					bool flag2 = userRecordDictionary != null;
+					if (flag2)
+					{
+						AchievementHelper._UserRecord = userRecordDictionary;
+					}
+					else
+					{
+						AchievementHelper._UserRecord = new UserRecordDictionary();
+					}
+					bool needSaveUserRecord = false;
+					foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+					{
+						UserUsageRecord_Tag tag = (UserUsageRecord_Tag)obj;
+						bool flag3 = AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag);
+						if (!flag3)
+						{
+							AchievementHelper._UserRecord.AddItem(tag, 0L);
+							needSaveUserRecord = true;
+						}
+					}
+					foreach (object obj2 in Enum.GetValues(typeof(UserScoreRecord_Tag)))
+					{
+						UserScoreRecord_Tag user_Tag = (UserScoreRecord_Tag)obj2;
+						bool flag4 = !AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag);
+						if (flag4)
+						{
+							List<int> value = new List<int>
+							{
+								0,
+								0,
+								0,
+								0,
+								0
+							};
+							AchievementHelper._UserRecord.AddItem(user_Tag, value);
+							needSaveUserRecord = true;
+						}
+					}
+					bool flag5 = needSaveUserRecord;
+					if (flag5)
+					{
+						JsonHelper.SaveUserUsageData(AchievementHelper._UserRecord);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+		}
+
+		/// <summary>
+		/// Returns award animations for unlocked achievements in the filter whose award is an
+		/// ActionTime action other than None, followed by awards of badges in the filter. Badges
+		/// are judged by current score in predefined order, stopping at the first below 100, not by
+		/// their stored isUnlocked flag.
+		/// </summary>
+		public static List<DialogContentItem> GetUnlockedAnimation(List<Achievement_Tag> filterList_Achievement, List<AchievementBadgeLevel> filterList_Badge)
+		{
+			List<DialogContentItem> list = new List<DialogContentItem>();
+			try
+			{
+				foreach (AchievementItem achievementItem in AchievementHelper.UserAchievementData.UserAchievementItemList)
+				{
+					bool flag = achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAward_Type.ActionTime && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.None;
+					if (flag)
+					{
+						list.Add(new DialogContentItem((AnimationTag_Action)achievementItem.AchievementAward.Award));
+					}
+				}
+				foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
+				{
+					bool flag2 = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100;
+					if (flag2)
+					{
+						break;
+					}
+					bool flag3 = filterList_Badge.Any((AchievementBadgeLevel x) => x == achievementBadgeItem.BadgeLevel);
+					if (flag3)
+					{
+						list.Add(new DialogContentItem(achievementBadgeItem.AchievementAward));
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+			return list;
+		}
+
+		private static int retryCount_UserRecord = 0;
+
+		private static int retryCount_UserAchievementData = 0;
+
+		/// <summary>
+		/// When true, CalBadgePoint grants the open-day and point shares in full.
+		/// </summary>
+		public static bool isSQTest = false;
+
+		internal static readonly double Weight_OMNI_TotalUseTime_Hour = 20.0;
+
+		internal static readonly double Weight_PI_FeedMode_FeedTimes = 80.0;
+
+		internal static readonly double Weight_WAM_WalkAround_HitTimes = 3.0;
+
+		internal static readonly double Weight_PI_DestroyMode_DestroyInteractive = 3.0;
+
+		private static bool isUserAchievementData_Inited = false;
+
+		private static bool isUserRecord_Inited = false;
+	}
+}

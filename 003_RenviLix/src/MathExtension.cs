@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace RenviLix
+{
+	public static class MathExtension
+	{
+		public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
+		{
+			bool flag = val.CompareTo(min) < 0;
+			T result;
+			if (flag)
+			{
+				result = min;
+			}
+			else
+			{
+				bool flag2 = val.CompareTo(max) > 0;
+				if (flag2)
+				{
+					result = max;
+				}
+				else
+				{
+					result = val;
+				}
+			}
+			return result;
+		}
+
+		public static int GetRandomValue(int startValue, int endValue)
+		{
+			bool flag = MathExtension.randomNumber == null;
+			if (flag)
+			{
+				MathExtension.randomNumber = new Random();
+			}
+			// endValue is inclusive: GetRandomValue(1, 100) can return 100.
+			return MathExtension.randomNumber.Next(startValue, endValue + 1);
+		}
+
+		/// <summary>
+		/// After clamping, the list holds at least desireCount trues. Once the slots left equal the
+		/// trues still needed, every remaining slot is true. Before that, each slot is true with a
+		/// chance of 51 in 100.
+		/// </summary>
+		public static List<bool> GenerateRandomBoolList(int desireCount, int totalCount)
+		{
+			List<bool> list = new List<bool>();
+			try
+			{
+				bool flag = desireCount > totalCount;
+				if (flag)
+				{
+					desireCount = totalCount;
+				}
+				int num = 0;
+				for (int i = 1; i <= totalCount; i++)
+				{
+					bool flag2 = totalCount - list.Count > desireCount - num;
+					if (flag2)
+					{
+						bool flag3 = MathExtension.GetRandomValue(1, 100) >= 50;
+						if (flag3)
+						{
+							list.Add(true);
+							num++;
+						}
+						else
+						{
+							list.Add(false);
+						}
+					}
+					else
+					{
+						list.Add(true);
+						num++;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.WriteLog(1, "Error : {0}", new object[]
+				{
+					ex.ToString()
+				});
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// The pet's size is subtracted so the pet stays fully on screen. If the screen is narrower
+		/// or shorter than size, Random.Next throws.
+		/// </summary>
+		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo window)
+		{
+			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(window);
+			int x = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
+			int y = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
+			return new Point((double)x, (double)y);
+		}
+
+		private static Random randomNumber;
+	}
+}
