@@ -40,6 +40,7 @@ namespace SetupHelper
             MATRIX_FW_STATUS = 0xA1,
             MATRIX_APPLY = 0xA2,
             MATRIX_ENABLE_SWITCH = 0xA3,
+            ACMSG_GET_LEDMATRIX = 0xA4,
             MSG_TYPE_LS_TIMEOUT = 0xff,
         }
 

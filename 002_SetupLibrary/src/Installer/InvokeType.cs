@@ -1,0 +1,12 @@
+namespace Installer
+{
+    public enum InvokeType
+    {
+        MainMsi,
+        InteractiveInstall,
+        InteractiveUpdate,
+        SilentInstall,
+        SilentReinstall,
+        SilentUninstall
+    }
+}

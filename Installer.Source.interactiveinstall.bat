@@ -1,0 +1,1 @@
+@msiexec /i "%~dp0%~1 Installer.msi"

@@ -1,0 +1,1 @@
+@msiexec /x "%~2" /qn
