@@ -1,0 +1,59 @@
+extern alias helper;
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using LightingService;
+using Xunit;
+using SocketClient = helper::SetupHelper.SocketClient;
+
+namespace SetupTests
+{
+    public sealed class ServerFixture : IDisposable
+    {
+        public readonly Server Server = new Server();
+        public ServerFixture() { Server.Start(); }
+        public void Dispose() { Server.Stop(); }
+    }
+
+    public class LightingServiceTests : IClassFixture<ServerFixture>
+    {
+        readonly Server server;
+        public LightingServiceTests(ServerFixture fixture) { server = fixture.Server; }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++) Thread.Sleep(100);
+            return condition();
+        }
+
+        byte[] Frame(byte type) { lock (server.Frames) { return server.Frames.LastOrDefault(f => f[3] == type); } }
+
+        [Fact]
+        public void MatrixControl_ConnectsAndAsksServiceState()
+        {
+            using (var box = new Sandbox())
+            {
+                lock (server.Frames) { server.Frames.Clear(); }
+                var log = box.Run(Sandbox.SetupHelper, "job=matrixcontrol", "type=request").Log;
+                Assert.Contains("AC Connect Success", log);
+                Assert.True(WaitFor(() => Frame(0xA1) != null));
+                // Mono cannot create the Aura COM object by CLSID: the job ends there.
+                Assert.Contains("Control Matrix Error", log);
+            }
+        }
+
+        [Fact]
+        public void SocketClient_FramesRequestAndGetsToken()
+        {
+            var client = SocketClient.GetInstance();
+            client.Start();
+            Assert.True(WaitFor(() => client.IsConnection));
+            client.SendToServer(SocketClient.ACMSG_TYPE.ACMSG_GET_LEDMATRIX, "Omni,Request");
+            Assert.True(WaitFor(() => client.RequestToken));
+            var body = Encoding.Unicode.GetBytes("Omni,Request");
+            Assert.Equal(new byte[] { 0xAC, 0x01, 0xA1, 0xA4 }.Concat(BitConverter.GetBytes(body.Length)).Concat(body), Frame(0xA4));
+            Assert.Equal(new byte[] { 0xAC, 0x01, 0xA1, 0x01, 10, 0, 0, 0 }, Frame(0x01).Take(8));
+        }
+    }
+}
