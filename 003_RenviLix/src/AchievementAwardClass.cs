@@ -11,7 +11,7 @@ namespace RenviLix
     {
         public AchievementAwardType AwardType;
         public AchievementAwardPreviewType PreviewType;
-        public object Award;
+        public object Award { get; set; }
 
         public AchievementAwardClass(AchievementAwardType awardType, AchievementAwardPreviewType previewType, object award)
         {

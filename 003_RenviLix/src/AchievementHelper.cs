@@ -104,7 +104,7 @@ namespace RenviLix
 					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out num);
 					foreach (AchievementItem item in AchievementHelper.UserAchievementData.UserAchievementItemList)
 					{
-						AchievementConditionClass achievementConditionClass;
+						AchievementConditionClass achievementConditionClass = null;
 						bool flag2 = item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass);
 						if (flag2)
 						{
@@ -112,7 +112,7 @@ namespace RenviLix
 							// The Times types compare the counter with TargetCompletedtimes.
 							// MaxValue uses TargetValue as a floor and minValue uses it as a
 							// ceiling.
-							bool flag3 = achievementConditionClass.TargetType == AchievementCondition_TargetType.EqualsMax || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times;
+							bool flag3 = achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times;
 							if (flag3)
 							{
 								bool flag4 = num >= achievementConditionClass.TargetCompletedtimes;
@@ -450,7 +450,7 @@ namespace RenviLix
 				if (flag4)
 				{
 					// Optionally pushes the score to the given badge control's progress bar.
-					achievementBadgeUserControl.ProcessBarValue = (double)result;
+					achievementBadgeUserControl.ProcessBarValue = result;
 				}
 			}
 			catch (Exception ex)
@@ -617,7 +617,7 @@ namespace RenviLix
 
 		/// <summary>
 		/// Returns award animations for unlocked achievements in the filter whose award is an
-		/// ActionTime action other than None, followed by awards of badges in the filter. Badges
+		/// Animation other than none, followed by awards of badges in the filter. Badges
 		/// are judged by current score in predefined order, stopping at the first below 100, not by
 		/// their stored isUnlocked flag.
 		/// </summary>
@@ -628,7 +628,7 @@ namespace RenviLix
 			{
 				foreach (AchievementItem achievementItem in AchievementHelper.UserAchievementData.UserAchievementItemList)
 				{
-					bool flag = achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAward_Type.ActionTime && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.None;
+					bool flag = achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAwardType.Animation && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.none;
 					if (flag)
 					{
 						list.Add(new DialogContentItem((AnimationTag_Action)achievementItem.AchievementAward.Award));

@@ -1,4 +1,3 @@
-using MiteRenMDM_Service.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Collections.Generic;

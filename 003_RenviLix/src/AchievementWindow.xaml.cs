@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 
 using System.Windows.Threading;
-using System.Management;
+using RenviLix.UserControl_Mascot.Achievement;
 using System.ComponentModel;
 
 namespace RenviLix

@@ -63,7 +63,7 @@ namespace RenviLix
         }
 
 
-        public void AddItem(UserUsageRecord_Tag key, int value)
+        public void AddItem(UserUsageRecord_Tag key, long value)
         {
             try
             {
