@@ -30,12 +30,13 @@ namespace RenviLix
         internal readonly static string GpuPreferencesMode = "GpuPreference=1;";
 
         // WPF應用程式的執行路徑 (測試使用: 開啟專案，將該目錄暴露給相關執行檔)
+        // If the executing assembly does not end in ".exe" (a case-sensitive test), the entry
+        // assembly is used instead. This is what lets a host process supply the base folder.
         internal readonly static string BaseDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location.EndsWith(@".exe") ? Assembly.GetExecutingAssembly().Location : Assembly.GetEntryAssembly().Location);
         /// <summary>
-        /// If the executing assembly does not end in ".exe" (a case-sensitive test), the entry
-        /// assembly is used instead. This is what lets a host process supply the base folder.
+        /// The running program itself: on .NET 8 the assembly is a .dll beside the .exe.
         /// </summary>
-        internal readonly static string BaseExe = Assembly.GetExecutingAssembly().Location.EndsWith(@".exe") ? Assembly.GetExecutingAssembly().Location : Assembly.GetEntryAssembly().Location;
+        internal readonly static string BaseExe = Environment.ProcessPath;
 
         // ATK相關應用程式的資料存放目錄(執行檔&設定檔)
         // $CSIDL_LOCAL_APPDATA/BRIVERIA/Virtual Pet
