@@ -1,4 +1,3 @@
-using RenviLix.Effects;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
