@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Xml.Serialization;
-using static RenviLix.AnimationDebugWindow;
 using static RenviLix.MainWindowViewModel;
 
 namespace RenviLix
@@ -199,7 +198,7 @@ namespace RenviLix
                     // one starts from frame 0 below.
                     if (repeatCounter == 0)
                     {
-                        AnimationEndEventHandler.Invoke(LayerKey, new AnimationEndEventArgs(frameData.AnimationTag_Action));
+                        AnimationEndEventHandler?.Invoke(LayerKey, new AnimationEndEventArgs(frameData.AnimationTag_Action));
                         this.TryGetNextAnimation();
 
                     }
@@ -362,7 +361,7 @@ namespace RenviLix
         /// isPlayingOnce stays true for the whole run and is cleared afterwards, even after an
         /// error.
         /// </summary>
-        public virtual async Task PlayOnce(EventParameter eventParameter, System.Drawing.Size animationSize, bool isRestart = false)
+        public virtual async Task PlayOnce(EventParameter eventParameter, System.Drawing.Size animationSize = default, bool isRestart = false)
         {
             this.isPlayingOnce = true;
 
@@ -384,7 +383,7 @@ namespace RenviLix
             this.isPlayingOnce = false;
         }
 
-        public virtual async Task PlayOnce(Animation_CombinedData Animation, System.Drawing.Size animationSize, bool isRestart)
+        public virtual async Task PlayOnce(Animation_CombinedData Animation, System.Drawing.Size animationSize = default, bool isRestart = false)
         {
             this.isPlayingOnce = true;
 

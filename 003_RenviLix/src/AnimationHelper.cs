@@ -405,8 +405,8 @@ namespace RenviLix
                     {
                         foreach (Animation_CombinedData animationQueue_Animation in AnimationQueue[LayerKey_temp])
                         {
-                            // TimeOut 0 means the request never expires.
-                            if (animationQueue_Animation.Event_Parameter.TimeOut == 0 || animationQueue_Animation.Event_Parameter.ExpireTime > DateTime.Now)
+                            // TimeOut 0 or less (the default is -1) means the request never expires.
+                            if (animationQueue_Animation.Event_Parameter.TimeOut <= 0 || animationQueue_Animation.Event_Parameter.ExpireTime > DateTime.Now)
                             {
                                 tempAnimation_Combined = (Animation_CombinedData)animationQueue_Animation.Clone();
                                 ExpireTimes = AnimationQueue[LayerKey_temp].IndexOf(animationQueue_Animation);

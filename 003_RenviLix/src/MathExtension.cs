@@ -29,7 +29,7 @@ namespace RenviLix
 			return result;
 		}
 
-		public static int GetRandomValue(int startValue, int endValue)
+		public static int GetRandomValue(this int startValue, int endValue)
 		{
 			bool flag = MathExtension.randomNumber == null;
 			if (flag)

@@ -1,4 +1,3 @@
-using AmbientColorsUtils;
 using AsRogAuraServiceLib;
 using Microsoft.Win32;
 using RegistryUtils;

@@ -1,4 +1,4 @@
-using OmniDialogPackageLib;
+using Extension = RenviLix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -285,7 +285,7 @@ namespace RenviLix
         /// date windows are re-checked on the first call after a day. With isSkipDateCheck the list
         /// is built fresh, ignores date windows and is not cached.
         /// </summary>
-        public static List<DialogContentItem> GetRandomAnimationList(AnimationTag_CurrentPosture listType, bool isSkipDateCheck)
+        public static List<DialogContentItem> GetRandomAnimationList(AnimationTag_CurrentPosture listType, bool isSkipDateCheck = false)
         {
             List<DialogContentItem> _list = new List<DialogContentItem>();
             try

@@ -81,6 +81,10 @@ namespace RenviLix
             MATRIX_FW_STATUS = 0xa1,
             MATRIX_APPLY = 0xa2,
             MATRIX_ENABLE_SWITCH = 0xa3,
+            ACMSG_RGB_MATRIX_DEVICE = 0xa4,
+            ACMSG_SWITCH_EXTERNAL_APP_ON_ACTIVATE_APP = 0xa5,
+            ACMSG_CONFIRM_EFFECT_READ = 0xa6,
+            AI_START_RECORD_ASSET = 0xa7,
             MSG_TYPE_LS_TIMEOUT = 0xFF,
         }
 
