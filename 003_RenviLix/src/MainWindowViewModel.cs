@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using AlarmClock_Chime;
-using FanSpeed;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using PowerNotifyLibrary;

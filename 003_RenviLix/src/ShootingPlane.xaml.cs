@@ -13,23 +13,14 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WpfAnimatedGif;
-using RenviLix.Helper.Animation;
 using AnimationTag_Action = RenviLix.AnimationTag_Action;
 using AnimationLayer = RenviLix.AnimationLayer;
 using AnimationGroup = RenviLix.AnimationGroup;
 using AnimationHandler = RenviLix.AnimationHandler;
 using AnimationHelper = RenviLix.AnimationHelper;
-using RenviLix.SoundPlayer;
-using RenviLix.Helper.CustomExceptions;
-using RenviLix.Model.FlayBall;
 using RenviLix.Helper.ReaderWriterList;
 using RenviLix.Helper.BitmapImageExtensions;
-using RenviLix.Model.Battleship;
-using RenviLix.Model.Battleship.Approach;
 using RenviLix.Model;
-using RenviLix.Model.Battleship.CombatMatrix;
-using RenviLix.Model.Elements;
-using RenviLix.Model.Achievement;
 
 namespace RenviLix
 {
