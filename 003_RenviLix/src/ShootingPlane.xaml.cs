@@ -13,24 +13,14 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WpfAnimatedGif;
-using RenviLix.Helper.Animation;
-using Animation_Tag = RenviLix.Helper.AnimationHelper.Animation_Tag;
-using AnimationTag_Action = RenviLix.Helper.AnimationHelper.AnimationTag_Action;
-using AnimationLayer = RenviLix.Helper.AnimationHandler.AnimationLayer;
-using AnimationGroup = RenviLix.Helper.AnimationHandler.AnimationGroup;
-using AnimationHandler = RenviLix.Helper.AnimationHandler;
-using AnimationHelper = RenviLix.Helper.AnimationHelper;
-using RenviLix.SoundPlayer;
-using RenviLix.Helper.CustomExceptions;
-using RenviLix.Model.FlayBall;
+using AnimationTag_Action = RenviLix.AnimationTag_Action;
+using AnimationLayer = RenviLix.AnimationLayer;
+using AnimationGroup = RenviLix.AnimationGroup;
+using AnimationHandler = RenviLix.AnimationHandler;
+using AnimationHelper = RenviLix.AnimationHelper;
 using RenviLix.Helper.ReaderWriterList;
 using RenviLix.Helper.BitmapImageExtensions;
-using RenviLix.Model.Battleship;
-using RenviLix.Model.Battleship.Approach;
 using RenviLix.Model;
-using RenviLix.Model.Battleship.CombatMatrix;
-using RenviLix.Model.Elements;
-using RenviLix.Model.Achievement;
 
 namespace RenviLix
 {
