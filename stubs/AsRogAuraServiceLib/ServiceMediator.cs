@@ -7,6 +7,7 @@ namespace AsRogAuraServiceLib
     public interface IServiceMediator
     {
         void Acquire_ledmatrixControl(int control, string apName);
+        void SetLedMatrix(ref System.Array psa, string apName);
     }
 
     [CoClass(typeof(ServiceMediatorClass))]
@@ -19,5 +20,7 @@ namespace AsRogAuraServiceLib
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern void Acquire_ledmatrixControl(int control, string apName);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern void SetLedMatrix(ref System.Array psa, string apName);
     }
 }
