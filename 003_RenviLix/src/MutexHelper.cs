@@ -53,8 +53,7 @@ namespace RenviLix
                     if (process.Id != current.Id)
                     {
 
-                        if (Assembly.GetExecutingAssembly().Location.
-                        Replace("/", "\\") == current.MainModule.FileName)
+                        if (process.MainModule.FileName == current.MainModule.FileName)
                         {
 
                             result = process;
