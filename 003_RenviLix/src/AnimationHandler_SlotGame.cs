@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using static RenviLix.AnimationList;
-using MiteRenMDM_Service.Model;
 using System.Windows.Markup;
 using System.Windows.Forms.VisualStyles;
 using System.Windows.Media.Animation;

@@ -1,8 +1,4 @@
 using AutoMapper;
-using CommandInterface;
-using FanSpeed;
-using RenviLix.ModelAction;
-using RenviLix.StaticClass;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using static RenviLix.ModelAction.PlayAction;
 using RenviLix.UserControl_Mascot.Achievement;
 
 namespace RenviLix

@@ -13,24 +13,9 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WpfAnimatedGif;
-using RenviLix.Helper.Animation;
-using Animation_Tag = RenviLix.Helper.AnimationHelper.Animation_Tag;
-using AnimationTag_Action = RenviLix.Helper.AnimationHelper.AnimationTag_Action;
-using AnimationLayer = RenviLix.Helper.AnimationHandler.AnimationLayer;
-using AnimationGroup = RenviLix.Helper.AnimationHandler.AnimationGroup;
-using AnimationHandler = RenviLix.Helper.AnimationHandler;
-using AnimationHelper = RenviLix.Helper.AnimationHelper;
-using RenviLix.SoundPlayer;
-using RenviLix.Helper.CustomExceptions;
-using RenviLix.Model.FlayBall;
 using RenviLix.Helper.ReaderWriterList;
 using RenviLix.Helper.BitmapImageExtensions;
-using RenviLix.Model.Battleship;
-using RenviLix.Model.Battleship.Approach;
 using RenviLix.Model;
-using RenviLix.Model.Battleship.CombatMatrix;
-using RenviLix.Model.Elements;
-using RenviLix.Model.Achievement;
 
 namespace RenviLix
 {
@@ -214,7 +199,7 @@ namespace RenviLix
 
         #region 建構子
 
-        public ShootingPlane(MainWindow main_window)
+        public ShootingPlane(Window main_window)
         {
             try
             {

@@ -13,7 +13,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using static RenviLix.MainWindow;
 using static RenviLix.MainWindowViewModel;
-using static RenviLix.MainWindowViewModel.MainWindowViewModelHelper;
 using Timer = System.Timers.Timer;
 namespace RenviLix
 {
@@ -181,7 +180,7 @@ namespace RenviLix
         /// <summary>
         /// SlotGame 建構子
         /// </summary>
-        public SlotGame(MainWindow main_window)
+        public SlotGame(Window main_window)
         {
             try
             {
@@ -333,7 +332,7 @@ namespace RenviLix
                 SetResultNumImage();
                 SetResultStar();
 
-                if (RegistryHelper.isDebugMode)
+                if (!RegistryHelper.isDebugMode)
                 {
                     PatternAccount.Visibility = Visibility.Collapsed;
                 }
@@ -650,11 +649,11 @@ namespace RenviLix
                         {
                             if((window.Left + window.Width / 2)> (Left + (Width / 2)))
                             {
-                                ScaleTransform_X = -1;
+                                MainWindowViewModelHelper.ScaleTransform_X = -1;
                             }
                             var tempEventParameter_Omni = new EventParameter() { Level = 600, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.SlotPullDown_OMNI) };
                             await MainWindowViewModelHelper.AnimationHandler_Character.PlayOnce(tempEventParameter_Omni, System.Drawing.Size.Empty, false);
-                            ScaleTransform_X = 1;
+                            MainWindowViewModelHelper.ScaleTransform_X = 1;
                             MainWindowViewModelHelper.AnimationHandler_Character.SetNextAnimation(0, AnimationTag_Action.none, true);
                         }
                         break;
@@ -679,7 +678,7 @@ namespace RenviLix
                             // window's, the reverse of the pull-down check.
                             if ((window.Left + window.Width / 2) < (Left + (Width / 2)))
                             {
-                                ScaleTransform_X = -1;
+                                MainWindowViewModelHelper.ScaleTransform_X = -1;
                             }
                             var tempEventParameter_Omni = new EventParameter() { Level = 600, Repeat_Count = 1, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Happy) };
                             // Happy plays twice, each time with Repeat_Count 1.
@@ -687,7 +686,7 @@ namespace RenviLix
                             {
                                 await MainWindowViewModelHelper.AnimationHandler_Character.PlayOnce(tempEventParameter_Omni, System.Drawing.Size.Empty, false);
                             }
-                            ScaleTransform_X = 1;
+                            MainWindowViewModelHelper.ScaleTransform_X = 1;
                             MainWindowViewModelHelper.AnimationHandler_Character.SetNextAnimation(0, AnimationTag_Action.none, true);
                         }
 
@@ -706,11 +705,11 @@ namespace RenviLix
                         {
                             if ((window.Left + window.Width / 2) < (Left + (Width / 2)))
                             {
-                                ScaleTransform_X = -1;
+                                MainWindowViewModelHelper.ScaleTransform_X = -1;
                             }
                             var tempEventParameter_Omni = new EventParameter() { Level = 600, Repeat_Count = 1, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Angry) };
                             await MainWindowViewModelHelper.AnimationHandler_Character.PlayOnce(tempEventParameter_Omni, System.Drawing.Size.Empty, false);
-                            ScaleTransform_X = 1;
+                            MainWindowViewModelHelper.ScaleTransform_X = 1;
                             MainWindowViewModelHelper.AnimationHandler_Character.SetNextAnimation(0, AnimationTag_Action.none, true);
                         }
 
