@@ -13,11 +13,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WpfAnimatedGif;
-using AnimationTag_Action = RenviLix.AnimationTag_Action;
-using AnimationLayer = RenviLix.AnimationLayer;
-using AnimationGroup = RenviLix.AnimationGroup;
-using AnimationHandler = RenviLix.AnimationHandler;
-using AnimationHelper = RenviLix.AnimationHelper;
 using RenviLix.Helper.ReaderWriterList;
 using RenviLix.Helper.BitmapImageExtensions;
 using RenviLix.Model;
@@ -204,7 +199,7 @@ namespace RenviLix
 
         #region 建構子
 
-        public ShootingPlane(MainWindow main_window)
+        public ShootingPlane(Window main_window)
         {
             try
             {
