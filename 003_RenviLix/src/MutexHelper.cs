@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text;
-using RenviLix.Properties;
 
 namespace RenviLix
 {
@@ -54,8 +53,7 @@ namespace RenviLix
                     if (process.Id != current.Id)
                     {
 
-                        if (Assembly.GetExecutingAssembly().Location.
-                        Replace("/", "\\") == current.MainModule.FileName)
+                        if (process.MainModule.FileName == current.MainModule.FileName)
                         {
 
                             result = process;
