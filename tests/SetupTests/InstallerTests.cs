@@ -16,15 +16,18 @@ namespace SetupTests
         }
 
         [Theory]
-        [InlineData("job=install launch=true", "silentinstall.bat")]
-        [InlineData("job=uninstall", "silentuninstall.bat")]
-        [InlineData("job=update", "silentreinstall.bat")]
-        [InlineData("", "interactiveinstall.bat")]
-        public void Job_ExtractsAndRunsItsBatch(string args, string batch)
+        [InlineData("job=install launch=true", "silentinstall.bat", "/launch")]
+        [InlineData("job=uninstall", "silentuninstall.bat", "{B9B6590E-885B-4856-B123-A6CB814ADB1B}")]
+        [InlineData("job=update", "silentreinstall.bat", "{B9B6590E-885B-4856-B123-A6CB814ADB1B}")]
+        [InlineData("", "interactiveinstall.bat", "")]
+        public void Job_ExtractsAndRunsItsBatch(string args, string batch, string secondArgument)
         {
             using (var box = new Sandbox())
             {
-                AssertBatch(box, box.Run(Sandbox.Installer, args.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)), batch);
+                var run = box.Run(Sandbox.Installer, args.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries));
+                AssertBatch(box, run, batch);
+                // "Access denied": the extracted batch is there but not executable here.
+                Assert.Contains("CommandLine='\"Virtual Pet\" \"" + secondArgument + "\"', CurrentDirectory='', Native error= Access denied", run.Log);
             }
         }
 
