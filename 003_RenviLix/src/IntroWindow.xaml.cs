@@ -146,57 +146,57 @@ namespace RenviLix
             // Several codes map to other site codes: ja to jp, ko to kr, nb to no and sv to se.
             String locale = MultiLanguageHelper.CurrentCulture;
             if (locale.Contains("cs")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/cs/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/cs/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("de")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/de/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/de/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("es")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/es/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/es/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("fi")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/fi/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/fi/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("fr")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/fr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/fr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("it")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/it/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/it/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("ja")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/jp/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/jp/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("ko")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/kr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/kr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("nb")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/no/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/no/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("nl")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/nl/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/nl/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("pt")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/pt/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/pt/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("ru")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/ru/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/ru/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("sv")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/se/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/se/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("tr")) {
-                System.Diagnostics.Process.Start("https://www.vendor.example/tr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/tr/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             else if (locale.Contains("zh") || locale.Contains("ZH")) {
                 if (locale.Contains("cn") || locale.Contains("CN")){
-                    System.Diagnostics.Process.Start("https://www.vendor.example/cn/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/cn/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
                 }
                 else {
-                    System.Diagnostics.Process.Start("https://www.vendor.example/tw/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/tw/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
                 }
             }
             else {
-                System.Diagnostics.Process.Start("https://www.vendor.example/us/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/us/Terms_of_Use_Notice_Privacy_Policy/Privacy_Policy/") { UseShellExecute = true });
             }
             // Runs after every branch, including the default page.
             WindowState = WindowState.Minimized;

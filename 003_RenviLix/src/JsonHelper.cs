@@ -322,8 +322,8 @@ namespace RenviLix
                         AppConfig appConfig_Local = MainWindowViewModel.MainWindowViewModelHelper.appConfig;
 
                         // Written as a negation so that NaN also fails and falls back to 0.4.
-                        // Accepted range is greater than 0 up to 1.
-                        if (!(appConfig_Local.appScale > 0 && appConfig_Local.appScale <= 1))
+                        // Accepted range is greater than 0 up to 1.5, the scale slider's maximum.
+                        if (!(appConfig_Local.appScale > 0 && appConfig_Local.appScale <= 1.5))
                         {
                             appConfig_Local.appScale = 0.4;
                         }

@@ -1013,7 +1013,7 @@ namespace RenviLix
                     {
                         isHide_Before_Suspend = false;
                     }
-                    if (!MainWindow.tempWindow.IsVisible)
+                    if (MainWindow.tempWindow.IsVisible)
                     {
                         MainWindow.tempMainWindow.SetWindowMinimize();
                     }
@@ -2569,7 +2569,7 @@ namespace RenviLix
                     double temp_Top = Windows_Top + (Windows_Height - New_Height);
                     if (isSetCenter)
                     {
-                        temp_Top = Windows_Top + (Windows_Height - New_Width) / 2;
+                        temp_Top = Windows_Top + (Windows_Height - New_Height) / 2;
                     }
                     Windows_Height = New_Height;
                     Windows_Width = New_Width;
