@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace RenviLix
 {
     /// <summary>Authenticode check of a file with WinVerifyTrust (WINTRUST_ACTION_GENERIC_VERIFY_V2).</summary>
-    static class AuthenticodeTools
+    public static class AuthenticodeTools
     {
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct WINTRUST_FILE_INFO

@@ -7,7 +7,7 @@ namespace RenviLix
     /// Registry access. Log level ("LogLevel", LogType bits) and debug mode ("DebugMode" = 1) are read from
     /// AppInfo.DiagnosisRegSubKey; start with Windows is the HKCU Run value launching the exe with /startup.
     /// </summary>
-    static class RegistryHelper
+    public static class RegistryHelper
     {
         internal const string RunRegSubKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
 

@@ -5,7 +5,7 @@ using System.Text;
 namespace RenviLix
 {
     /// <summary>user32 calls used by the program.</summary>
-    static class WinApiHelper
+    public static class WinApiHelper
     {
         public const int GWL_EXSTYLE = -20;
         public const int WS_EX_TOPMOST = 0x8;
@@ -66,5 +66,5 @@ namespace RenviLix
         internal static extern IntPtr MonitorFromPoint(System.Drawing.Point pt, uint dwFlags);
     }
 
-    enum WindowLongsFlags { GWL_EXSTYLE = -20 }
+    public enum WindowLongsFlags { GWL_EXSTYLE = -20 }
 }

@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace RenviLix
 {
-    static partial class WindowHelper
+    public static partial class WindowHelper
     {
         public enum ExtendedWindowStyles { WS_EX_TOPMOST = 0x8, WS_EX_TRANSPARENT = 0x20, WS_EX_TOOLWINDOW = 0x80 }
 
@@ -47,7 +47,7 @@ namespace RenviLix
         }
     }
 
-    static partial class DpiHelper
+    public static partial class DpiHelper
     {
         private static System.Drawing.Rectangle ToPixels(Rect rect, DpiScale dpiScale)
         {

@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace RenviLix
 {
-    static partial class WindowHelper
+    public static partial class WindowHelper
     {
         /// <summary>
         /// Moves the window by (dX, dY) and keeps it in the screen's working area, letting it pass the edge by
@@ -37,7 +37,7 @@ namespace RenviLix
         }
     }
 
-    static partial class DpiHelper
+    public static partial class DpiHelper
     {
         /// <summary>The screen's working area in WPF units.</summary>
         public static Rect GetScreenRectFromScreenInfo(MainWindowViewModel.ScreenInfo screenInfo)
