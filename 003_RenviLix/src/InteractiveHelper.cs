@@ -25,26 +25,31 @@ namespace RenviLix
         /// </summary>
         public static EventParameter MouseLeftInteractive_GetAnimation(AnimationLayer layer, AnimationTag_CurrentPosture posture, AnimationTag_Action currentAction)
         {
-            AnimationTag_Action action;
+            // Each reaction takes the level of the event it answers, so it replaces that event at once.
+            EventParameter eventParameter;
             switch (currentAction)
             {
                 case AnimationTag_Action.Feed_Covet:
                 case AnimationTag_Action.Feed_Hungry:
-                    action = AnimationTag_Action.Feed_Feeding;
+                    eventParameter = Parameter.EventAnimation_Feed_Covet;
+                    eventParameter.AnimationGroupParameter.Character_Action = AnimationTag_Action.Feed_Feeding;
                     break;
                 case AnimationTag_Action.WAM_OMNIAppear:
                 case AnimationTag_Action.WAM_OMNIMissHit:
-                    action = AnimationTag_Action.WAM_OMNIHit;
+                    eventParameter = Parameter.EventAnimation_WAM_OMNIAppear;
+                    eventParameter.AnimationGroupParameter.Character_Action = AnimationTag_Action.WAM_OMNIHit;
                     break;
                 case AnimationTag_Action.DestroyMode_HammerTime_Big_Force:
                 case AnimationTag_Action.DestroyMode_HammerTime_Samll_Force:
                 case AnimationTag_Action.DestroyMode_Graffiti:
-                    action = AnimationTag_Action.Appear;
+                    eventParameter = Parameter.EventAnimation_DestroyMode_DestroyMode_Graffiti;
+                    eventParameter.AnimationGroupParameter.Character_Action = AnimationTag_Action.Appear;
                     break;
                 default:
                     return null;
             }
-            return new EventParameter() { AnimationGroupParameter = new AnimationGroup(layer, action), Level = AppInfo.AnimationLevel_3 };
+            eventParameter.AnimationGroupParameter.Layer = layer;
+            return eventParameter;
         }
     }
 }
