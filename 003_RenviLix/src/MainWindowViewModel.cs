@@ -16,7 +16,6 @@ using Newtonsoft.Json.Linq;
 using PowerNotifyLibrary;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
-using System.Management;
 using RenviLix.Helper;
 using System.Windows.Forms;
 using System.Threading.Tasks;
