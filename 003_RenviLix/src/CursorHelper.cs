@@ -30,7 +30,7 @@ namespace RenviLix
         /// </summary>
         public static Image GetCursorImage(string name, double scale)
         {
-            BitmapImage source = ImageHelper.OpenBitmapImage("pack://application:,,,/src/Resources/WhackAMole/" + name + ".png");
+            BitmapImage source = ImageHelper.OpenBitmapImage("pack://application:,,,/Resource/WhackAMole/" + name + ".png");
             return new Image() { Source = source, Width = source.Width * scale, Height = source.Height * scale, Stretch = Stretch.Fill };
         }
 
