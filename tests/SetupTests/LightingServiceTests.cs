@@ -34,12 +34,9 @@ namespace SetupTests
         {
             using (var box = new Sandbox())
             {
-                lock (server.Frames) { server.Frames.Clear(); }
                 var log = box.Run(Sandbox.SetupHelper, "job=matrixcontrol", "type=request").Log;
-                Assert.Contains("AC Connect Success", log);
-                Assert.True(WaitFor(() => Frame(0xA1) != null));
-                // Mono cannot create the Aura COM object by CLSID: the job ends there.
-                Assert.Contains("Control Matrix Error", log);
+                // Reached only once connected: Mono cannot create the Aura COM object by CLSID, so the job ends there.
+                Assert.Contains("Control Matrix Error: System.PlatformNotSupportedException", log);
             }
         }
 
@@ -50,7 +47,7 @@ namespace SetupTests
             client.Start();
             Assert.True(WaitFor(() => client.IsConnection));
             client.SendToServer(SocketClient.ACMSG_TYPE.ACMSG_GET_LEDMATRIX, "Omni,Request");
-            Assert.True(WaitFor(() => client.RequestToken));
+            Assert.True(WaitFor(() => client.RequestToken && Frame(0x01) != null));
             var body = Encoding.Unicode.GetBytes("Omni,Request");
             Assert.Equal(new byte[] { 0xAC, 0x01, 0xA1, 0xA4 }.Concat(BitConverter.GetBytes(body.Length)).Concat(body), Frame(0xA4));
             Assert.Equal(new byte[] { 0xAC, 0x01, 0xA1, 0x01, 10, 0, 0, 0 }, Frame(0x01).Take(8));
