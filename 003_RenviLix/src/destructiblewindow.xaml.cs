@@ -233,7 +233,7 @@ namespace RenviLix
                 // The flag is OR'ed into the existing extended style so the layered style that
                 // AllowsTransparency needs is kept. WS_EX_TRANSPARENT lets mouse input pass
                 // through to the windows below.
-                exstyle |= (int)ExtendedWindowStyles.WS_EX_TRANSPARENT; // クリックスルー
+                exstyle |= (int)WindowHelper.ExtendedWindowStyles.WS_EX_TRANSPARENT; // クリックスルー
                 WindowHelper.SetWindowLong(hwnd, (int)WindowLongsFlags.GWL_EXSTYLE, (IntPtr)exstyle);
             }
             catch (Exception ex)
