@@ -33,13 +33,12 @@ namespace RenviLix
         {
             try
             {
-                // Stopping the timer does not return. With a null list, the access just below
-                // throws, and the catch logs it.
                 if (this.AnimationFrameList == null || this.AnimationFrameList.Frames.Count() == 0)
                 {
                     this.PlayAnimationFrameTimer.Stop();
 
                     Logger.WriteLog(1, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.", (this.AnimationFrameList == null ? "True" : "False"));
+                    return;
                 }
 
                 if (this.isDisplayDelegateFrame)
