@@ -39,9 +39,16 @@ namespace RenviLix.Helper
         /// <summary>Checks now and then once per period while the app runs.</summary>
         public void Initial()
         {
-            if (period > 0)
+            try
             {
-                timer = new Timer(_ => Startup(), null, 0, period * 1000L);
+                if (period > 0)
+                {
+                    timer = new Timer(_ => Startup(), null, 0, period * 1000L);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
