@@ -1,15 +1,16 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 
 namespace SetupLibrary
 {
     class CertificatesHelper
     {
-        private static readonly string LegalCN = "BRIVERIA";
+        private static readonly string[] LegalCN = { "ObroDor Computer Inc.", "OBRODOR COMPUTER INCORPORATION" };
 
         /// <summary>
         /// True only when the file's signer certificate builds a valid chain (no revocation check,
-        /// expiry ignored) and its subject name contains LegalCN. Unsigned or missing files fail.
+        /// expiry ignored) and its subject name contains one of LegalCN. Unsigned or missing files fail.
         /// </summary>
         internal static bool IsSignLegal(string filePath)
         {
@@ -27,7 +28,7 @@ namespace SetupLibrary
                     }
                 }
                 string certCN = certificate.GetNameInfo(X509NameType.SimpleName, false);
-                if (certCN.IndexOf(LegalCN, StringComparison.OrdinalIgnoreCase) < 0)
+                if (!LegalCN.Any(cn => certCN.IndexOf(cn, StringComparison.OrdinalIgnoreCase) >= 0))
                 {
                     Logger.WriteLine(Logger.Loglevel.ERROR, "Check CN Fail, File: {0}, CN: {1}", filePath, certCN);
                     return false;
