@@ -137,8 +137,9 @@ namespace RenviLix
                 }
                 else //folder 
                 {
-                    // The folder path is built without Parameter, and only the path of each image
-                    // is stored, not the decoded image.
+                    // The folder path is built without Parameter. Action frames store only the path
+                    // of each image (decoded on first use); Matrix frames also get the Bitmap, as in
+                    // the dll branch.
                     string pngRoot = AnimationGroup.GetAnimationPath(AnimationKey, ImageType.image, Base_path);
                     string jsonPath = Path.Combine(pngRoot, "Config.json");
 
@@ -162,7 +163,11 @@ namespace RenviLix
                             // A missing image file is logged, but the frame is still added with no
                             // ImagePath.
                             if (File.Exists(image_path))
+                            {
                                 _AnimationFrame.ImagePath = image_path;
+                                if (!pngRoot.Contains("Action") && pngRoot.Contains("Matrix"))
+                                    _AnimationFrame.BitmapImageSource = new Bitmap(image_path);
+                            }
                             else
                                 Logger.log_error("Image not exist : " + _AnimationFrame_Json.Image, 0, System.Reflection.MethodBase.GetCurrentMethod());
                         }
