@@ -73,6 +73,8 @@ namespace RenviLix
             if (show && window == null)
             {
                 window = new SystemStatusWindow(data);
+                // A window closed by the user (Alt+F4) is dropped and built again when next shown.
+                window.Closed += (s, e) => systemWindowList.Remove((SystemStatusWindow)s);
                 systemWindowList.Add(window);
             }
             if (show)
@@ -134,7 +136,7 @@ namespace RenviLix
         public void Uninitialize()
         {
             timer.Dispose();
-            owner.Dispatcher.Invoke(() => systemWindowList.ForEach(x => x.Close()));
+            owner.Dispatcher.Invoke(() => systemWindowList.ToList().ForEach(x => x.Close()));
             systemWindowList.Clear();
         }
     }
