@@ -1205,6 +1205,8 @@ namespace RenviLix
             catch (Exception ex)
             {
                 Logger.log_error("Error : " + ex.ToString(), 0, MethodInfo.GetCurrentMethod());
+                // Only the English strings ship: a language without its file falls back to them.
+                LoadLanguageFile("en");
             }
 
 

@@ -103,6 +103,11 @@ namespace RenviLix
             SystemInfoHelper.SystemInfowindowData data = GetWindowData(infoType, appConfig);
             data.isVisible = isChecked;
             ShowWindow(data, isChecked);
+            // All four status windows open at once counts toward the Synchronized achievement.
+            if (isChecked && InfoTypes.All(x => GetWindowData(x, appConfig).isVisible))
+            {
+                AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.SysInfo_OpenAllSystemStatus);
+            }
         }
 
         /// <summary>Hides the windows on the monitor of a full-screen window, or shows them again.</summary>
