@@ -581,6 +581,7 @@ namespace RenviLix
                                 dataContext.destructibleWindow.Show();
                                 Activate();
                             }
+                            dataContext.TriggerDestroyMode();
                         }
                         else
                         {
