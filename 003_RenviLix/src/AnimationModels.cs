@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 namespace RenviLix
 {
@@ -15,13 +14,7 @@ namespace RenviLix
             {
                 if (_ImageSource == null && !string.IsNullOrEmpty(ImagePath))
                 {
-                    var image = new BitmapImage();
-                    image.BeginInit();
-                    image.CacheOption = BitmapCacheOption.OnLoad;
-                    image.UriSource = new Uri(ImagePath, UriKind.RelativeOrAbsolute);
-                    image.EndInit();
-                    image.Freeze();
-                    _ImageSource = image;
+                    _ImageSource = ImageHelper.OpenBitmapImage(ImagePath);
                 }
                 return _ImageSource;
             }

@@ -40,6 +40,11 @@ namespace RenviLix
         {
             try
             {
+                // Nothing shows or receives the values: skip reading them.
+                if (!isSendNotify && systemWindowList.Count == 0)
+                {
+                    return;
+                }
                 Dictionary<SystemInfoHelper.SystemInfoType, double> values = InfoTypes.ToDictionary(x => x, x => systemInfoHelper.GetValue(x));
                 if (isSendNotify)
                 {
