@@ -48,9 +48,12 @@ namespace RenviLix
                     {
                         // Kernel time includes idle time.
                         GetSystemTimes(out long idle, out long kernel, out long user);
-                        long total = kernel + user, dTotal = total - lastBusyTotal, dIdle = idle - lastIdle;
+                        long total = kernel + user;
+                        long dTotal = total - lastBusyTotal;
+                        long dIdle = idle - lastIdle;
                         bool first = lastBusyTotal == 0;
-                        lastIdle = idle; lastBusyTotal = total;
+                        lastIdle = idle;
+                        lastBusyTotal = total;
                         return first || dTotal <= 0 ? 0 : (dTotal - dIdle) * 100.0 / dTotal;
                     }
                 case SystemInfoType.RAM:
@@ -60,7 +63,7 @@ namespace RenviLix
                     }
                 case SystemInfoType.DISK:
                     {
-                        DriveInfo drive = new DriveInfo(Path.GetPathRoot(Environment.SystemDirectory) is string root && root.Length > 0 ? root : "/");
+                        DriveInfo drive = new DriveInfo(Path.GetPathRoot(Environment.SystemDirectory));
                         return drive.TotalSize == 0 ? 0 : (drive.TotalSize - drive.AvailableFreeSpace) * 100.0 / drive.TotalSize;
                     }
                 case SystemInfoType.NET:
@@ -72,7 +75,8 @@ namespace RenviLix
                         double seconds = (now - lastNetTime).TotalSeconds;
                         bool first = lastNetTime == default(DateTime);
                         long delta = bytes - lastBytes;
-                        lastBytes = bytes; lastNetTime = now;
+                        lastBytes = bytes;
+                        lastNetTime = now;
                         return first || seconds <= 0 || delta < 0 ? 0 : delta / seconds;
                     }
             }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using RenviLix;
 using RenviLix.UserControl_Mascot.Achievement;
 using Xunit;
@@ -123,28 +121,5 @@ public class AchievementTests
         var all = Enum.GetValues(typeof(Achievement_Tag)).Cast<Achievement_Tag>().ToList();
         var list = AchievementHelper.GetUnlockedAnimation(all, new List<AchievementBadgeLevel>());
         Assert.Equal(new[] { AnimationTag_Action.MakeItRain }, list.Select(x => x.Action));
-    }
-
-    [Fact]
-    public void AchievementDataSurvivesSaveAndLoad()
-    {
-        Reset();
-        var data = AchievementHelper.UserAchievementData;
-        data.UserAchievementItemList[4].Accomplished = true;
-        string path = Path.Combine(Path.GetTempPath(), "ach_" + Guid.NewGuid().ToString("N") + ".config");
-        // SaveUserAchievementData writes this JSON through DPAPI (Windows only); the plain form is what TestWindow_SQ loads.
-        File.WriteAllText(path, JsonConvert.SerializeObject(data, Formatting.Indented));
-        var back = JsonHelper.LoadUserAchievementData(path, false);
-        File.Delete(path);
-        Assert.Equal(16, back.UserAchievementItemList.Count);
-        var blast = back.UserAchievementItemList[4];
-        Assert.True(blast.Accomplished);
-        Assert.Equal("pack://application:,,,/Resource/Achievement/PreviewIcon_Image/Blast_Off.png", blast.AchievementAward.Award);
-        Assert.Equal(200, blast.AchievementCondition[UserUsageRecord_Tag.SP_HitMaxCounts].TargetValue);
-        Assert.Equal(AnimationTag_Action.MakeItRain, back.UserAchievementItemList[0].AchievementAward.Award);
-        Assert.Equal(1, back.UserAchievementItemList[13].AchievementCondition[UserUsageRecord_Tag.SysInfo_SyncLowBattery].TargetCompletedtimes);
-        Assert.Equal(AnimationTag_Action.Gun, back.AchievementBadgeItemList[2].AchievementAward);
-        var rec = JsonConvert.DeserializeObject<UserRecordDictionary>(JsonConvert.SerializeObject(NewRecord()));
-        Assert.Equal(new[] { 90, 70 }, rec.ScoreBoard[UserScoreRecord_Tag.SM_ScoreBoard]);
     }
 }

@@ -34,9 +34,18 @@ namespace SetupTests
         {
             using (var box = new Sandbox())
             {
+                int before;
+                lock (server.Frames) { before = server.Frames.Count; }
                 var log = box.Run(Sandbox.SetupHelper, "job=matrixcontrol", "type=request").Log;
                 // Reached only once connected: Mono cannot create the Aura COM object by CLSID, so the job ends there.
                 Assert.Contains("Control Matrix Error: System.PlatformNotSupportedException", log);
+                // On connecting it asks the service's version, then the matrix FW support and FW status.
+                Assert.True(WaitFor(() => { lock (server.Frames) { return server.Frames.Count >= before + 3; } }));
+                byte[][] sent;
+                lock (server.Frames) { sent = server.Frames.Skip(before).ToArray(); }
+                Assert.Equal(new byte[] { 0x01, 0xA0, 0xA1 }, sent.Take(3).Select(f => f[3]));
+                Assert.Equal("1.0.4", Encoding.Unicode.GetString(sent[0], 8, sent[0].Length - 8));
+                Assert.Equal(new[] { 8, 8 }, sent.Skip(1).Take(2).Select(f => f.Length));
             }
         }
 

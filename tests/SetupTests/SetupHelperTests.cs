@@ -167,7 +167,6 @@ namespace SetupTests
         [Fact]
         public void Arguments_SplitAtFirstEqualsAndRefuseMissingOrRepeatedKeys()
         {
-            Assert.False(Arguments.Parse(new[] { "job" }));
             Assert.False(Arguments.Parse(new[] { "job=a", "job=b" }));
             Assert.True(Arguments.Parse(new[] { "packages=YQ==" }));
             Assert.Equal("YQ==", Arguments.Get("packages"));

@@ -1,1 +1,0 @@
-@msiexec /i "%~dp0%~1 Installer.msi" REINSTALL=ALL REINSTALLMODE=vomus

@@ -1,1 +1,0 @@
-@msiexec /x "%~2" /qn
