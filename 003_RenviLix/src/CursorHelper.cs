@@ -54,15 +54,28 @@ namespace RenviLix
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
             // ICONDIR (type 2 = cursor) and one entry holding the hotspot.
-            writer.Write((short)0); writer.Write((short)2); writer.Write((short)1);
-            writer.Write((byte)width); writer.Write((byte)height); writer.Write((short)0);
-            writer.Write((short)hotX); writer.Write((short)hotY);
-            writer.Write(imageSize); writer.Write(22);
+            writer.Write((short)0);
+            writer.Write((short)2);
+            writer.Write((short)1);
+            writer.Write((byte)width);
+            writer.Write((byte)height);
+            writer.Write((short)0);
+            writer.Write((short)hotX);
+            writer.Write((short)hotY);
+            writer.Write(imageSize);
+            writer.Write(22);
             // BITMAPINFOHEADER; the height counts the colour rows and the mask rows.
-            writer.Write(40); writer.Write(width); writer.Write(height * 2);
-            writer.Write((short)1); writer.Write((short)32);
-            writer.Write(0); writer.Write(pixels.Length + maskSize);
-            writer.Write(0); writer.Write(0); writer.Write(0); writer.Write(0);
+            writer.Write(40);
+            writer.Write(width);
+            writer.Write(height * 2);
+            writer.Write((short)1);
+            writer.Write((short)32);
+            writer.Write(0);
+            writer.Write(pixels.Length + maskSize);
+            writer.Write(0);
+            writer.Write(0);
+            writer.Write(0);
+            writer.Write(0);
             for (int y = height - 1; y >= 0; y--)
                 writer.Write(pixels, y * width * 4, width * 4);
             writer.Write(new byte[maskSize]);

@@ -34,7 +34,6 @@ namespace RenviLix
                 // InitializeComponent must run first so the named slot controls and TitleBorder
                 // exist before the handlers below touch them.
                 InitializeComponent();
-                DataContext = this;
 
                 this.mainWindow = main_window;
                 // Creating a dialog up front keeps fastSwapDialog non-null for Window_Deactivated,
@@ -46,6 +45,9 @@ namespace RenviLix
                 this.mainWindowViewModel = (MainWindowViewModel)main_window.DataContext;
 
                 AnimationInit();
+                // Set once AnimationInit has filled AnimationHandlerList_FS, which raises no
+                // change, so the slot previews bind to the filled list.
+                DataContext = this;
                 // This must follow AnimationInit, because it indexes AnimationHandlerList_FS.
                 FastSwapRecInit();
 

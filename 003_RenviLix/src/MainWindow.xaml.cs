@@ -73,6 +73,7 @@ namespace RenviLix
         public static MainWindow tempMainWindow;
         public static IntroWindow introWindow;
         public FastSwapWindow fastSwapWindow = null;
+        public ApplyEffectWindow applyEffectWindow = null;
         public SocketClient socketClient;
         private bool configLoaded = false;
         private DataCollectionHelper collectionHelper;
@@ -521,11 +522,18 @@ namespace RenviLix
                             menuItem.IsChecked = !menuItem.IsChecked;
                             dataContext.isApplyEffect = menuItem.IsChecked;
                         }
-                        // The external-app message is sent only when the effect is on and
-                        // ApplyEffectStatus is 2.
+                        // The external-app message is sent, and the apply-effect window shown, only
+                        // when the effect is on and ApplyEffectStatus is 2.
                         if (dataContext.isApplyEffect && dataContext.ApplyEffectStatus == 2)
                         {
                             SocketClient.GetInstance().SendToServer(SocketClient.ACMSG_TYPE.ACMSG_SWITCH_EXTERNAL_APP_ON_ACTIVATE_APP, "");
+                            if (applyEffectWindow == null)
+                            {
+                                applyEffectWindow = new ApplyEffectWindow();
+                                applyEffectWindow.Owner = this;
+                                applyEffectWindow.Closed += (s, args) => applyEffectWindow = null;
+                            }
+                            applyEffectWindow.Show();
                         }
                         menuItem.IsEnabled = true;
                         break;
@@ -993,8 +1001,8 @@ namespace RenviLix
                     }
                     if (infoType != SystemInfoHelper.SystemInfoType.None)
                     {
-                        // Only types with an open status window are synced; the check shows if the
-                        // window is visible or saved as visible.
+                        // The check shows if the window is visible or saved as visible; a type
+                        // without a window (closed by the user) follows its saved flag alone.
                         if (dataContext.systemInfoHandler.systemWindowList.Any(x => x.InfoType == infoType))
                         {
                             SystemStatusWindow systemStatusWindow = dataContext.systemInfoHandler.systemWindowList.FirstOrDefault(x => x.InfoType == infoType);
@@ -1004,6 +1012,10 @@ namespace RenviLix
                                 systemInfoMenuItem.IsChecked = systemStatusWindow.IsVisible || systemInfowindowData.isVisible;
                             }
                             
+                        }
+                        else
+                        {
+                            systemInfoMenuItem.IsChecked = dataContext.appConfig.SystemInfowindowList.Any(x => x.systemInfoType == infoType && x.isVisible);
                         }
 
                     }

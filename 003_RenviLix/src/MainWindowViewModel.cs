@@ -110,6 +110,7 @@ namespace RenviLix
         private bool _isFirstOpenWAM = true;
         private bool _isDestroyMode = false;
         private bool isHide_Before_Suspend = false;
+        private bool isSuspended = false;
         private Dictionary<Key, KeyDown_Direction_Par> KeyList = new Dictionary<Key, KeyDown_Direction_Par>();
 
         public bool? MuteOriginalStatus = null;
@@ -967,6 +968,7 @@ namespace RenviLix
                 // mascot is closed and restarted.
                 if (e.Mode == PowerModes.Resume)
                 {
+                    isSuspended = false;
                     if (slotGame != null || shootingPlane != null || whackAMole != null)
                     {
                         Logger.WriteLog((int)LogLevel.MyUILogic, "The mini game is open ({0}{1}{2}).", slotGame == null ? "" : "slotGame ", shootingPlane == null ? "" : "shootingPlane ", whackAMole == null ? "" : "whackAMole");
@@ -997,11 +999,13 @@ namespace RenviLix
                         MainWindow.tempWindow.Close();
                     }
                 }
-                else if (e.Mode == PowerModes.Suspend)
+                else if (e.Mode == PowerModes.Suspend && !isSuspended)
                 {
                     Logger.WriteLog((int)LogLevel.MyUILogic, "Save the config and hide the window");
-                    // The config is saved before suspend, and the hidden state is recorded for the
-                    // resume branch.
+                    // Suspend arrives twice (SystemEvents and WM_POWERBROADCAST): only the first,
+                    // before the window is hidden, saves the config and records the hidden state
+                    // for the resume branch.
+                    isSuspended = true;
                     JsonHelper.SaveAppConfig(false);
 
                     if (isHide)

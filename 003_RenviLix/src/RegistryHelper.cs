@@ -5,11 +5,13 @@ namespace RenviLix
 {
     /// <summary>
     /// Registry access. Log level ("LogLevel", LogType bits) and debug mode ("DebugMode" = 1) are read from
-    /// AppInfo.DiagnosisRegSubKey; start with Windows is the HKCU Run value launching the exe with /startup.
+    /// AppInfo.DiagnosisRegSubKey. Start with Windows: the HKCU Run value launches the exe with /startup, and
+    /// the on/off flag is the "StartUp" value (1 on) under the app's HKCU key.
     /// </summary>
     public static class RegistryHelper
     {
         internal const string RunRegSubKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
+        internal const string StartUpValueName = "StartUp";
 
         public static bool isDebugMode { get; } = Get(AppInfo.DiagnosisRegSubKey, RegistryHive.LocalMachine, "DebugMode") is int debug && debug == 1;
 
@@ -53,20 +55,15 @@ namespace RenviLix
 
         public static bool GetWindowsStartUp()
         {
-            return Get(RunRegSubKey, RegistryHive.CurrentUser, AppInfo.AppName) is string command && command == StartUpCommand;
+            return Get(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, StartUpValueName) is int flag && flag == 1;
         }
 
         public static void SetWindowsStartUp(bool isStartUp)
         {
             try
             {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RunRegSubKey))
-                {
-                    if (isStartUp)
-                        key.SetValue(AppInfo.AppName, StartUpCommand);
-                    else
-                        key.DeleteValue(AppInfo.AppName, false);
-                }
+                Set(RunRegSubKey, RegistryHive.CurrentUser, AppInfo.AppName, StartUpCommand);
+                Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, StartUpValueName, isStartUp ? 1 : 0);
             }
             catch (Exception ex)
             {

@@ -13,7 +13,6 @@ namespace RenviLix
 
         public static bool isSupport_WalkAround { get { return _WalkAround ?? WalkAroundModeCheck(); } }
         public static bool isSupport_WalkAroundInteractive { get { return _WalkAroundInteractive ?? WalkAroundInteractiveModeCheck(); } }
-        public static bool isSupport_LongPress { get { return _LongPress ?? LongPressModeCheck(); } }
         public static bool isSupport_SimpleMode { get { return _SimpleMode ?? SimpleModeCheck(); } }
         public static bool isSupport_WAM { get { return _WAM ??= IsInstalled("", AnimationLayer.Character, AnimationTag_Action.WAM_OMNIAppear, AnimationTag_Action.WAM_OMNIHit, AnimationTag_Action.WAM_OMNIMissHit); } }
         public static bool isSupport_WAM_Matrix { get { return _WAM_Matrix ??= IsInstalled("", AnimationLayer.Character_Matrix, AnimationTag_Action.WAM_OMNIAppear, AnimationTag_Action.WAM_OMNIHit, AnimationTag_Action.WAM_OMNIMissHit); } }

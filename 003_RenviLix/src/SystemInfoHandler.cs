@@ -78,8 +78,16 @@ namespace RenviLix
             if (show && window == null)
             {
                 window = new SystemStatusWindow(data);
-                // A window closed by the user (Alt+F4) is dropped and built again when next shown.
-                window.Closed += (s, e) => systemWindowList.Remove((SystemStatusWindow)s);
+                // A window closed by the user (Alt+F4) is dropped, no longer visible, and built
+                // again when next shown. Uninitialize empties the list first, so its windows
+                // keep isVisible.
+                window.Closed += (s, e) =>
+                {
+                    if (systemWindowList.Remove((SystemStatusWindow)s))
+                    {
+                        data.isVisible = false;
+                    }
+                };
                 systemWindowList.Add(window);
             }
             if (show)
@@ -146,8 +154,9 @@ namespace RenviLix
         public void Uninitialize()
         {
             timer.Dispose();
-            owner.Dispatcher.Invoke(() => systemWindowList.ToList().ForEach(x => x.Close()));
+            List<SystemStatusWindow> windows = systemWindowList.ToList();
             systemWindowList.Clear();
+            owner.Dispatcher.Invoke(() => windows.ForEach(x => x.Close()));
         }
     }
 }

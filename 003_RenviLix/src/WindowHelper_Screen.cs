@@ -12,11 +12,28 @@ namespace RenviLix
         {
             Rect area = DpiHelper.GetScreenRectFromScreenInfo(screen);
             var pos = new NewWindowPostion { X = window.Left + dX, Y = window.Top + dY };
-            double w = window.ActualWidth, h = window.ActualHeight;
-            if (pos.X < area.Left - allowableError.Width) { pos.X = area.Left - allowableError.Width; pos.WindowSide_X = WindowPosition.Left; }
-            else if (pos.X + w > area.Right + allowableError.Width) { pos.X = area.Right + allowableError.Width - w; pos.WindowSide_X = WindowPosition.Right; }
-            if (pos.Y < area.Top - allowableError.Height) { pos.Y = area.Top - allowableError.Height; pos.WindowSide_Y = WindowPosition.Top; }
-            else if (pos.Y + h > area.Bottom + allowableError.Height) { pos.Y = area.Bottom + allowableError.Height - h; pos.WindowSide_Y = WindowPosition.Buttom; }
+            double w = window.ActualWidth;
+            double h = window.ActualHeight;
+            if (pos.X < area.Left - allowableError.Width)
+            {
+                pos.X = area.Left - allowableError.Width;
+                pos.WindowSide_X = WindowPosition.Left;
+            }
+            else if (pos.X + w > area.Right + allowableError.Width)
+            {
+                pos.X = area.Right + allowableError.Width - w;
+                pos.WindowSide_X = WindowPosition.Right;
+            }
+            if (pos.Y < area.Top - allowableError.Height)
+            {
+                pos.Y = area.Top - allowableError.Height;
+                pos.WindowSide_Y = WindowPosition.Top;
+            }
+            else if (pos.Y + h > area.Bottom + allowableError.Height)
+            {
+                pos.Y = area.Bottom + allowableError.Height - h;
+                pos.WindowSide_Y = WindowPosition.Buttom;
+            }
             if (target != null)
             {
                 Point t = target.TargetPoint;
@@ -30,10 +47,22 @@ namespace RenviLix
         {
             var vm = MainWindowViewModel.MainWindowViewModelHelper;
             Rect area = DpiHelper.GetScreenRectFromScreenInfo(MainWindowViewModel.currentScreen);
-            if (side == WindowPosition.Left) vm.Windows_Left = area.Left;
-            else if (side == WindowPosition.Right) vm.Windows_Left = area.Right - vm.Windows_Width;
-            else if (side == WindowPosition.Top) vm.Windows_Top = area.Top;
-            else if (side == WindowPosition.Buttom) vm.Windows_Top = area.Bottom - vm.Windows_Height;
+            if (side == WindowPosition.Left)
+            {
+                vm.Windows_Left = area.Left;
+            }
+            else if (side == WindowPosition.Right)
+            {
+                vm.Windows_Left = area.Right - vm.Windows_Width;
+            }
+            else if (side == WindowPosition.Top)
+            {
+                vm.Windows_Top = area.Top;
+            }
+            else if (side == WindowPosition.Buttom)
+            {
+                vm.Windows_Top = area.Bottom - vm.Windows_Height;
+            }
         }
     }
 

@@ -7,9 +7,10 @@ namespace RenviLix.Model
 {
     /// <summary>
     /// Every field is built when an instance is created, so each instance loads its own images and
-    /// owns its own lists. Changes made through one instance never reach another. None of the
-    /// images is frozen, so they belong to the thread that constructs this object. Create it on the
-    /// UI thread that draws them. The pack URIs resolve only against resources built into the
+    /// owns its own lists. Changes made through one instance never reach another. The images are
+    /// built unfrozen, so they belong to the thread that constructs this object; the game freezes
+    /// the ones it passes to SetPixelSize, which any thread may then read. Create it on the UI
+    /// thread that draws them. The pack URIs resolve only against resources built into the
     /// running WPF application.
     /// </summary>
     public class ShootingPlaneSource
