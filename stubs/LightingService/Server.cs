@@ -1,5 +1,6 @@
 // Stands in for the vendor's lighting service ("AURA Plugin Socket Server") on 127.0.0.1:13031.
 // Frames both ways: 8-byte header (AC 01 sender type, Int32 LE body length), then the body; requests are UTF-16LE, replies ASCII.
+// Each reply goes out in three TCP segments, so a client must read until a header or body is whole.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,7 +57,9 @@ namespace LightingService
         {
             try
             {
+                client.NoDelay = true;
                 NetworkStream stream = client.GetStream();
+                Task replies = Task.FromResult(0);
                 while (true)
                 {
                     byte[] header = ReadFull(stream, 8);
@@ -73,8 +76,19 @@ namespace LightingService
                         byte[] replyBody = Encoding.ASCII.GetBytes(reply);
                         byte[] replyFrame = new byte[] { 0xAC, 0x01, 0xA1, replyType, 0, 0, 0, 0 };
                         BitConverter.GetBytes(replyBody.Length).CopyTo(replyFrame, 4);
-                        stream.Write(replyFrame, 0, replyFrame.Length);
-                        stream.Write(replyBody, 0, replyBody.Length);
+                        // Sent after the earlier replies, in three pieces, the way TCP may deliver
+                        // a frame: part of the header, then the rest of it with half the body,
+                        // then the other half. Requests are read on meanwhile.
+                        replies = replies.ContinueWith(_ =>
+                        {
+                            int half = replyBody.Length / 2;
+                            stream.Write(replyFrame, 0, 4);
+                            Thread.Sleep(20);
+                            stream.Write(replyFrame, 4, 4);
+                            stream.Write(replyBody, 0, half);
+                            Thread.Sleep(20);
+                            stream.Write(replyBody, half, replyBody.Length - half);
+                        });
                     }
                 }
             }

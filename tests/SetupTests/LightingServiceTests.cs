@@ -56,6 +56,7 @@ namespace SetupTests
             client.Start();
             Assert.True(WaitFor(() => client.IsConnection));
             client.SendToServer(SocketClient.ACMSG_TYPE.ACMSG_GET_LEDMATRIX, "Omni,Request");
+            // The stand-in sends each reply in pieces, so the token is read only from whole frames.
             Assert.True(WaitFor(() => client.RequestToken && Frame(0x01) != null));
             var body = Encoding.Unicode.GetBytes("Omni,Request");
             Assert.Equal(new byte[] { 0xAC, 0x01, 0xA1, 0xA4 }.Concat(BitConverter.GetBytes(body.Length)).Concat(body), Frame(0xA4));

@@ -139,6 +139,19 @@ namespace SetupTests
         }
 
         [Fact]
+        public void ManualUpdate_ExtractsAgainOverEarlierRunAndFailsForMissingPackage()
+        {
+            using (var box = new Sandbox())
+            {
+                ManualUpdate(box, "app.exe");
+                var log = box.Run(Sandbox.SetupHelper, "job=manualupdate", "packages=" + Packages(new List<string> { box.P("pkg.zip") })).Log;
+                Assert.Contains("Get Specified Executable Success: " + box.P("pkg/app.exe"), log);
+                log = box.Run(Sandbox.SetupHelper, "job=manualupdate", "packages=" + Packages(new List<string> { box.P("missing.zip") })).Log;
+                Assert.Contains("Manual Update Result: False", log);
+            }
+        }
+
+        [Fact]
         public void ManualUpdate_BinderRefusesOtherTypes()
         {
             using (var box = new Sandbox())

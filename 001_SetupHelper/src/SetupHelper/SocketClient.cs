@@ -398,10 +398,7 @@ namespace SetupHelper
         private Message ReadMessageFromACS()
         {
             byte[] bytes = new byte[HeaderSize];
-            if (clientSocket.Receive(bytes) == 0)
-            {
-                throw new SocketException((int)SocketError.ConnectionReset);
-            }
+            ReceiveAll(bytes);
             byte[] bufHeader = new byte[HeaderSize];
             for (int i = 0; i < HeaderSize; ++i)
             {
@@ -420,10 +417,7 @@ namespace SetupHelper
             if (recvHeader.ContentSize > 0)
             {
                 bytes = new byte[recvHeader.ContentSize];
-                if (clientSocket.Receive(bytes) == 0)
-                {
-                    throw new SocketException((int)SocketError.ConnectionReset);
-                }
+                ReceiveAll(bytes);
                 body = new byte[recvHeader.ContentSize];
                 for (int i = 0; i < recvHeader.ContentSize; ++i)
                 {
@@ -433,6 +427,21 @@ namespace SetupHelper
             // Any type byte is cast to the enum, and only types in commandProcessTable are
             // handled.
             return new Message((ACMSG_TYPE)recvHeader.ContentType, body);
+        }
+
+        /// <summary>
+        /// Receives until the buffer is full, since TCP may deliver a frame in several pieces. A
+        /// Receive of 0 bytes means the peer has closed and throws a SocketException.
+        /// </summary>
+        private void ReceiveAll(byte[] buffer)
+        {
+            for (int received = 0, count; received < buffer.Length; received += count)
+            {
+                if ((count = clientSocket.Receive(buffer, received, buffer.Length - received, SocketFlags.None)) == 0)
+                {
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
+            }
         }
 
         #region MessageProcess

@@ -24,6 +24,7 @@ namespace SetupHelper
                 }
                 else
                 {
+                    manualUpdateSuccess = false;
                     Logger.WriteLine(Logger.Loglevel.ERROR, "Invalid Signature of Package: {0}", new object[] { packages[index] });
                 }
             }
@@ -80,10 +81,16 @@ namespace SetupHelper
         {
             try
             {
-                if (Path.GetExtension(compressPackage).Equals(".zip"))
+                if (Path.GetExtension(compressPackage).Equals(".zip", StringComparison.OrdinalIgnoreCase))
                 {
                     string directory = Path.Combine(Path.GetDirectoryName(compressPackage), Path.GetFileNameWithoutExtension(compressPackage));
                     string extractDir = directory;
+                    // A folder left by an earlier run of the same package is replaced, since
+                    // extracting over existing files throws.
+                    if (Directory.Exists(directory))
+                    {
+                        Directory.Delete(directory, true);
+                    }
                     ZipFile.ExtractToDirectory(compressPackage, extractDir);
 
                     string iniPath = Path.Combine(extractDir, Parameters.RlsIniFile);
@@ -133,7 +140,7 @@ namespace SetupHelper
 
                     foreach (string file in Directory.GetFiles(directory))
                     {
-                        if (Path.GetExtension(file).Equals(".exe"))
+                        if (Path.GetExtension(file).Equals(".exe", StringComparison.OrdinalIgnoreCase))
                         {
                             Logger.WriteLine(Logger.Loglevel.INFO, "Get First Executable Success: {0}", new object[] { file });
                             return file;
