@@ -414,7 +414,8 @@ namespace RenviLix
 				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out num7);
 				// Points are hours ×20, feeds ×80, whack-a-mole hits ×3 and destroy interactions
 				// ×3. For example, 2 hours and 1 feed give 40 + 80 = 120; against a target of 300
-				// that share is ceil(120 / 300 × 40) = 16.
+				// that share is floor(120 / 300 × 40) = 16. A partial share is rounded down, so
+				// the full share comes only with the target.
 				double num8 = num4 * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)num5 * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)num6 * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)num7 * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
 				// isSQTest fills the open-day and point shares, but not the unlock share. A target
 				// of 0 gives the full share here, since any non-negative count meets it.
@@ -425,8 +426,8 @@ namespace RenviLix
 				}
 				else
 				{
-					// For example, 3 of 10 open days gives ceil(9.0) = 9.
-					result += (int)Math.Ceiling((double)num / (double)openDays_Target * 30.0);
+					// For example, 3 of 10 open days gives floor(9.0) = 9.
+					result += (int)Math.Floor((double)num / (double)openDays_Target * 30.0);
 				}
 				bool flag2 = num2 >= unlockCount_Target;
 				if (flag2)
@@ -435,7 +436,7 @@ namespace RenviLix
 				}
 				else
 				{
-					result += (int)Math.Ceiling((double)num2 / (double)unlockCount_Target * 30.0);
+					result += (int)Math.Floor((double)num2 / (double)unlockCount_Target * 30.0);
 				}
 				bool flag3 = num8 >= (double)point_Target || AchievementHelper.isSQTest;
 				if (flag3)
@@ -444,7 +445,7 @@ namespace RenviLix
 				}
 				else
 				{
-					result += (int)Math.Ceiling(num8 / (double)point_Target * 40.0);
+					result += (int)Math.Floor(num8 / (double)point_Target * 40.0);
 				}
 				bool flag4 = achievementBadgeUserControl != null;
 				if (flag4)

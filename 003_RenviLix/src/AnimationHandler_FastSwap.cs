@@ -95,11 +95,6 @@ namespace RenviLix
         {
             try
             {
-                // The field keeps the caller's parameter even when an action of none is swapped
-                // for the Stand default below. The end-of-pass rebuild in UpdateAnimationFrame
-                // reads this field.
-                this.eventParameter = eventParameter;
-
                 if (eventParameter.AnimationGroupParameter.Character_Action == AnimationTag_Action.none)
                 {
                     eventParameter = this.defaultEventParameter;
@@ -111,6 +106,10 @@ namespace RenviLix
                 // Uses >=, so a request at the same level also replaces the current animation.
                 if (AnimationFrameList.Event_Parameter.Level >= this.AnimationFrameList.Event_Parameter.Level)
                 {
+                    // The field holds the parameter that plays, the Stand default in place of an
+                    // action of none, and not one that is only queued. The end-of-pass rebuild in
+                    // UpdateAnimationFrame reads this field.
+                    this.eventParameter = eventParameter;
                     AnimationFrameList = AnimationLibraryHandler.GetAnimation_Combined(AnimationFrameList);
 
                     // The timer is stopped before the frame list and index change. It is restarted

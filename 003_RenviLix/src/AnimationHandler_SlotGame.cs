@@ -150,15 +150,15 @@ namespace RenviLix
         {
             try
             {
-                // Stored before the level check, so a request sent to the queue still replaces the
-                // parameter the hold checks read.
-                this.eventParameter = eventParameter;
                 Animation_CombinedData animation_CombinedData = new Animation_CombinedData();
                 animation_CombinedData.Event_Parameter = eventParameter;
                 // Equal level replaces the current animation; only a strictly lower level waits in
                 // the queue.
                 if (animation_CombinedData.Event_Parameter.Level >= AnimationFrameList.Event_Parameter.Level)
                 {
+                    // Stored only for a request that replaces the animation, so the hold checks
+                    // keep reading the playing one while a lower request waits in the queue.
+                    this.eventParameter = eventParameter;
                     animation_CombinedData = AnimationLibraryHandler.GetAnimation_Combined(animation_CombinedData);
                     // Stopped before AnimationFrameList and SelectedIndex are swapped so no tick
                     // reads a half-replaced state.

@@ -579,15 +579,19 @@ namespace RenviLix
             try
             {
                 string LayerKey_temp = LayerKey.ToString();
-                if (AnimationQueue.ContainsKey(LayerKey_temp))
+                // Held like the add and take, which replace or change the layer's list.
+                lock (AnimationQueue_mutex)
                 {
-                    List<Animation_CombinedData> layerQueue = AnimationQueue[LayerKey_temp];
-                    // Matches are copied with ToList first, so the list is not changed while Where
-                    // is still enumerating it.
-                    List<Animation_CombinedData> removeList = layerQueue.Where(s => s.Event_Parameter.AnimationGroupParameter.Character_Action == animationTag_Action).ToList();
-                    foreach (Animation_CombinedData removeAnimation in removeList)
+                    if (AnimationQueue.ContainsKey(LayerKey_temp))
                     {
-                        layerQueue.Remove(removeAnimation);
+                        List<Animation_CombinedData> layerQueue = AnimationQueue[LayerKey_temp];
+                        // Matches are copied with ToList first, so the list is not changed while Where
+                        // is still enumerating it.
+                        List<Animation_CombinedData> removeList = layerQueue.Where(s => s.Event_Parameter.AnimationGroupParameter.Character_Action == animationTag_Action).ToList();
+                        foreach (Animation_CombinedData removeAnimation in removeList)
+                        {
+                            layerQueue.Remove(removeAnimation);
+                        }
                     }
                 }
             }

@@ -1,33 +1,41 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace RenviLix
 {
     /// <summary>
-    /// Checks that a signed file's signer certificate builds a valid chain, or passes the
-    /// Authenticode fallback, and that its subject name contains an allowed name.
+    /// Checks that a signed file passes the Authenticode check of its content against its
+    /// signature, and that its signer's simple name is an allowed name.
     /// </summary>
     public class CertificatesHelper
     {
         /// <summary>
-        /// Paths that passed once. Later calls for the same path, compared case-insensitively,
-        /// return true without checking the file again. Nothing in this class removes entries.
+        /// Paths that passed once, each with the SHA-256 of the content that passed. Later calls
+        /// for the same path, compared case-insensitively, and the same content return true
+        /// without checking the signature again. Nothing in this class removes entries.
         /// </summary>
         public static List<string> CheckedFile = new List<string>();
         /// <summary>
         /// legalCN must be exactly a string or a List&lt;string&gt;; any other type, subclasses
-        /// included, fails. The match is a case-insensitive "contains" on the simple name, and a
-        /// list passes if any entry matches. A null legalCN throws and returns false.
+        /// included, fails. The simple name must equal it, ignoring case, and a list passes if
+        /// any entry matches. A null legalCN throws and returns false.
         /// </summary>
         public static bool IsSignLegal(string filePath, object legalCN)
         {
             Logger.log_trace(string.Format("Start verified file : {0}", filePath), MethodBase.GetCurrentMethod());
+            string checkedKey;
             try
             {
-                if (CheckedFile.Any(x => string.Equals(filePath, x, StringComparison.OrdinalIgnoreCase)))
+                using (FileStream stream = File.OpenRead(filePath))
+                {
+                    checkedKey = filePath + "|" + Convert.ToHexString(SHA256.HashData(stream));
+                }
+                if (CheckedFile.Any(x => string.Equals(checkedKey, x, StringComparison.OrdinalIgnoreCase)))
                 {
                     Logger.log_trace(string.Format("File verified OK (Exist) : {0}", filePath), MethodBase.GetCurrentMethod());
                     return true;
@@ -47,7 +55,7 @@ namespace RenviLix
                     if (legalCN.GetType() == typeof(string))
                     {
                         string strCN = (string)legalCN;
-                        if (!certCN.ToLower().Contains(strCN.ToLower()))
+                        if (!string.Equals(certCN, strCN, StringComparison.OrdinalIgnoreCase))
                         {
                             Logger.log_error(string.Format("Error : Check CN fail. certCN : {0}, legalCN : {1}", certCN, strCN), 0, MethodBase.GetCurrentMethod());
                             return false;
@@ -59,7 +67,7 @@ namespace RenviLix
                         bool IsLegal = false;
                         foreach (string strCN in list_CN)
                         {
-                            if (certCN.ToLower().Contains(strCN.ToLower()))
+                            if (string.Equals(certCN, strCN, StringComparison.OrdinalIgnoreCase))
                             {
                                 IsLegal = true;
                             }
@@ -94,15 +102,16 @@ namespace RenviLix
             }
             // Reached only when both the certificate and the name check pass, so only passing
             // files are cached.
-            CheckedFile.Add(filePath);
+            CheckedFile.Add(checkedKey);
             Logger.log_trace(string.Format("File verified OK : {0}", filePath), MethodBase.GetCurrentMethod());
             return true;
         }
 
         /// <summary>
         /// Builds the chain without a revocation check and accepts certificates outside their
-        /// validity period. If the build fails, AuthenticodeTools.IsTrusted can still make the
-        /// result true. Chain details are logged only when both checks fail.
+        /// validity period. The result is AuthenticodeTools.IsTrusted, which also verifies the
+        /// file's content against its signature. Chain details are logged only when both checks
+        /// fail.
         /// </summary>
         private static bool certVerify(X509Certificate2 x509Certificate2, string filePath)
         {
@@ -148,7 +157,7 @@ namespace RenviLix
                             }
                         }
                     }
-                    return certificateIsValid;
+                    return certificateIsValid && AuthenticodeTools.IsTrusted(filePath);
                 }
             }
             catch (Exception ex)

@@ -44,7 +44,7 @@ namespace RenviLix
             /* 紀錄平均計時資料 */
             PrintAvg
         }
-        private static Mutex mutex;
+        private static Mutex mutex = new Mutex();
 
         // Log Time Elapsed
         public static void Action(string tag, Stage stage, int Floor = 0, int Ceiling = 0)

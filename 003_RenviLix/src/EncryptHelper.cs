@@ -69,7 +69,7 @@ namespace RenviLix
         public static string Protect(string str)
         {
             var entropy = System.Text.Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
-            return Convert.ToBase64String(ProtectedData.Protect(Encoding.ASCII.GetBytes(str),
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(str),
                                                                 entropy, DataProtectionScope.CurrentUser));
         }
 
@@ -77,7 +77,7 @@ namespace RenviLix
         {
             byte[] base64Decoded = Convert.FromBase64String(str);
             var entropy = System.Text.Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
-            return Encoding.ASCII.GetString(ProtectedData.Unprotect(base64Decoded,
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(base64Decoded,
                                                                     entropy, DataProtectionScope.CurrentUser));
         }
         #endregion

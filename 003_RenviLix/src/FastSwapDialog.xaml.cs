@@ -458,8 +458,10 @@ namespace RenviLix
         {
             try
             {
-                // Leaving a button cancels its pending preview before the revert timer starts.
+                // Leaving a button cancels its pending preview, and the debounce starts over on
+                // the next button, before the revert timer starts.
                 hover_enter_timer.Stop();
+                isMouseEnter = false;
                 hover_leave_timer.Start();
             }
             catch (System.Exception ex)

@@ -523,7 +523,7 @@ namespace RenviLix
                 DirectoryInfo dInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
                 dSecurity.AddAccessRule(new FileSystemAccessRule(
-                                                    new SecurityIdentifier(WellKnownSidType.WorldSid, null), 
+                                                    WindowsIdentity.GetCurrent().User, 
                                                     FileSystemRights.FullControl,
                                                     InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                     PropagationFlags.NoPropagateInherit, 

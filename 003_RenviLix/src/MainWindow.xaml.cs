@@ -256,11 +256,12 @@ namespace RenviLix
                     if (introWindow.isReadIntroWindow)
                     {
                         dataContext.appConfig.introWindow = false;
+                        // Set here, so the save below keeps it.
+                        dataContext.appConfig.isTopMost = introWindow.setTopMost;
                         // The registry writes run on a pool thread; the intro's choices are read
                         // from its fields after it has closed.
                         _ = Task.Run(() =>
                         {
-                            dataContext.appConfig.isTopMost = introWindow.setTopMost;
                             MainWindowViewModel.MainWindowViewModelHelper.isTopmost = introWindow.setTopMost;
                             RegistryHelper.SetWindowsStartUp(introWindow.setStartup);
                             MainWindowViewModel.MainWindowViewModelHelper.isWindowsStartUp = RegistryHelper.GetWindowsStartUp();
@@ -1387,10 +1388,10 @@ namespace RenviLix
             try
             {
                 var service = RegistryHelper.Get(@"SOFTWARE\WOW6432Node\BRIVERIA\AsRogAuraService", RegistryHive.LocalMachine, "Version");
-                // The version string has its dots removed and is compared as a number; per the log
-                // text, "3.04.23" gives 30423. A missing value returns before the socket client
-                // starts. A non-numeric value throws and is logged.
-                if (service != null && int.Parse(((string)service).Replace(".", "")) >= 30423)
+                // The version string is compared part by part, so "3.10.0" is above "3.04.23". A
+                // missing value returns before the socket client starts. A value that is not a
+                // version throws and is logged.
+                if (service != null && new Version((string)service) >= new Version("3.04.23"))
                 {
                     dataContext.isLSVersion = true;
                     dataContext.AnimationHandler_Character_Matrix.isLSVersion = true;

@@ -1507,8 +1507,11 @@ namespace RenviLix
                         }
                         return;
                     case Key.F12:
-                        TestWindow_DialogBlock testWindow_DialogBlock = new TestWindow_DialogBlock();
-                        testWindow_DialogBlock.Show();
+                        if (RegistryHelper.isDebugMode)
+                        {
+                            TestWindow_DialogBlock testWindow_DialogBlock = new TestWindow_DialogBlock();
+                            testWindow_DialogBlock.Show();
+                        }
                         return;
                     case Key.Escape:
                         if (MainWindow.tempWindow.IsVisible)

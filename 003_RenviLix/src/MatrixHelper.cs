@@ -24,6 +24,7 @@ namespace RenviLix
         public static bool isApplyEffect = true;
         static string m_matrixOwner = string.Empty;
         static bool isOutputBuffer = false;
+        static readonly object isOutputBufferLock = new object();
         private bool _isLedMatrix;
         private bool _isLSVersion;
         private bool _disposed;
@@ -108,7 +109,7 @@ namespace RenviLix
                 // high and 28*100*3/200=42 wide, drawn at (13, 0).
                 int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (Convert.ToInt32(matrixOLEDHeight * bitmap.Width * 3 / (bitmap.Height * 2)));
                 int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (Convert.ToInt32(matrixOLEDWidth * bitmap.Height * 2 / (bitmap.Width * 3)));
-                Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
+                using Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
                 using (Graphics graph = Graphics.FromImage(retainBitmap))
                 {
                     graph.Clear(Color.FromArgb(0, 0, 0, 0));
@@ -149,14 +150,14 @@ namespace RenviLix
                 // wins, giving 74 wide and 74*36/148=18 high, drawn at (0, 9).
                 int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (Convert.ToInt32(matrixOLEDHeight * bitmap.Width / bitmap.Height));
                 int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (Convert.ToInt32(matrixOLEDWidth * bitmap.Height / bitmap.Width));
-                Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
+                using Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
                 using (Graphics graph = Graphics.FromImage(retainBitmap))
                 {
                     graph.Clear(Color.FromArgb(0, 0, 0, 0));
                     graph.DrawImage(bitmap, ((matrixOLEDWidth / 2) - (retainWidth / 2)), ((matrixOLEDHeight / 2) - (retainHeight / 2)), retainWidth, retainHeight);
                 }
 
-                Bitmap changeBitmap = ConvertMatrixToSlash(retainBitmap);
+                using Bitmap changeBitmap = ConvertMatrixToSlash(retainBitmap);
 
                 for (int centerX = 0; centerX < 68; centerX++)
                 {
@@ -223,13 +224,17 @@ namespace RenviLix
                     Task.Run(() =>
                     {
                         // The static flag lets only one replay loop run at a time. Later null
-                        // calls return while one is active.
-                        if (isOutputBuffer)
+                        // calls return while one is active. The lock makes the check and the set
+                        // one step.
+                        lock (isOutputBufferLock)
                         {
-                            Logger.WriteLog(Logger.LogLevel.Debug, "Already output bufferBitmap");
-                            return;
+                            if (isOutputBuffer)
+                            {
+                                Logger.WriteLog(Logger.LogLevel.Debug, "Already output bufferBitmap");
+                                return;
+                            }
+                            isOutputBuffer = true;
                         }
-                        isOutputBuffer = true;
                         try
                         {
                             bool isOutputed = false;
@@ -343,6 +348,7 @@ namespace RenviLix
                     // and method.
                     registryMonitor.RegChanged -= new EventHandler(OnRegChanged);
                     registryMonitor.Error -= new ErrorEventHandler(OnError);
+                    registryMonitor.Dispose();
                     // Cleared so that StartTrackingMatrixChange builds a new monitor.
                     registryMonitor = null;
                 }
@@ -397,8 +403,8 @@ namespace RenviLix
                     case "LS":
                         bool isReset = false;
                         Stopwatch sw = new Stopwatch();
-                        // sw runs only during attempts and is stopped before each one-second wait,
-                        // so the 5000 ms budget excludes the waits.
+                        // sw runs through the attempts and the one-second waits between them, so
+                        // the 5000 ms budget bounds the whole wait on this thread.
                         while (isReset == false && sw.ElapsedMilliseconds < 5000)
                         {
                             sw.Start();
@@ -415,7 +421,6 @@ namespace RenviLix
                             }
                             catch
                             {
-                                sw.Stop();
                                 Task.Delay(1000).Wait();
                             }
                         }

@@ -192,7 +192,7 @@ namespace RenviLix
                 // The handle exists only once current_main_window has been shown.
                 IntPtr hwnd = new WindowInteropHelper(current_main_window).Handle;
                 var screen = System.Windows.Forms.Screen.FromHandle(hwnd);
-                var graphics = System.Drawing.Graphics.FromHwnd(hwnd);
+                using var graphics = System.Drawing.Graphics.FromHwnd(hwnd);
                 // Screen bounds are physical pixels and WPF sizes are 1/96 inch units. At 144 DPI
                 // the factor is 1.5, so a 1920 x 1080 screen gives a 1280 x 720 window.
                 double dpi_scale_factor_x = graphics.DpiX / 96.0f;
@@ -356,7 +356,8 @@ namespace RenviLix
                         drawingContext.DrawText(text_to_image.formattedText, text_to_image.point);
                 }
 
-                DrawingImage drawingImage = new DrawingImage(drawingVisual.Drawing);
+                // Kept as the current image, the one PrintImage writes out.
+                printDrawingImage = new DrawingImage(drawingVisual.Drawing);
             }
             catch (Exception ex)
             {
@@ -409,15 +410,17 @@ namespace RenviLix
                 byte[] pixels = new byte[height * stride];
                 result.CopyPixels(pixels, stride, 0);
 
-                // Walks 4 bytes per pixel and writes the first three (blue, green, red) while
-                // leaving alpha. The source must be 32 bpp for the offsets to line up.
+                // Walks 4 bytes per pixel and, where a pixel has any colour, sets the first three
+                // (blue, green, red) to its alpha, which is white in premultiplied Pbgra32.
+                // Transparent and black pixels stay as they are. The source must be 32 bpp for the
+                // offsets to line up.
                 for (int intY = 0; intY < stride * result.PixelHeight; intY += 4)
                 {
-                    if (pixels[intY] >= 0 || pixels[intY + 1] >= 0 || pixels[intY + 2] >= 0)
+                    if (pixels[intY] > 0 || pixels[intY + 1] > 0 || pixels[intY + 2] > 0)
                     {
                         for (int i = intY; i < intY + 3; i++)
                         {
-                            pixels[i] = 255;
+                            pixels[i] = pixels[intY + 3];
                         }
                     }
                 }
@@ -495,12 +498,16 @@ namespace RenviLix
             }
         }
 
-        public bool SoundPlay(string sound)
+        /// <summary>
+        /// Returns at once; the task's result tells, once the dispatcher has run the play, whether
+        /// the sound started.
+        /// </summary>
+        public async Task<bool> SoundPlay(string sound)
         {
             bool playAudioSuccess = false;
             try
             {
-                Task.Run(async () => {
+                await Task.Run(async () => {
                     // Every MediaHelper call in this class is run on the application dispatcher.
                     await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
                         if (mediaPlayers != null)

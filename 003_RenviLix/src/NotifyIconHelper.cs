@@ -52,7 +52,7 @@ namespace RenviLix
             nIcon.Text = mainWindow.FindResource("String_Appname").ToString();
             nIcon.MouseClick += notifyIcon_MouseClick;
 
-            System.IO.Stream iconStream = Application.GetResourceStream(new Uri("pack://application:,,,/Resource/Icon/Omni_tray.ico")).Stream;
+            using System.IO.Stream iconStream = Application.GetResourceStream(new Uri("pack://application:,,,/Resource/Icon/Omni_tray.ico")).Stream;
             nIcon.Icon = new System.Drawing.Icon(iconStream);
             // From here the icon stays in the tray until Dispose is called.
             nIcon.Visible = true;

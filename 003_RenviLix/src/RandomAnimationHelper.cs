@@ -373,10 +373,9 @@ namespace RenviLix
                 {
                     value -= dialogContentItem.Weights;
                     // Each item claims a band of values the size of its weight. With weights 3 and
-                    // 1 (total 4), value 1 or 2 picks the first and 3 picks the second. Value 4
-                    // matches nothing and keeps list[0], so the first item still gets 3 of 4
-                    // draws. A zero-weight item is never picked by this loop.
-                    if (value < 0)
+                    // 1 (total 4), values 1 to 3 pick the first and 4 picks the second. A
+                    // zero-weight item is never picked by this loop.
+                    if (value <= 0)
                     {
                         item = dialogContentItem;
                         break;
@@ -472,12 +471,16 @@ namespace RenviLix
                             else if (item.CustomizePackageTimeType == TimeType.CycleDate)
                             {
                                 // Only month and day count, because the window is moved into the
-                                // current year. StartTime 1 Dec 2020 and EndTime 31 Dec 2020 match
-                                // on 15 Dec of any year.
-                                var checkStartTime = new DateTime(nowTime.Year, item.StartTime.Month, item.StartTime.Day);
-                                var checkEndTime = new DateTime(nowTime.Year, item.EndTime.Month, item.EndTime.Day);
+                                // current year, and both days are whole. StartTime 1 Dec 2020 and
+                                // EndTime 31 Dec 2020 match all of 15 Dec and 31 Dec of any year.
+                                // 29 Feb becomes 28 Feb in other years. A start after the end, such
+                                // as 20 Dec to 5 Jan, runs over the year end.
+                                var checkStartTime = new DateTime(nowTime.Year, item.StartTime.Month, Math.Min(item.StartTime.Day, DateTime.DaysInMonth(nowTime.Year, item.StartTime.Month)));
+                                var checkEndTime = new DateTime(nowTime.Year, item.EndTime.Month, Math.Min(item.EndTime.Day, DateTime.DaysInMonth(nowTime.Year, item.EndTime.Month)));
 
-                                if (nowTime >= checkStartTime && nowTime <= checkEndTime)
+                                if (checkStartTime <= checkEndTime
+                                    ? nowTime.Date >= checkStartTime && nowTime.Date <= checkEndTime
+                                    : nowTime.Date >= checkStartTime || nowTime.Date <= checkEndTime)
                                 {
                                     isIncludeTime = true;
                                 }

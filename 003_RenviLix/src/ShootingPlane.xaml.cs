@@ -1564,6 +1564,9 @@ namespace RenviLix
                     UserUsageRecord_Tag.SP_AccPlayingTime,
                     (int)currentTimes
                 );
+                // Cleared once recorded, so closing the window after a finished round adds no
+                // time a second time.
+                currentPlayingStopwatch.Reset();
             }
             catch (Exception message)
             {

@@ -797,8 +797,8 @@ namespace RenviLix
                     else
                     {
                         // Here the rolled reels already differ, so any last symbol keeps the row
-                        // losing. Next(1, image_count) yields only 1 to 5.
-                        SlotFrameList[SlotFrameList.Count - 1].Slot_Result = rnd.Next(1, image_count);
+                        // losing. Next(1, image_count + 1) yields 1 to 6.
+                        SlotFrameList[SlotFrameList.Count - 1].Slot_Result = rnd.Next(1, image_count + 1);
                     }
                 }
             }

@@ -371,6 +371,8 @@ namespace RenviLix
             {
                 return;
             }
+            // The socket of the connection this watcher was started for.
+            Socket socket = clientSocket;
 
             // The wait grows with each missed reply: 3000 ms, then 6000 ms, up to 18000 ms on the
             // sixth try, after which ConnectACService switches to watching the registry.
@@ -382,13 +384,18 @@ namespace RenviLix
                 RetryWaitResponse = 0;
                 return;
             }
+            // A later connection has replaced this one and is watched on its own.
+            if (socket != clientSocket)
+            {
+                return;
+            }
 
             Logger.WriteLog(LOG_LEVEL.LL_ERROR, "No Response from AC, Timeout: {0}", timeout);
             ++RetryWaitResponse;
 
             // Closing the socket makes the blocking Receive in the read loop throw, which ends
             // that connection and lets the outer loop reconnect.
-            clientSocket?.Close();
+            socket?.Close();
         }
 
         public event EventHandler AcConnected;
@@ -570,7 +577,7 @@ namespace RenviLix
         private Message ReadMessageFromACS()
         {
             byte[] headerbuffer = new byte[HeaderSize];
-            clientSocket.Receive(headerbuffer);
+            ReceiveAll(headerbuffer);
 
             byte[] headerBuffer = new byte[HeaderSize];
             for (int i = 0; i < HeaderSize; ++i)
@@ -591,7 +598,7 @@ namespace RenviLix
             if (hr.ContentSize > 0)
             {
                 headerbuffer = new byte[hr.ContentSize];
-                clientSocket.Receive(headerbuffer);
+                ReceiveAll(headerbuffer);
                 bodyBuffer = new byte[hr.ContentSize];
                 for (int i = 0; i < hr.ContentSize; ++i)
                 {
@@ -602,6 +609,22 @@ namespace RenviLix
             // A message with no body gets a null buffer here, which Message turns into an empty
             // array.
             return new Message((ACMSG_TYPE)hr.ContentType, bodyBuffer);
+        }
+
+        /// <summary>
+        /// Receives until the buffer is full, since TCP may deliver a frame in several pieces. A
+        /// Receive of 0 bytes means the service has closed the connection and throws, which ends
+        /// the read loop so that it reconnects.
+        /// </summary>
+        private void ReceiveAll(byte[] buffer)
+        {
+            for (int received = 0, count; received < buffer.Length; received += count)
+            {
+                if ((count = clientSocket.Receive(buffer, received, buffer.Length - received, SocketFlags.None)) == 0)
+                {
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
+            }
         }
 
         private void StartTrackingACServiceConnectChange()
@@ -660,6 +683,8 @@ namespace RenviLix
 
                 Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "Tracking ACService Connect Fail, Error: {0}", e.ToString());
 
+                // With no monitor left to clear IsExit, the connection loop tries again itself.
+                IsExit = false;
 
                 // Stop the monitor
                 StopACServiceRegistryMonitor();

@@ -560,6 +560,7 @@ namespace RenviLix {
                 // Stopping the cursor animation keeps its end branch from starting the game timers
                 // while the tutorial is open.
                 Cursor_timer.Enabled = false;
+                Cursor_timer_index = 0;
                 this.Cursor = Cursors.Arrow;
                 Stop_Game();
                 // One tutorial window is reused while open. Its Closed handler clears the field,

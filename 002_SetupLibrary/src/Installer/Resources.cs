@@ -33,15 +33,18 @@ namespace Installer
             {
                 Logger.WriteLine(Logger.Loglevel.DEBUG, "Copy Embedded File, Source: {0}, Target: {1}", embeddedPath, targetFolder);
 
-                var input = Assembly.GetExecutingAssembly().GetManifestResourceStream(embeddedPath);
-                // The buffer is one byte longer than the resource, and only the resource length is
-                // written back out.
-                var data = new byte[input.Length + 1];
-                input.Read(data, 0, Converter.ToInt32(input.Length, 0));
-                var output = new FileStream(Path.Combine(targetFolder, embeddedName), FileMode.Create);
-                output.Write(data, 0, Converter.ToInt32(data.Length-1, 0));
-                output.Flush();
-                output.Close();
+                using (var input = Assembly.GetExecutingAssembly().GetManifestResourceStream(embeddedPath))
+                {
+                    // The buffer is one byte longer than the resource, and only the resource length is
+                    // written back out.
+                    var data = new byte[input.Length + 1];
+                    input.Read(data, 0, Converter.ToInt32(input.Length, 0));
+                    using (var output = new FileStream(Path.Combine(targetFolder, embeddedName), FileMode.Create))
+                    {
+                        output.Write(data, 0, Converter.ToInt32(data.Length-1, 0));
+                        output.Flush();
+                    }
+                }
 
                 result = true;
             }

@@ -48,8 +48,8 @@ namespace RenviLix.Model
 
         public List<BitmapImage> NPCPartBHitList = new List<BitmapImage>()
         {
-            new BitmapImage(new System.Uri(@"pack://application:,,,/Resource/PlaneGame/NPC_03_hit.PNG", System.UriKind.Absolute)),
             new BitmapImage(new System.Uri(@"pack://application:,,,/Resource/PlaneGame/NPC_02_hit.PNG", System.UriKind.Absolute)),
+            new BitmapImage(new System.Uri(@"pack://application:,,,/Resource/PlaneGame/NPC_03_hit.PNG", System.UriKind.Absolute)),
             new BitmapImage(new System.Uri(@"pack://application:,,,/Resource/PlaneGame/NPC_01_hit.PNG", System.UriKind.Absolute)),
             new BitmapImage(new System.Uri(@"pack://application:,,,/Resource/PlaneGame/NPC_Boss_hit.PNG", System.UriKind.Absolute))
         };
