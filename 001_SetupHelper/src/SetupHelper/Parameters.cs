@@ -1,4 +1,5 @@
 using SetupLibrary;
+using System;
 using System.IO;
 
 namespace SetupHelper
@@ -7,11 +8,11 @@ namespace SetupHelper
     {
         private static readonly App MainApp = App.VirtualPet;
 
-        internal static readonly string ProgramFileDir = global::System.Environment.ExpandEnvironmentVariables("%ProgramW6432%");
-        internal static readonly string ProgramDataDir = global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.CommonApplicationData);
-        internal static readonly string CommonDesktopDir = global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.CommonDesktopDirectory);
-        internal static readonly string UserDesktopDir = global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.DesktopDirectory);
-        internal static readonly string LocalAppDataDir = global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.LocalApplicationData);
+        internal static readonly string ProgramFileDir = Environment.ExpandEnvironmentVariables("%ProgramW6432%");
+        internal static readonly string ProgramDataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+        internal static readonly string CommonDesktopDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory);
+        internal static readonly string UserDesktopDir = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+        internal static readonly string LocalAppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
         internal static readonly string CompanyName = "BRIVERIA";
         internal static readonly string IntegrateDllPath = Path.Combine(ProgramDataDir, CompanyName, "GamingCenterLib", "TXControl.dll");

@@ -10,7 +10,7 @@ namespace SetupHelper
             Registry.ProgramRegSubKey = Parameters.ProgramRegSubKey;
             Logger.Open(true, Parameters.AppName, "Setup");
 
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup Start: {0}----------------------------", new object[] { Parameters.AppName.ToString() });
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup Start: {0}----------------------------", new object[] { Parameters.AppName });
             Logger.WriteLine(Logger.Loglevel.INFO, "Enable Debug Mode: {0}", new object[] { Registry.DebugEnable });
 
             if (args.Length < 1)
@@ -59,7 +59,7 @@ namespace SetupHelper
                 }
             }
 
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup End: {0}----------------------------", new object[] { Parameters.AppName.ToString() });
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup End: {0}----------------------------", new object[] { Parameters.AppName });
             Logger.Close();
         }
 

@@ -19,7 +19,7 @@ namespace SetupHelper
                 var shell = new IWshRuntimeLibrary.WshShell();
                 var publicShortcut = (IWshRuntimeLibrary.IWshShortcut)shell.CreateShortcut(publicScPath);
                 publicShortcut.TargetPath = Parameters.ProcessPath;
-                publicShortcut.WorkingDirectory = Path.Combine(Parameters.AppProgramFileDir);
+                publicShortcut.WorkingDirectory = Parameters.AppProgramFileDir;
                 // or it will run in system32
                 publicShortcut.Save();
 

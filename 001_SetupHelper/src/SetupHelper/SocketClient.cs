@@ -397,13 +397,8 @@ namespace SetupHelper
         /// </summary>
         private Message ReadMessageFromACS()
         {
-            byte[] bytes = new byte[HeaderSize];
-            ReceiveAll(bytes);
             byte[] bufHeader = new byte[HeaderSize];
-            for (int i = 0; i < HeaderSize; ++i)
-            {
-                bufHeader[i] = bytes[i];
-            }
+            ReceiveAll(bufHeader);
             var recvHeader = new Header(bufHeader);
             if (recvHeader.Signature!= SIGNATURE)
             {
@@ -416,13 +411,8 @@ namespace SetupHelper
             // empty array.
             if (recvHeader.ContentSize > 0)
             {
-                bytes = new byte[recvHeader.ContentSize];
-                ReceiveAll(bytes);
                 body = new byte[recvHeader.ContentSize];
-                for (int i = 0; i < recvHeader.ContentSize; ++i)
-                {
-                    body[i] = bytes[i];
-                }
+                ReceiveAll(body);
             }
             // Any type byte is cast to the enum, and only types in commandProcessTable are
             // handled.

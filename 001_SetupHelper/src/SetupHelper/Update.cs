@@ -37,9 +37,7 @@ namespace SetupHelper
             try
             {
                 byte[] bytes = Convert.FromBase64String(packageList);
-                MemoryStream memoryStream = new MemoryStream(bytes, 0, bytes.Length);
-                memoryStream.Write(bytes, 0, bytes.Length);
-                memoryStream.Position = 0;
+                MemoryStream memoryStream = new MemoryStream(bytes);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Binder = new PackageListBinder();
                 return (List<string>)binaryFormatter.Deserialize(memoryStream);
