@@ -22,8 +22,8 @@ namespace Installer
             Registry.ProgramRegSubKey = Parameters.ProgramRegSubKey;
 
             Logger.Open(true, Parameters.AppName, "Installer");
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Installer Start: {0}----------------------------", Parameters.AppName.ToString());
-            Logger.WriteLine(Logger.Loglevel.INFO, "Enable Debug Mode: {0}", SetupLibrary.Registry.DebugEnable);
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Installer Start: {0}----------------------------", Parameters.AppName);
+            Logger.WriteLine(Logger.Loglevel.INFO, "Enable Debug Mode: {0}", Registry.DebugEnable);
 
             // Arguments come as key=value pairs, for example job=install launch=true.
             if (Arguments.Parse(args) == false)
@@ -49,7 +49,7 @@ namespace Installer
                 }
             }
 
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Installer End: {0}----------------------------", Parameters.AppName.ToString());
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Installer End: {0}----------------------------", Parameters.AppName);
             Logger.Close();
             return result;
         }
@@ -94,7 +94,7 @@ namespace Installer
                 // the registered package, and nothing registered to a plain interactive install.
                 default:
                     var exist = Registry.Exist(Parameters.ProgramRegSubKey);
-                    var updatable = IsUpdatable(new SetupLibrary.Registry.Version("ProgramUninstallSubKey", Parameters.ProgramUninstallSubKey), Parameters.DisplayVersionSubKey, Parameters.VersionFieldCount);
+                    var updatable = IsUpdatable(new Registry.Version("ProgramUninstallSubKey", Parameters.ProgramUninstallSubKey), Parameters.DisplayVersionSubKey, Parameters.VersionFieldCount);
                     if (exist == true)
                     {
                         if (updatable == true)
@@ -152,7 +152,7 @@ namespace Installer
         /// to versionFieldCount fields. A missing value, a non-string value or unparsable text
         /// gives false.
         /// </summary>
-        internal static bool IsUpdatable(SetupLibrary.Registry.Version packageRegSubKey, string versionField, int versionFieldCount)
+        internal static bool IsUpdatable(Registry.Version packageRegSubKey, string versionField, int versionFieldCount)
         {
             try
             {
@@ -164,7 +164,7 @@ namespace Installer
 
                 Version oldVersion = Version.Parse(updateVersionString);
                 Version currentVersion = Version.Parse(Assembly.GetExecutingAssembly().GetName().Version.ToString(versionFieldCount));
-                Logger.WriteLine(Logger.Loglevel.INFO, "Check Package Version, Reg: {0}, Old Version: {1}, New Version: {2}", packageRegSubKey.Name, oldVersion.ToString(), currentVersion.ToString());
+                Logger.WriteLine(Logger.Loglevel.INFO, "Check Package Version, Reg: {0}, Old Version: {1}, New Version: {2}", packageRegSubKey.Name, oldVersion, currentVersion);
 
                 return oldVersion < currentVersion;
             }

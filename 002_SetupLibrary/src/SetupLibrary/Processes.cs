@@ -148,7 +148,7 @@ namespace SetupLibrary
                     Logger.WriteLine(Logger.Loglevel.ERROR, "Close Process Exception, Reason:\n{0}", e.ToString());
                     // Kill returns how many processes exited in time, so a value above 0 means
                     // this process ended.
-                    if (Kill(new List<Process>() { process }.ToArray(), timeoutExitProcess) > 0)
+                    if (Kill(new[] { process }, timeoutExitProcess) > 0)
                     {
                         result.Kill += 1;
                     }
