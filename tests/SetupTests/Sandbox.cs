@@ -19,8 +19,8 @@ namespace SetupTests
         static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
         static readonly string Root = Path.GetFullPath(Path.Combine(Bin, "../../../../.."));
         static readonly string OutDir = Path.Combine("bin", Path.GetFileName(Path.GetDirectoryName(Bin)), "net48");
-        public static readonly string SetupHelper = Path.Combine(Root, "001_SetupHelper", OutDir, "SetupHelper.exe");
-        public static readonly string Installer = Path.Combine(Root, "002_SetupLibrary", OutDir, "Installer.exe");
+        public static readonly string SetupHelper = Path.Combine(Root, "SetupHelper", OutDir, "SetupHelper.exe");
+        public static readonly string Installer = Path.Combine(Root, "SetupLibrary", OutDir, "Installer.exe");
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "SetupTests_" + Guid.NewGuid().ToString("N"));
 
