@@ -345,7 +345,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(4, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     AnimationLibraryHandler.AddAnimationToQueue(LayerKey, emotion_Parameter);
                 }
             }

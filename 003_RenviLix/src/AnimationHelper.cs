@@ -82,7 +82,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         public AnimationHelper(MainWindowViewModel mainWindowViewModel)
@@ -100,7 +100,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -165,7 +165,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -486,11 +486,11 @@ namespace RenviLix
                     string Method_Name = Logger.GetPreviousLevelName("Method");
                     if (newAnimationType == _CurrentAnimationType)
                     {
-                        Logger.WriteLog(8, "({0}) The same animation type : {1}", Method_Name, _CurrentAnimationType);
+                        Logger.WriteLog(LogType.TRACE_LOG, "({0}) The same animation type : {1}", Method_Name, _CurrentAnimationType);
                     }
                     else
                     {
-                        Logger.WriteLog(4, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
+                        Logger.WriteLog(Logger.LogLevel_Info, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
                         _CurrentAnimationType = newAnimationType;
                     }
                     if (newAnimationType == AnimationTag_CurrentPosture.WalkAround)
@@ -567,7 +567,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
             return isInQueue;
         }
@@ -597,7 +597,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
     }
