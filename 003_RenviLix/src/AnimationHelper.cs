@@ -397,7 +397,7 @@ namespace RenviLix
                 var LayerKey_temp = LayerKey.ToString();
 
                 Animation_CombinedData tempAnimation_Combined = new Animation_CombinedData();
-                int ExpireTimes = -1;
+                int liveIndex = -1;
 
                 lock (AnimationQueue_mutex)
                 {
@@ -409,11 +409,11 @@ namespace RenviLix
                             if (animationQueue_Animation.Event_Parameter.TimeOut <= 0 || animationQueue_Animation.Event_Parameter.ExpireTime > DateTime.Now)
                             {
                                 tempAnimation_Combined = (Animation_CombinedData)animationQueue_Animation.Clone();
-                                ExpireTimes = AnimationQueue[LayerKey_temp].IndexOf(animationQueue_Animation);
+                                liveIndex = AnimationQueue[LayerKey_temp].IndexOf(animationQueue_Animation);
                                 break;
                             }
                         }
-                        if (ExpireTimes == -1)
+                        if (liveIndex == -1)
                         {
                             //current event have expired, clear the list directly.
                             AnimationQueue[LayerKey_temp].Clear();
@@ -421,7 +421,7 @@ namespace RenviLix
                         else
                         {
                             //found the animation and not expired, remove the animation and all previous from the Queue .
-                            AnimationQueue[LayerKey_temp].RemoveRange(0, ExpireTimes + 1);
+                            AnimationQueue[LayerKey_temp].RemoveRange(0, liveIndex + 1);
                             // Frames are loaded while the lock is still held, so other queue calls
                             // wait until loading finishes.
                             tempAnimation_Combined = GetAnimation_Combined(tempAnimation_Combined);
