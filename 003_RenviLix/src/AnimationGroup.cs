@@ -86,8 +86,7 @@ namespace RenviLix
             else if (imageType == ImageType.image)
             {
                 // Unlike the dll branch, no extension is appended here.
-                string fullPath = System.IO.Path.Combine(basePath, directory, fileName);
-                return fullPath;
+                return System.IO.Path.Combine(basePath, directory, fileName);
             }
             else
             {

@@ -424,8 +424,7 @@ namespace RenviLix
                             AnimationQueue[LayerKey_temp].RemoveRange(0, liveIndex + 1);
                             // Frames are loaded while the lock is still held, so other queue calls
                             // wait until loading finishes.
-                            tempAnimation_Combined = GetAnimation_Combined(tempAnimation_Combined);
-                            return tempAnimation_Combined;
+                            return GetAnimation_Combined(tempAnimation_Combined);
                         }
                     }
                 }
