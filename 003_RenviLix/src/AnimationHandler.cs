@@ -231,10 +231,10 @@ namespace RenviLix
 
                 if (nextAnimation == null)
                 {//get normal animation
-                    Animation_CombinedData getNormalAnimation = AnimationLibraryHandler.GetNormalAnimation(LayerKey);
-                    if (getNormalAnimation.Frames.Count != 0)
+                    Animation_CombinedData normalAnimation = AnimationLibraryHandler.GetNormalAnimation(LayerKey);
+                    if (normalAnimation.Frames.Count != 0)
                     {
-                        AnimationFrameList = getNormalAnimation;
+                        AnimationFrameList = normalAnimation;
                     }
                 }
                 else
@@ -296,35 +296,35 @@ namespace RenviLix
                 }
 
 
-                Animation_CombinedData newEmotion_Combined_List = new Animation_CombinedData();
-                newEmotion_Combined_List.Event_Parameter = emotion_Parameter;
+                Animation_CombinedData newEmotion_Combined = new Animation_CombinedData();
+                newEmotion_Combined.Event_Parameter = emotion_Parameter;
 
 
 
                 if (dialogContentItem != null && dialogContentItem.ContentList.Count > 0)
                 {
-                    newEmotion_Combined_List.DialogContent = dialogContentItem;
+                    newEmotion_Combined.DialogContent = dialogContentItem;
                 }
 
 
-                if ((newEmotion_Combined_List.Event_Parameter.Level >= this.AnimationFrameList.Event_Parameter.Level) | isForceUpdate == true)
+                if ((newEmotion_Combined.Event_Parameter.Level >= this.AnimationFrameList.Event_Parameter.Level) | isForceUpdate == true)
                 {
                     if (isForceUpdate == true)
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     }
-                    newEmotion_Combined_List = this.AnimationLibraryHandler.GetAnimation_Combined(newEmotion_Combined_List);
+                    newEmotion_Combined = this.AnimationLibraryHandler.GetAnimation_Combined(newEmotion_Combined);
 
                     // Stops the timer so that no tick advances the old animation while it is being
                     // replaced.
                     this.PlayAnimationFrameTimer.Stop();
 
-                    if (newEmotion_Combined_List != null)
+                    if (newEmotion_Combined != null)
                     {
                         // Restores the caller's parameter so that later Level comparisons and end
                         // events use this request.
-                        newEmotion_Combined_List.Event_Parameter = emotion_Parameter;
-                        this.AnimationFrameList = newEmotion_Combined_List;
+                        newEmotion_Combined.Event_Parameter = emotion_Parameter;
+                        this.AnimationFrameList = newEmotion_Combined;
 
                         this.SelectedIndex = 0;
 
@@ -345,7 +345,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     AnimationLibraryHandler.AddAnimationToQueue(LayerKey, emotion_Parameter);
                 }
             }
