@@ -337,8 +337,7 @@ namespace RenviLix
 
                     // After a successful load this is frame 0. If loading failed, the current
                     // animation's frame sets the interval.
-                    int interval = this.AnimationFrameList.Frames[_SelectedIndex][0].Delay;
-                    this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(interval);
+                    this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(this.AnimationFrameList.Frames[_SelectedIndex][0].Delay);
 
                     this.PlayAnimationFrameTimer.Start();
 

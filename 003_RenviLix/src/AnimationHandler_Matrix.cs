@@ -126,7 +126,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("PutImagetoMatrix: " + ex.Message.ToString(), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error("PutImagetoMatrix: " + ex.Message, 0, System.Reflection.MethodBase.GetCurrentMethod());
             }
         }
     }
