@@ -213,7 +213,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -244,7 +244,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
             }
 
             if (AnimationFrameList != null)
@@ -331,7 +331,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : Can not get the animation"), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                        Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : Can not get the animation"), 0, MethodBase.GetCurrentMethod());
                     }
 
 
@@ -350,7 +350,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -374,7 +374,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -392,7 +392,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -526,7 +526,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + e.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + e.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -547,7 +547,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
             }
 
@@ -568,7 +568,7 @@ namespace RenviLix
             {
                 if (this.AnimationFrameList.Frames.Count == 0 && this.LayerKey == AnimationLayer.Character)//For character only
                 {
-                    Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Get default animattion."), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                    Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Get default animattion."), 0, MethodBase.GetCurrentMethod());
                     this.AnimationFrameList = this.AnimationLibraryHandler.GetNormalAnimation(LayerKey);
                 }
                 this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(10);
@@ -576,7 +576,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
             }
         }
