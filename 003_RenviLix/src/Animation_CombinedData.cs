@@ -63,15 +63,15 @@ namespace RenviLix
             // harmless.
             if (Frames != null)
             {
-                foreach (var item in Frames)
+                foreach (var frameList in Frames)
                 {
-                    foreach (var item2 in item)
+                    foreach (var frame in frameList)
                     {
                         // Every frame is disposed before its list is cleared, so none is dropped
                         // without release.
-                        item2.Dispose();
+                        frame.Dispose();
                     }
-                    item.Clear();
+                    frameList.Clear();
                 }
                 Frames.Clear();
                 // Afterwards Frames is null; callers must not enumerate it. The other members are
