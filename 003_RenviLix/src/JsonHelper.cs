@@ -24,17 +24,17 @@ namespace RenviLix
         /// </summary>
         /// <param name="Base_path"></param>
         /// <param name="AnimationKey"></param>
-        /// <param name="list"></param>
+        /// <param name="animationData"></param>
         /// <param name="Parameter"></param>
-        public static void JsonToAnimationFrame(string Base_path, AnimationGroup AnimationKey, Animation_Data list, string Parameter = "")
+        public static void JsonToAnimationFrame(string Base_path, AnimationGroup AnimationKey, Animation_Data animationData, string Parameter = "")
         {
             // Any exception is logged and swallowed, so callers get no error signal. After a
-            // failure, list.Frames holds whatever frames were added before it, possibly none.
+            // failure, animationData.Frames holds whatever frames were added before it, possibly none.
             try
             {
                 // Cleared before any branch runs, so every early return below leaves an empty
                 // frame list rather than the previous animation's frames.
-                list.Frames.Clear();
+                animationData.Frames.Clear();
                 var Root_path = "";
 
                 // An empty Parameter loads the default path. "Time" loads from an embedded
@@ -46,7 +46,7 @@ namespace RenviLix
                 {
                     if (Parameter == "Time")
                     {
-                        LoadTimeAnimation(AnimationKey, list);
+                        LoadTimeAnimation(AnimationKey, animationData);
                         return;
                     }
                     else if(AnimationHelper.ExceptionList_Animation.Contains(AnimationKey.Character_Action))
@@ -94,11 +94,11 @@ namespace RenviLix
 
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>((string)config);
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -132,7 +132,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
                 else //folder 
@@ -147,11 +147,11 @@ namespace RenviLix
                     // and leaves Frames empty.
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(File.ReadAllText(jsonPath));
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -179,7 +179,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
@@ -431,8 +431,8 @@ namespace RenviLix
         /// It's for the time animation.
         /// </summary>
         /// <param name="AnimationKey"></param>
-        /// <param name="list"></param>
-        private static void LoadTimeAnimation(AnimationGroup AnimationKey, Animation_Data list)
+        /// <param name="animationData"></param>
+        private static void LoadTimeAnimation(AnimationGroup AnimationKey, Animation_Data animationData)
         {
             // Single throws when zero or more than one embedded resource ends with
             // "Time.Config.json". That lands in the catch and leaves Frames empty.
@@ -449,11 +449,11 @@ namespace RenviLix
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -474,7 +474,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
@@ -668,7 +668,7 @@ namespace RenviLix
             return dataCollectionConfig;
         }
 
-        private static void LoadStaticImageToAnimation(string parameter, Animation_Data list)
+        private static void LoadStaticImageToAnimation(string parameter, Animation_Data animationData)
         {
             try
             {
@@ -683,11 +683,11 @@ namespace RenviLix
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -707,7 +707,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
