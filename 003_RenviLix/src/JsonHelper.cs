@@ -444,8 +444,8 @@ namespace RenviLix
                 string resource = assembly.GetManifestResourceNames()
                     .Single(str => str.EndsWith("Time.Config.json"));
 
-                using (System.IO.Stream results = assembly.GetManifestResourceStream(resource))
-                using (StreamReader reader = new StreamReader(results))
+                using (Stream resourceStream = assembly.GetManifestResourceStream(resource))
+                using (StreamReader reader = new StreamReader(resourceStream))
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
@@ -526,13 +526,13 @@ namespace RenviLix
 
                 if (File.Exists(path))
                 {
-                    string Base64 = File.ReadAllText(path);
+                    string fileText = File.ReadAllText(path);
 
                     // Base64 content is DES-decrypted before parsing. Anything else is parsed as
                     // plain JSON.
-                    if (RenviLix.EncryptHelper.isBase64(Base64))
+                    if (EncryptHelper.isBase64(fileText))
                     {
-                        dialogContentPackage = JsonConvert.DeserializeObject<DialogContentPackage>(EncryptHelper.DecryptByDES(Base64, AppInfo.Decrypt_Key));
+                        dialogContentPackage = JsonConvert.DeserializeObject<DialogContentPackage>(EncryptHelper.DecryptByDES(fileText, AppInfo.Decrypt_Key));
                     }
                     else
                     {
@@ -643,11 +643,11 @@ namespace RenviLix
 
                 if (File.Exists(path))
                 {
-                    string Base64 = File.ReadAllText(path);
+                    string fileText = File.ReadAllText(path);
 
-                    if (RenviLix.EncryptHelper.isBase64(Base64))
+                    if (EncryptHelper.isBase64(fileText))
                     {
-                        dataCollectionConfig = JsonConvert.DeserializeObject<DataCollectionConfig>(EncryptHelper.DecryptByDES(Base64, AppInfo.Decrypt_Key));
+                        dataCollectionConfig = JsonConvert.DeserializeObject<DataCollectionConfig>(EncryptHelper.DecryptByDES(fileText, AppInfo.Decrypt_Key));
                     }
                     else
                     {
@@ -678,8 +678,8 @@ namespace RenviLix
                 string resource = assembly.GetManifestResourceNames()
                     .Single(str => str.EndsWith("StaticImage.Config.json"));
 
-                using (System.IO.Stream results = assembly.GetManifestResourceStream(resource))
-                using (StreamReader reader = new StreamReader(results))
+                using (Stream resourceStream = assembly.GetManifestResourceStream(resource))
+                using (StreamReader reader = new StreamReader(resourceStream))
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
