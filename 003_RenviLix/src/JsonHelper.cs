@@ -157,8 +157,7 @@ namespace RenviLix
                         AnimationFrame _AnimationFrame = new AnimationFrame();
                         if (!string.IsNullOrWhiteSpace(_AnimationFrame_Json.Image))
                         {
-                            var image_path = "";
-                            image_path = Path.Combine(pngRoot, _AnimationFrame_Json.Image);
+                            var image_path = Path.Combine(pngRoot, _AnimationFrame_Json.Image);
 
                             // A missing image file is logged, but the frame is still added with no
                             // ImagePath.
@@ -203,7 +202,7 @@ namespace RenviLix
                 // That call does nothing when the folder already exists.
                 if (!File.Exists(AppInfo.ConfigDir))
                 {
-                    System.IO.Directory.CreateDirectory(AppInfo.ConfigDir);
+                    Directory.CreateDirectory(AppInfo.ConfigDir);
                 }
 
                 Logger.WriteLog(LogType.INFO_LOG, "ConfigDir : {0}", AppInfo.ConfigDir);
