@@ -329,7 +329,7 @@ namespace RenviLix
                         // Accepted range is greater than 0 up to 1.5, the scale slider's maximum.
                         if (!(appConfig_Local.appScale > 0 && appConfig_Local.appScale <= 1.5))
                         {
-                            appConfig_Local.appScale = 0.4;
+                            appConfig_Local.appScale = AppInfo.DefaultScale;
                         }
 
                         mainWindowViewModel.Scale = appConfig_Local.appScale;
@@ -398,7 +398,7 @@ namespace RenviLix
                 {
                     AppConfig appConfig_Local = MainWindowViewModel.MainWindowViewModelHelper.appConfig;
 
-                    appConfig_Local.appScale = 0.4;
+                    appConfig_Local.appScale = AppInfo.DefaultScale;
                     appConfig_Local.windowLeft = AppInfo.DefaultLocation_Left;
                     appConfig_Local.windowTop = AppInfo.DefaultLocation_Top;
                     appConfig_Local.mDpiScale = dpiScale;
