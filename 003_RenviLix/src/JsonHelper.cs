@@ -351,7 +351,7 @@ namespace RenviLix
 
                         // The casts truncate toward zero, for example 12.7 gives 12 and -3.9 gives
                         // -3.
-                        System.Drawing.Rectangle appConfigWindowRect = new System.Drawing.Rectangle(
+                        Rectangle appConfigWindowRect = new Rectangle(
                                 (int)appConfig_Local.windowLeft,
                                 (int)appConfig_Local.windowTop,
                                 (int)mainWindowViewModel.Windows_Width,
