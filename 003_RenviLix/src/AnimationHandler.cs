@@ -213,7 +213,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -231,10 +231,10 @@ namespace RenviLix
 
                 if (nextAnimation == null)
                 {//get normal animation
-                    Animation_CombinedData getNormalAnimation = AnimationLibraryHandler.GetNormalAnimation(LayerKey);
-                    if (getNormalAnimation.Frames.Count != 0)
+                    Animation_CombinedData normalAnimation = AnimationLibraryHandler.GetNormalAnimation(LayerKey);
+                    if (normalAnimation.Frames.Count != 0)
                     {
-                        AnimationFrameList = getNormalAnimation;
+                        AnimationFrameList = normalAnimation;
                     }
                 }
                 else
@@ -244,7 +244,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
             }
 
             if (AnimationFrameList != null)
@@ -296,62 +296,61 @@ namespace RenviLix
                 }
 
 
-                Animation_CombinedData newEmotion_Combined_List = new Animation_CombinedData();
-                newEmotion_Combined_List.Event_Parameter = emotion_Parameter;
+                Animation_CombinedData newEmotion_Combined = new Animation_CombinedData();
+                newEmotion_Combined.Event_Parameter = emotion_Parameter;
 
 
 
                 if (dialogContentItem != null && dialogContentItem.ContentList.Count > 0)
                 {
-                    newEmotion_Combined_List.DialogContent = dialogContentItem;
+                    newEmotion_Combined.DialogContent = dialogContentItem;
                 }
 
 
-                if ((newEmotion_Combined_List.Event_Parameter.Level >= this.AnimationFrameList.Event_Parameter.Level) | isForceUpdate == true)
+                if ((newEmotion_Combined.Event_Parameter.Level >= this.AnimationFrameList.Event_Parameter.Level) | isForceUpdate == true)
                 {
                     if (isForceUpdate == true)
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     }
-                    newEmotion_Combined_List = this.AnimationLibraryHandler.GetAnimation_Combined(newEmotion_Combined_List);
+                    newEmotion_Combined = this.AnimationLibraryHandler.GetAnimation_Combined(newEmotion_Combined);
 
                     // Stops the timer so that no tick advances the old animation while it is being
                     // replaced.
                     this.PlayAnimationFrameTimer.Stop();
 
-                    if (newEmotion_Combined_List != null)
+                    if (newEmotion_Combined != null)
                     {
                         // Restores the caller's parameter so that later Level comparisons and end
                         // events use this request.
-                        newEmotion_Combined_List.Event_Parameter = emotion_Parameter;
-                        this.AnimationFrameList = newEmotion_Combined_List;
+                        newEmotion_Combined.Event_Parameter = emotion_Parameter;
+                        this.AnimationFrameList = newEmotion_Combined;
 
                         this.SelectedIndex = 0;
 
                     }
                     else
                     {
-                        Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : Can not get the animation"), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                        Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : Can not get the animation"), 0, MethodBase.GetCurrentMethod());
                     }
 
 
                     // After a successful load this is frame 0. If loading failed, the current
                     // animation's frame sets the interval.
-                    int interval = this.AnimationFrameList.Frames[_SelectedIndex][0].Delay;
-                    this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(interval);
+                    this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(this.AnimationFrameList.Frames[_SelectedIndex][0].Delay);
 
                     this.PlayAnimationFrameTimer.Start();
 
                 }
                 else
                 {
-                    Logger.WriteLog(4, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined_List.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined_List.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     AnimationLibraryHandler.AddAnimationToQueue(LayerKey, emotion_Parameter);
                 }
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -375,7 +374,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -393,7 +392,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -527,7 +526,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + e.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + e.ToString()), 0, MethodBase.GetCurrentMethod());
 
                 Handle_PlayAnimationFrameTimer();
             }
@@ -548,7 +547,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
             }
 
@@ -569,7 +568,7 @@ namespace RenviLix
             {
                 if (this.AnimationFrameList.Frames.Count == 0 && this.LayerKey == AnimationLayer.Character)//For character only
                 {
-                    Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Get default animattion."), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                    Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Get default animattion."), 0, MethodBase.GetCurrentMethod());
                     this.AnimationFrameList = this.AnimationLibraryHandler.GetNormalAnimation(LayerKey);
                 }
                 this.PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(10);
@@ -577,7 +576,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error(("Layer : " + this.LayerKey.ToString() + ", Error : " + ex.ToString()), 0, MethodBase.GetCurrentMethod());
 
             }
         }

@@ -82,7 +82,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         public AnimationHelper(MainWindowViewModel mainWindowViewModel)
@@ -100,7 +100,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -165,7 +165,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -397,7 +397,7 @@ namespace RenviLix
                 var LayerKey_temp = LayerKey.ToString();
 
                 Animation_CombinedData tempAnimation_Combined = new Animation_CombinedData();
-                int ExpireTimes = -1;
+                int liveIndex = -1;
 
                 lock (AnimationQueue_mutex)
                 {
@@ -409,11 +409,11 @@ namespace RenviLix
                             if (animationQueue_Animation.Event_Parameter.TimeOut <= 0 || animationQueue_Animation.Event_Parameter.ExpireTime > DateTime.Now)
                             {
                                 tempAnimation_Combined = (Animation_CombinedData)animationQueue_Animation.Clone();
-                                ExpireTimes = AnimationQueue[LayerKey_temp].IndexOf(animationQueue_Animation);
+                                liveIndex = AnimationQueue[LayerKey_temp].IndexOf(animationQueue_Animation);
                                 break;
                             }
                         }
-                        if (ExpireTimes == -1)
+                        if (liveIndex == -1)
                         {
                             //current event have expired, clear the list directly.
                             AnimationQueue[LayerKey_temp].Clear();
@@ -421,11 +421,10 @@ namespace RenviLix
                         else
                         {
                             //found the animation and not expired, remove the animation and all previous from the Queue .
-                            AnimationQueue[LayerKey_temp].RemoveRange(0, ExpireTimes + 1);
+                            AnimationQueue[LayerKey_temp].RemoveRange(0, liveIndex + 1);
                             // Frames are loaded while the lock is still held, so other queue calls
                             // wait until loading finishes.
-                            tempAnimation_Combined = GetAnimation_Combined(tempAnimation_Combined);
-                            return tempAnimation_Combined;
+                            return GetAnimation_Combined(tempAnimation_Combined);
                         }
                     }
                 }
@@ -486,11 +485,11 @@ namespace RenviLix
                     string Method_Name = Logger.GetPreviousLevelName("Method");
                     if (newAnimationType == _CurrentAnimationType)
                     {
-                        Logger.WriteLog(8, "({0}) The same animation type : {1}", Method_Name, _CurrentAnimationType);
+                        Logger.WriteLog(LogType.TRACE_LOG, "({0}) The same animation type : {1}", Method_Name, _CurrentAnimationType);
                     }
                     else
                     {
-                        Logger.WriteLog(4, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
+                        Logger.WriteLog(Logger.LogLevel_Info, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
                         _CurrentAnimationType = newAnimationType;
                     }
                     if (newAnimationType == AnimationTag_CurrentPosture.WalkAround)
@@ -567,7 +566,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
             return isInQueue;
         }
@@ -597,7 +596,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
             }
         }
     }

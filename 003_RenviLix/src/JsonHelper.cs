@@ -24,17 +24,17 @@ namespace RenviLix
         /// </summary>
         /// <param name="Base_path"></param>
         /// <param name="AnimationKey"></param>
-        /// <param name="list"></param>
+        /// <param name="animationData"></param>
         /// <param name="Parameter"></param>
-        public static void JsonToAnimationFrame(string Base_path, AnimationGroup AnimationKey, Animation_Data list, string Parameter = "")
+        public static void JsonToAnimationFrame(string Base_path, AnimationGroup AnimationKey, Animation_Data animationData, string Parameter = "")
         {
             // Any exception is logged and swallowed, so callers get no error signal. After a
-            // failure, list.Frames holds whatever frames were added before it, possibly none.
+            // failure, animationData.Frames holds whatever frames were added before it, possibly none.
             try
             {
                 // Cleared before any branch runs, so every early return below leaves an empty
                 // frame list rather than the previous animation's frames.
-                list.Frames.Clear();
+                animationData.Frames.Clear();
                 var Root_path = "";
 
                 // An empty Parameter loads the default path. "Time" loads from an embedded
@@ -46,7 +46,7 @@ namespace RenviLix
                 {
                     if (Parameter == "Time")
                     {
-                        LoadTimeAnimation(AnimationKey, list);
+                        LoadTimeAnimation(AnimationKey, animationData);
                         return;
                     }
                     else if(AnimationHelper.ExceptionList_Animation.Contains(AnimationKey.Character_Action))
@@ -94,11 +94,11 @@ namespace RenviLix
 
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>((string)config);
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -132,7 +132,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
                 else //folder 
@@ -147,18 +147,17 @@ namespace RenviLix
                     // and leaves Frames empty.
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(File.ReadAllText(jsonPath));
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
                         if (!string.IsNullOrWhiteSpace(_AnimationFrame_Json.Image))
                         {
-                            var image_path = "";
-                            image_path = Path.Combine(pngRoot, _AnimationFrame_Json.Image);
+                            var image_path = Path.Combine(pngRoot, _AnimationFrame_Json.Image);
 
                             // A missing image file is logged, but the frame is still added with no
                             // ImagePath.
@@ -179,7 +178,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
@@ -203,7 +202,7 @@ namespace RenviLix
                 // That call does nothing when the folder already exists.
                 if (!File.Exists(AppInfo.ConfigDir))
                 {
-                    System.IO.Directory.CreateDirectory(AppInfo.ConfigDir);
+                    Directory.CreateDirectory(AppInfo.ConfigDir);
                 }
 
                 Logger.WriteLog(LogType.INFO_LOG, "ConfigDir : {0}", AppInfo.ConfigDir);
@@ -330,7 +329,7 @@ namespace RenviLix
                         // Accepted range is greater than 0 up to 1.5, the scale slider's maximum.
                         if (!(appConfig_Local.appScale > 0 && appConfig_Local.appScale <= 1.5))
                         {
-                            appConfig_Local.appScale = 0.4;
+                            appConfig_Local.appScale = AppInfo.DefaultScale;
                         }
 
                         mainWindowViewModel.Scale = appConfig_Local.appScale;
@@ -352,7 +351,7 @@ namespace RenviLix
 
                         // The casts truncate toward zero, for example 12.7 gives 12 and -3.9 gives
                         // -3.
-                        System.Drawing.Rectangle appConfigWindowRect = new System.Drawing.Rectangle(
+                        Rectangle appConfigWindowRect = new Rectangle(
                                 (int)appConfig_Local.windowLeft,
                                 (int)appConfig_Local.windowTop,
                                 (int)mainWindowViewModel.Windows_Width,
@@ -399,7 +398,7 @@ namespace RenviLix
                 {
                     AppConfig appConfig_Local = MainWindowViewModel.MainWindowViewModelHelper.appConfig;
 
-                    appConfig_Local.appScale = 0.4;
+                    appConfig_Local.appScale = AppInfo.DefaultScale;
                     appConfig_Local.windowLeft = AppInfo.DefaultLocation_Left;
                     appConfig_Local.windowTop = AppInfo.DefaultLocation_Top;
                     appConfig_Local.mDpiScale = dpiScale;
@@ -431,8 +430,8 @@ namespace RenviLix
         /// It's for the time animation.
         /// </summary>
         /// <param name="AnimationKey"></param>
-        /// <param name="list"></param>
-        private static void LoadTimeAnimation(AnimationGroup AnimationKey, Animation_Data list)
+        /// <param name="animationData"></param>
+        private static void LoadTimeAnimation(AnimationGroup AnimationKey, Animation_Data animationData)
         {
             // Single throws when zero or more than one embedded resource ends with
             // "Time.Config.json". That lands in the catch and leaves Frames empty.
@@ -444,16 +443,16 @@ namespace RenviLix
                 string resource = assembly.GetManifestResourceNames()
                     .Single(str => str.EndsWith("Time.Config.json"));
 
-                using (System.IO.Stream results = assembly.GetManifestResourceStream(resource))
-                using (StreamReader reader = new StreamReader(results))
+                using (Stream resourceStream = assembly.GetManifestResourceStream(resource))
+                using (StreamReader reader = new StreamReader(resourceStream))
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -474,7 +473,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
@@ -526,13 +525,13 @@ namespace RenviLix
 
                 if (File.Exists(path))
                 {
-                    string Base64 = File.ReadAllText(path);
+                    string fileText = File.ReadAllText(path);
 
                     // Base64 content is DES-decrypted before parsing. Anything else is parsed as
                     // plain JSON.
-                    if (RenviLix.EncryptHelper.isBase64(Base64))
+                    if (EncryptHelper.isBase64(fileText))
                     {
-                        dialogContentPackage = JsonConvert.DeserializeObject<DialogContentPackage>(EncryptHelper.DecryptByDES(Base64, AppInfo.Decrypt_Key));
+                        dialogContentPackage = JsonConvert.DeserializeObject<DialogContentPackage>(EncryptHelper.DecryptByDES(fileText, AppInfo.Decrypt_Key));
                     }
                     else
                     {
@@ -643,11 +642,11 @@ namespace RenviLix
 
                 if (File.Exists(path))
                 {
-                    string Base64 = File.ReadAllText(path);
+                    string fileText = File.ReadAllText(path);
 
-                    if (RenviLix.EncryptHelper.isBase64(Base64))
+                    if (EncryptHelper.isBase64(fileText))
                     {
-                        dataCollectionConfig = JsonConvert.DeserializeObject<DataCollectionConfig>(EncryptHelper.DecryptByDES(Base64, AppInfo.Decrypt_Key));
+                        dataCollectionConfig = JsonConvert.DeserializeObject<DataCollectionConfig>(EncryptHelper.DecryptByDES(fileText, AppInfo.Decrypt_Key));
                     }
                     else
                     {
@@ -668,7 +667,7 @@ namespace RenviLix
             return dataCollectionConfig;
         }
 
-        private static void LoadStaticImageToAnimation(string parameter, Animation_Data list)
+        private static void LoadStaticImageToAnimation(string parameter, Animation_Data animationData)
         {
             try
             {
@@ -678,16 +677,16 @@ namespace RenviLix
                 string resource = assembly.GetManifestResourceNames()
                     .Single(str => str.EndsWith("StaticImage.Config.json"));
 
-                using (System.IO.Stream results = assembly.GetManifestResourceStream(resource))
-                using (StreamReader reader = new StreamReader(results))
+                using (Stream resourceStream = assembly.GetManifestResourceStream(resource))
+                using (StreamReader reader = new StreamReader(resourceStream))
                 {
                     Animation_Data_Json _Animation_Data_Json = JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                    list.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
+                    animationData.Animation_Parameter.MaxSize_H = _Animation_Data_Json.MaxSize_H;
+                    animationData.Animation_Parameter.MaxSize_W = _Animation_Data_Json.MaxSize_W;
+                    animationData.Animation_Parameter.Repeat_Offset_X = _Animation_Data_Json.Repeat_Offset_X;
+                    animationData.Animation_Parameter.Repeat_Offset_Y = _Animation_Data_Json.Repeat_Offset_Y;
+                    animationData.Animation_Parameter.Layer = _Animation_Data_Json.Layer;
                     foreach (AnimationFrame_Json_New _AnimationFrame_Json in _Animation_Data_Json.Frames)
                     {
                         AnimationFrame _AnimationFrame = new AnimationFrame();
@@ -707,7 +706,7 @@ namespace RenviLix
                         _AnimationFrame.Window_X = _AnimationFrame_Json.X;
                         _AnimationFrame.Window_Y = _AnimationFrame_Json.Y;
                         _AnimationFrame.Delay = _AnimationFrame_Json.Delay;
-                        list.Frames.Add(_AnimationFrame);
+                        animationData.Frames.Add(_AnimationFrame);
                     }
                 }
             }
