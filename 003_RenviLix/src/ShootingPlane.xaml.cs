@@ -172,7 +172,7 @@ namespace RenviLix
         private double setBulletY = 3.5;
 
         // 設定敵機輛數
-        private int monsterCount = 2;
+        private int monsterCount = basicMonsterAmount;
 
         // 設定敵機類型的出現機率
         private int monsterA1Rate = 50;
@@ -1320,7 +1320,7 @@ namespace RenviLix
                 planeIsHit = false;
                 // monsterCount is recomputed every tick from the boss count, so resetting
                 // nPCAppearTimes below is what resets the cap and the monster speed level.
-                monsterCount = 2;
+                monsterCount = basicMonsterAmount;
                 playerScore = 0;
                 InitUserPlanePosition();
 
@@ -1616,7 +1616,7 @@ namespace RenviLix
                 Random random = new Random();
                 // 怪物出沒頻率
                 // 總數不得超過monsterCount
-                monsterCount = (nPCAppearTimes[3] / 3) + 2;
+                monsterCount = (nPCAppearTimes[3] / 3) + basicMonsterAmount;
 
                 //敵方方塊不超過 monsterCount 顆
                 if (monsterList.FindAll(x => x.MonsterAttribute.Monster_number <= 3).Count < monsterCount)
@@ -1908,7 +1908,7 @@ namespace RenviLix
                             // 刪除此次被銷毀的怪物
                             deleteList.Add(monster);
                         }
-                        else if (276 - monster.Position_X < monster.Moving_X && planeExplosionProgress == 0)
+                        else if (matrix_width - monster.Position_X < monster.Moving_X && planeExplosionProgress == 0)
                         {
                             // 讓怪物逃跑
                             playerScore -= deduction;
@@ -2169,7 +2169,7 @@ namespace RenviLix
                 DrawingGroup bitmapDrawingGroup = new DrawingGroup();
 
                 // 建立背景
-                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImage, new Rect(0, 0, 276, shootingGroundHeight + 28)));
+                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImage, new Rect(0, 0, matrix_width, shootingGroundHeight + 28)));
 
                 //建立 monsterList 怪物
                 foreach (var item in monster_array)
@@ -2207,7 +2207,7 @@ namespace RenviLix
                     {
                         Children = { bitmapDrawingGroup },
                         ClipGeometry = new RectangleGeometry(
-                            new Rect(0, 0, 276, shootingGroundHeight + 28)
+                            new Rect(0, 0, matrix_width, shootingGroundHeight + 28)
                         )
                     }
                 );
@@ -2231,7 +2231,7 @@ namespace RenviLix
                 DrawingGroup bitmapDrawingGroup = new DrawingGroup();
 
                 // 建立背景
-                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImageEmpty, new Rect(0, 0, 276, shootingGroundHeight + 28)));
+                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImageEmpty, new Rect(0, 0, matrix_width, shootingGroundHeight + 28)));
 
                 //建立 monsterList 怪物
                 foreach (var item in monster_array)
@@ -2295,7 +2295,7 @@ namespace RenviLix
                     {
                         Children = { bitmapDrawingGroup },
                         ClipGeometry = new RectangleGeometry(
-                            new Rect(0, 0, 276, shootingGroundHeight + 28)
+                            new Rect(0, 0, matrix_width, shootingGroundHeight + 28)
                         )
                     }
                 );
@@ -2542,8 +2542,8 @@ namespace RenviLix
                 Moving_Y = moveY;
                 // Bullets, bombs and lives all come from this constructor; 5 is the size a bomb
                 // starts growing from.
-                Width = 5;
-                Height = 5;
+                Width = minExplosionScope;
+                Height = minExplosionScope;
                 Is_monster_hit = false;
                 Image = image;
                 PixelHeight = image.GetPixelHeight();
