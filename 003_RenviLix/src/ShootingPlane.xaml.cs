@@ -61,11 +61,11 @@ namespace RenviLix
 
         private Timer airplaneMoveTimer = new Timer();
         private int airplaneMoveDelay = 20;
-        private System.Windows.Input.Key lastInputKey = Key.None;
+        private Key lastInputKey = Key.None;
         /// <summary>
         /// Held arrow keys in press order, without duplicates; the last one sets the direction.
         /// </summary>
-        private List<System.Windows.Input.Key> inputKeyList = new List<Key>();
+        private List<Key> inputKeyList = new List<Key>();
 
         // 玩家飛機位置
         private int currentUserPositionY;
@@ -371,7 +371,7 @@ namespace RenviLix
                 }
 
                 //上下鍵可以控制飛機的移動
-                if (e.Key == System.Windows.Input.Key.Down)
+                if (e.Key == Key.Down)
                 {
                     // The bound only decides whether to start moving; AirplaneMoveTicker checks it
                     // again before every step.
@@ -380,23 +380,23 @@ namespace RenviLix
                         UpdateInputKey(e.Key);
                     }
                 }
-                else if (e.Key == System.Windows.Input.Key.Up)
+                else if (e.Key == Key.Up)
                 {
                     if (CheckUserPlaneCanMoveUp())
                     {
                         UpdateInputKey(e.Key);
                     }
                 }
-                else if (e.Key == System.Windows.Input.Key.Escape)
+                else if (e.Key == Key.Escape)
                 {
                     // Close must run on the UI thread, so it is posted back from this pool thread.
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         CloseGameClick(null, null);
                     });
                 }
-                else if (e.Key == System.Windows.Input.Key.D)
+                else if (e.Key == Key.D)
                 {
                     // ElapsedLogger, 計算統計結果
                     ElapsedLogger.Action("ShootingPlane Average", ElapsedLogger.Stage.PrintAvg);
@@ -421,7 +421,7 @@ namespace RenviLix
                 }
 
                 //空白鍵發射子彈
-                if ((e.Key == System.Windows.Input.Key.Down) || (e.Key == System.Windows.Input.Key.Up))
+                if ((e.Key == Key.Down) || (e.Key == Key.Up))
                 {
                     // The earliest-pressed key still held takes over, so releasing Up while Down
                     // is held resumes moving down. The timer stops only when neither key is held.
@@ -468,7 +468,7 @@ namespace RenviLix
             {
                 Task.Run(() =>
                 {
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         //消失遊玩飛機
@@ -581,7 +581,7 @@ namespace RenviLix
                 {
                     // Awaiting the UI work means the plane image is visible before gameStatus
                     // becomes Playing, which starts playingTimer and restarts the stopwatch.
-                    await Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    await Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                              (Action)delegate ()
                              {
                                  ReadyBoard.Visibility = Visibility.Hidden;
@@ -706,7 +706,7 @@ namespace RenviLix
                     Task.Delay(10).ContinueWith(_ =>
                     {
                         Dispatcher.BeginInvoke(
-                            System.Windows.Threading.DispatcherPriority.Normal,
+                            DispatcherPriority.Normal,
                             (Action)delegate ()
                             {
                                 if (Mouse.LeftButton == MouseButtonState.Pressed)
@@ -998,14 +998,14 @@ namespace RenviLix
             try
             {
                 // 飛機移動
-                if (lastInputKey == System.Windows.Input.Key.Down)
+                if (lastInputKey == Key.Down)
                 {
                     if (CheckUserPlaneCanMoveDown())
                     {
                         currentUserPositionY += keyboardUserMovingStep;
                     }
                 }
-                else if (lastInputKey == System.Windows.Input.Key.Up)
+                else if (lastInputKey == Key.Up)
                 {
                     if (CheckUserPlaneCanMoveUp())
                     {
@@ -1442,7 +1442,7 @@ namespace RenviLix
                     // below.
                     AnimationHandler_ShootingPlane_Matrix.PlayAnimationFrameTimer.Stop();
 
-                    await Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    await Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                  (Action)delegate ()
                                  {
                                      TotalScoreBoard.Visibility = Visibility.Hidden;
@@ -1511,7 +1511,7 @@ namespace RenviLix
                 GameUserRecord(false);
                 Task.Run(() =>
                 {
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         // 設定遊戲結束時的分數板
@@ -2128,7 +2128,7 @@ namespace RenviLix
 
                 // Send is the highest dispatcher priority, so the frame goes ahead of queued input
                 // and layout work. View B runs first and clears the hit flags it reads.
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send,
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                     (Action)delegate ()
                     {
                         // ElapsedLogger, StopCounting
