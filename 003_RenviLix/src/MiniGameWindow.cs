@@ -192,7 +192,7 @@ namespace RenviLix
                 // The handle exists only once current_main_window has been shown.
                 IntPtr hwnd = new WindowInteropHelper(current_main_window).Handle;
                 var screen = System.Windows.Forms.Screen.FromHandle(hwnd);
-                using var graphics = System.Drawing.Graphics.FromHwnd(hwnd);
+                using var graphics = Graphics.FromHwnd(hwnd);
                 // Screen bounds are physical pixels and WPF sizes are 1/96 inch units. At 144 DPI
                 // the factor is 1.5, so a 1920 x 1080 screen gives a 1280 x 720 window.
                 double dpi_scale_factor_x = graphics.DpiX / 96.0f;
@@ -221,7 +221,7 @@ namespace RenviLix
         #endregion
 
         #region 文字轉影像
-        public System.Drawing.Bitmap TranslateToBitmap(DrawingImage drawing)
+        public Bitmap TranslateToBitmap(DrawingImage drawing)
         {
             try
             {
@@ -237,9 +237,9 @@ namespace RenviLix
 
                 // Pbgra32 and Format32bppPArgb are both premultiplied 32-bit pixels in the same
                 // byte order, so the bytes are copied without conversion.
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(renderTargetBitmap.PixelWidth, renderTargetBitmap.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size),
-                                                     System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                Bitmap bitmap = new Bitmap(renderTargetBitmap.PixelWidth, renderTargetBitmap.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+                BitmapData data = bitmap.LockBits(new Rectangle(System.Drawing.Point.Empty, bitmap.Size),
+                                                     ImageLockMode.WriteOnly,
                                                      System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 // Int32Rect.Empty copies the whole bitmap. The buffer size uses the GDI+ stride:
                 // 276 x 4 = 1104 bytes per row, 168 rows.
@@ -292,7 +292,7 @@ namespace RenviLix
                         + DateTime.Now.Minute.ToString().PadLeft(2, '0')
                         + DateTime.Now.Second.ToString().PadLeft(2, '0')
                         + DateTime.Now.Millisecond.ToString().PadLeft(3, '0') + ".png", ms.ToArray());
-                    System.Console.WriteLine("Done");
+                    Console.WriteLine("Done");
 
                 }
                 if (renderTargetBitmap != null)
@@ -444,7 +444,7 @@ namespace RenviLix
                         + DateTime.Now.Minute.ToString().PadLeft(2, '0')
                         + DateTime.Now.Second.ToString().PadLeft(2, '0')
                         + DateTime.Now.Millisecond.ToString().PadLeft(3, '0') + ".png", ms.ToArray());
-                    System.Console.WriteLine("Done");
+                    Console.WriteLine("Done");
 
                 }
 
