@@ -1628,7 +1628,7 @@ namespace RenviLix
                     int monster_direction = random.Next(-1, 2);
 
                     // 怪物類型
-                    int monster_number;
+                    int monster_index;
                     // random.Next(1, 100) yields 1 to 99. With rates 50 and 45, values 1–49 give
                     // index 0 (49 of 99), 50–94 give index 1 (45 of 99) and 95–99 give index 2 (5
                     // of 99). The index addresses monsterAttributes, whose entry i has
@@ -1638,28 +1638,28 @@ namespace RenviLix
                     switch (monster_type)
                     {
                         case int n when (n < monsterA1Rate):
-                            monster_number = 0;
+                            monster_index = 0;
                             break;
 
                         case int n when (n >= monsterA1Rate && n < monsterA1Rate + monsterA2Rate):
-                            monster_number = 1;
+                            monster_index = 1;
                             break;
 
                         case int n when (n >= monsterA1Rate + monsterA2Rate):
-                            monster_number = 2;
+                            monster_index = 2;
                             break;
 
                         // Unreachable while the three ranges above cover 1 to 99.
                         default:
-                            monster_number = 0;
+                            monster_index = 0;
                             break;
                     }
 
                     // 怪物出現點
-                    int monster_y = random.Next(0, shootingGroundHeight - monsterAttributes[monster_number].Monster_Image.GetPixelHeight());
+                    int monster_y = random.Next(0, shootingGroundHeight - monsterAttributes[monster_index].Monster_Image.GetPixelHeight());
 
                     // 怪物出現地方 & 移動方向(上下左右)
-                    var monsterItem = new MovingItem(0, monster_y, new MonsterAttribute(monsterAttributes[monster_number]), monster_direction, shootingPlaneSource.NPC01Points.Count(), nPCAppearTimes[3]);
+                    var monsterItem = new MovingItem(0, monster_y, new MonsterAttribute(monsterAttributes[monster_index]), monster_direction, shootingPlaneSource.NPC01Points.Count(), nPCAppearTimes[3]);
 
                     //確認敵人位置比例，防止碰撞過多，一次只加一筆
                     if (!CheckMonsterOverlapping(monsterItem))
@@ -1669,11 +1669,11 @@ namespace RenviLix
                         // tries again with fresh values. An image taller than 140 px would make
                         // Random.Next throw, and the catch would skip spawning.
                         monsterList.Add(monsterItem);
-                        if (monster_number < nPCAppearTimes.Count)
+                        if (monster_index < nPCAppearTimes.Count)
                         {
-                            nPCAppearTimes[monster_number]++;
+                            nPCAppearTimes[monster_index]++;
                         }
-                        Logger.WriteLog(16, "Monster {0}: x:{1} y:{2}", monster_number.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
+                        Logger.WriteLog(16, "Monster {0}: x:{1} y:{2}", monster_index.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
                     }
                 }
 
@@ -1737,9 +1737,9 @@ namespace RenviLix
             {
                 foreach (var item in monsterList.ToArray())
                 {
-                    Rect rect1 = new Rect(item.Position_X, item.Position_Y, item.Image.GetPixelWidth(), item.Image.GetPixelHeight());
-                    Rect rect2 = new Rect(newMonster.Position_X, newMonster.Position_Y, newMonster.Image.GetPixelWidth(), newMonster.Image.GetPixelHeight());
-                    if (rect1.IntersectsWith(rect2))
+                    Rect item_rect = new Rect(item.Position_X, item.Position_Y, item.Image.GetPixelWidth(), item.Image.GetPixelHeight());
+                    Rect new_monster_rect = new Rect(newMonster.Position_X, newMonster.Position_Y, newMonster.Image.GetPixelWidth(), newMonster.Image.GetPixelHeight());
+                    if (item_rect.IntersectsWith(new_monster_rect))
                     {
                         retVal = true;
                         break;
@@ -2616,22 +2616,22 @@ namespace RenviLix
                     Random random = new Random();
 
                     //影響X Y 多少分比
-                    int ex_direction = 0;
+                    int extraSpeedTenths = 0;
                     // The level index is the boss count so far, capped at npc01_points_count − 1;
                     // for example, 5 entries and 7 bosses give index 4. Because every monster type
                     // is capped by NPC01Points' count, each Monster_level list needs at least that
                     // many entries.
-                    int exAmount = Math.Min(npc01_points_count - 1, BossCount);
-                    Moving_X = MonsterAttribute.Monster_level[exAmount].X;
+                    int levelIndex = Math.Min(npc01_points_count - 1, BossCount);
+                    Moving_X = MonsterAttribute.Monster_level[levelIndex].X;
                     // Only a level with non-zero Y gets the random 0.0–0.9 extra; Y = 1, roll 7
                     // and direction −1 give Moving_Y = −1.7. A level with Y = 0 stays horizontal
                     // whatever the direction.
-                    if (MonsterAttribute.Monster_level[exAmount].Y != 0)
+                    if (MonsterAttribute.Monster_level[levelIndex].Y != 0)
                     {
-                        ex_direction = random.Next(0, 10);
+                        extraSpeedTenths = random.Next(0, 10);
                     }
 
-                    Moving_Y = (MonsterAttribute.Monster_level[exAmount].Y + (ex_direction / 10d)) * monster_direction;
+                    Moving_Y = (MonsterAttribute.Monster_level[levelIndex].Y + (extraSpeedTenths / 10d)) * monster_direction;
                 }
                 catch (Exception message)
                 {
