@@ -397,37 +397,37 @@ namespace RenviLix
             }
         }
 
-        public BitmapSource ChangeColorToWhite(BitmapImage result)
+        public BitmapSource ChangeColorToWhite(BitmapImage source)
         {
             try
             {
-                int width = result.PixelWidth;
-                int height = result.PixelHeight;
+                int width = source.PixelWidth;
+                int height = source.PixelHeight;
                 // Bytes per pixel are rounded up. A 32 bpp image 20 pixels wide gives 20 x 4 = 80
                 // bytes per row.
-                int stride = width * ((result.Format.BitsPerPixel + 7) / 8);
+                int stride = width * ((source.Format.BitsPerPixel + 7) / 8);
 
                 byte[] pixels = new byte[height * stride];
-                result.CopyPixels(pixels, stride, 0);
+                source.CopyPixels(pixels, stride, 0);
 
                 // Walks 4 bytes per pixel and, where a pixel has any colour, sets the first three
                 // (blue, green, red) to its alpha, which is white in premultiplied Pbgra32.
                 // Transparent and black pixels stay as they are. The source must be 32 bpp for the
                 // offsets to line up.
-                for (int intY = 0; intY < stride * result.PixelHeight; intY += 4)
+                for (int pixelOffset = 0; pixelOffset < stride * source.PixelHeight; pixelOffset += 4)
                 {
-                    if (pixels[intY] > 0 || pixels[intY + 1] > 0 || pixels[intY + 2] > 0)
+                    if (pixels[pixelOffset] > 0 || pixels[pixelOffset + 1] > 0 || pixels[pixelOffset + 2] > 0)
                     {
-                        for (int i = intY; i < intY + 3; i++)
+                        for (int i = pixelOffset; i < pixelOffset + 3; i++)
                         {
-                            pixels[i] = pixels[intY + 3];
+                            pixels[i] = pixels[pixelOffset + 3];
                         }
                     }
                 }
 
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create(result.PixelWidth, result.PixelHeight,
-                                        result.DpiX, result.DpiY,
+                encoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create(source.PixelWidth, source.PixelHeight,
+                                        source.DpiX, source.DpiY,
                                         PixelFormats.Pbgra32, null,
                                         pixels, stride)));
 
@@ -449,8 +449,8 @@ namespace RenviLix
                 }
 
                 // Returns a new bitmap built from the same buffer rather than re-reading the PNG.
-                return BitmapSource.Create(result.PixelWidth, result.PixelHeight,
-                                        result.DpiX, result.DpiY,
+                return BitmapSource.Create(source.PixelWidth, source.PixelHeight,
+                                        source.DpiX, source.DpiY,
                                         PixelFormats.Pbgra32, null,
                                         pixels, stride);
             }
