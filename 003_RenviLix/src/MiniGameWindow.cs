@@ -192,7 +192,7 @@ namespace RenviLix
                 // The handle exists only once current_main_window has been shown.
                 IntPtr hwnd = new WindowInteropHelper(current_main_window).Handle;
                 var screen = System.Windows.Forms.Screen.FromHandle(hwnd);
-                using var graphics = System.Drawing.Graphics.FromHwnd(hwnd);
+                using var graphics = Graphics.FromHwnd(hwnd);
                 // Screen bounds are physical pixels and WPF sizes are 1/96 inch units. At 144 DPI
                 // the factor is 1.5, so a 1920 x 1080 screen gives a 1280 x 720 window.
                 double dpi_scale_factor_x = graphics.DpiX / 96.0f;
@@ -221,7 +221,7 @@ namespace RenviLix
         #endregion
 
         #region 文字轉影像
-        public System.Drawing.Bitmap TranslateToBitmap(DrawingImage drawing)
+        public Bitmap TranslateToBitmap(DrawingImage drawing)
         {
             try
             {
@@ -237,9 +237,9 @@ namespace RenviLix
 
                 // Pbgra32 and Format32bppPArgb are both premultiplied 32-bit pixels in the same
                 // byte order, so the bytes are copied without conversion.
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(renderTargetBitmap.PixelWidth, renderTargetBitmap.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size),
-                                                     System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                Bitmap bitmap = new Bitmap(renderTargetBitmap.PixelWidth, renderTargetBitmap.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+                BitmapData data = bitmap.LockBits(new Rectangle(System.Drawing.Point.Empty, bitmap.Size),
+                                                     ImageLockMode.WriteOnly,
                                                      System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 // Int32Rect.Empty copies the whole bitmap. The buffer size uses the GDI+ stride:
                 // 276 x 4 = 1104 bytes per row, 168 rows.
@@ -292,7 +292,7 @@ namespace RenviLix
                         + DateTime.Now.Minute.ToString().PadLeft(2, '0')
                         + DateTime.Now.Second.ToString().PadLeft(2, '0')
                         + DateTime.Now.Millisecond.ToString().PadLeft(3, '0') + ".png", ms.ToArray());
-                    System.Console.WriteLine("Done");
+                    Console.WriteLine("Done");
 
                 }
                 if (renderTargetBitmap != null)
@@ -397,37 +397,37 @@ namespace RenviLix
             }
         }
 
-        public BitmapSource ChangeColorToWhite(BitmapImage result)
+        public BitmapSource ChangeColorToWhite(BitmapImage source)
         {
             try
             {
-                int width = result.PixelWidth;
-                int height = result.PixelHeight;
+                int width = source.PixelWidth;
+                int height = source.PixelHeight;
                 // Bytes per pixel are rounded up. A 32 bpp image 20 pixels wide gives 20 x 4 = 80
                 // bytes per row.
-                int stride = width * ((result.Format.BitsPerPixel + 7) / 8);
+                int stride = width * ((source.Format.BitsPerPixel + 7) / 8);
 
                 byte[] pixels = new byte[height * stride];
-                result.CopyPixels(pixels, stride, 0);
+                source.CopyPixels(pixels, stride, 0);
 
                 // Walks 4 bytes per pixel and, where a pixel has any colour, sets the first three
                 // (blue, green, red) to its alpha, which is white in premultiplied Pbgra32.
                 // Transparent and black pixels stay as they are. The source must be 32 bpp for the
                 // offsets to line up.
-                for (int intY = 0; intY < stride * result.PixelHeight; intY += 4)
+                for (int pixelOffset = 0; pixelOffset < stride * source.PixelHeight; pixelOffset += 4)
                 {
-                    if (pixels[intY] > 0 || pixels[intY + 1] > 0 || pixels[intY + 2] > 0)
+                    if (pixels[pixelOffset] > 0 || pixels[pixelOffset + 1] > 0 || pixels[pixelOffset + 2] > 0)
                     {
-                        for (int i = intY; i < intY + 3; i++)
+                        for (int i = pixelOffset; i < pixelOffset + 3; i++)
                         {
-                            pixels[i] = pixels[intY + 3];
+                            pixels[i] = pixels[pixelOffset + 3];
                         }
                     }
                 }
 
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create(result.PixelWidth, result.PixelHeight,
-                                        result.DpiX, result.DpiY,
+                encoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create(source.PixelWidth, source.PixelHeight,
+                                        source.DpiX, source.DpiY,
                                         PixelFormats.Pbgra32, null,
                                         pixels, stride)));
 
@@ -444,13 +444,13 @@ namespace RenviLix
                         + DateTime.Now.Minute.ToString().PadLeft(2, '0')
                         + DateTime.Now.Second.ToString().PadLeft(2, '0')
                         + DateTime.Now.Millisecond.ToString().PadLeft(3, '0') + ".png", ms.ToArray());
-                    System.Console.WriteLine("Done");
+                    Console.WriteLine("Done");
 
                 }
 
                 // Returns a new bitmap built from the same buffer rather than re-reading the PNG.
-                return BitmapSource.Create(result.PixelWidth, result.PixelHeight,
-                                        result.DpiX, result.DpiY,
+                return BitmapSource.Create(source.PixelWidth, source.PixelHeight,
+                                        source.DpiX, source.DpiY,
                                         PixelFormats.Pbgra32, null,
                                         pixels, stride);
             }

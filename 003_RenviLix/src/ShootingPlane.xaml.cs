@@ -61,11 +61,11 @@ namespace RenviLix
 
         private Timer airplaneMoveTimer = new Timer();
         private int airplaneMoveDelay = 20;
-        private System.Windows.Input.Key lastInputKey = Key.None;
+        private Key lastInputKey = Key.None;
         /// <summary>
         /// Held arrow keys in press order, without duplicates; the last one sets the direction.
         /// </summary>
-        private List<System.Windows.Input.Key> inputKeyList = new List<Key>();
+        private List<Key> inputKeyList = new List<Key>();
 
         // 玩家飛機位置
         private int currentUserPositionY;
@@ -172,7 +172,7 @@ namespace RenviLix
         private double setBulletY = 3.5;
 
         // 設定敵機輛數
-        private int monsterCount = 2;
+        private int monsterCount = basicMonsterAmount;
 
         // 設定敵機類型的出現機率
         private int monsterA1Rate = 50;
@@ -243,7 +243,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -255,7 +255,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -303,7 +303,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -315,7 +315,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -327,7 +327,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -353,7 +353,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -371,7 +371,7 @@ namespace RenviLix
                 }
 
                 //上下鍵可以控制飛機的移動
-                if (e.Key == System.Windows.Input.Key.Down)
+                if (e.Key == Key.Down)
                 {
                     // The bound only decides whether to start moving; AirplaneMoveTicker checks it
                     // again before every step.
@@ -380,23 +380,23 @@ namespace RenviLix
                         UpdateInputKey(e.Key);
                     }
                 }
-                else if (e.Key == System.Windows.Input.Key.Up)
+                else if (e.Key == Key.Up)
                 {
                     if (CheckUserPlaneCanMoveUp())
                     {
                         UpdateInputKey(e.Key);
                     }
                 }
-                else if (e.Key == System.Windows.Input.Key.Escape)
+                else if (e.Key == Key.Escape)
                 {
                     // Close must run on the UI thread, so it is posted back from this pool thread.
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         CloseGameClick(null, null);
                     });
                 }
-                else if (e.Key == System.Windows.Input.Key.D)
+                else if (e.Key == Key.D)
                 {
                     // ElapsedLogger, 計算統計結果
                     ElapsedLogger.Action("ShootingPlane Average", ElapsedLogger.Stage.PrintAvg);
@@ -404,7 +404,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -421,7 +421,7 @@ namespace RenviLix
                 }
 
                 //空白鍵發射子彈
-                if ((e.Key == System.Windows.Input.Key.Down) || (e.Key == System.Windows.Input.Key.Up))
+                if ((e.Key == Key.Down) || (e.Key == Key.Up))
                 {
                     // The earliest-pressed key still held takes over, so releasing Up while Down
                     // is held resumes moving down. The timer stops only when neither key is held.
@@ -445,7 +445,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -468,7 +468,7 @@ namespace RenviLix
             {
                 Task.Run(() =>
                 {
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         //消失遊玩飛機
@@ -499,7 +499,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -526,7 +526,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -552,7 +552,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -568,7 +568,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -581,7 +581,7 @@ namespace RenviLix
                 {
                     // Awaiting the UI work means the plane image is visible before gameStatus
                     // becomes Playing, which starts playingTimer and restarts the stopwatch.
-                    await Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    await Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                              (Action)delegate ()
                              {
                                  ReadyBoard.Visibility = Visibility.Hidden;
@@ -595,7 +595,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -646,7 +646,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -690,7 +690,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -706,7 +706,7 @@ namespace RenviLix
                     Task.Delay(10).ContinueWith(_ =>
                     {
                         Dispatcher.BeginInvoke(
-                            System.Windows.Threading.DispatcherPriority.Normal,
+                            DispatcherPriority.Normal,
                             (Action)delegate ()
                             {
                                 if (Mouse.LeftButton == MouseButtonState.Pressed)
@@ -731,7 +731,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -744,7 +744,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -763,7 +763,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -810,7 +810,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
             finally
             {
@@ -866,7 +866,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -921,7 +921,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -951,7 +951,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -988,7 +988,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -998,14 +998,14 @@ namespace RenviLix
             try
             {
                 // 飛機移動
-                if (lastInputKey == System.Windows.Input.Key.Down)
+                if (lastInputKey == Key.Down)
                 {
                     if (CheckUserPlaneCanMoveDown())
                     {
                         currentUserPositionY += keyboardUserMovingStep;
                     }
                 }
-                else if (lastInputKey == System.Windows.Input.Key.Up)
+                else if (lastInputKey == Key.Up)
                 {
                     if (CheckUserPlaneCanMoveUp())
                     {
@@ -1015,7 +1015,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1056,7 +1056,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1075,7 +1075,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1105,7 +1105,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1135,7 +1135,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1156,7 +1156,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1235,7 +1235,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1274,7 +1274,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1320,7 +1320,7 @@ namespace RenviLix
                 planeIsHit = false;
                 // monsterCount is recomputed every tick from the boss count, so resetting
                 // nPCAppearTimes below is what resets the cap and the monster speed level.
-                monsterCount = 2;
+                monsterCount = basicMonsterAmount;
                 playerScore = 0;
                 InitUserPlanePosition();
 
@@ -1350,7 +1350,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1368,7 +1368,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1390,7 +1390,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1423,7 +1423,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1442,7 +1442,7 @@ namespace RenviLix
                     // below.
                     AnimationHandler_ShootingPlane_Matrix.PlayAnimationFrameTimer.Stop();
 
-                    await Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    await Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                  (Action)delegate ()
                                  {
                                      TotalScoreBoard.Visibility = Visibility.Hidden;
@@ -1478,7 +1478,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1498,7 +1498,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1511,7 +1511,7 @@ namespace RenviLix
                 GameUserRecord(false);
                 Task.Run(() =>
                 {
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     (Action)delegate ()
                     {
                         // 設定遊戲結束時的分數板
@@ -1533,7 +1533,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1570,7 +1570,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -1597,7 +1597,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
                 return null;
             }
         }
@@ -1616,7 +1616,7 @@ namespace RenviLix
                 Random random = new Random();
                 // 怪物出沒頻率
                 // 總數不得超過monsterCount
-                monsterCount = (nPCAppearTimes[3] / 3) + 2;
+                monsterCount = (nPCAppearTimes[3] / 3) + basicMonsterAmount;
 
                 //敵方方塊不超過 monsterCount 顆
                 if (monsterList.FindAll(x => x.MonsterAttribute.Monster_number <= 3).Count < monsterCount)
@@ -1628,7 +1628,7 @@ namespace RenviLix
                     int monster_direction = random.Next(-1, 2);
 
                     // 怪物類型
-                    int monster_number;
+                    int monster_index;
                     // random.Next(1, 100) yields 1 to 99. With rates 50 and 45, values 1–49 give
                     // index 0 (49 of 99), 50–94 give index 1 (45 of 99) and 95–99 give index 2 (5
                     // of 99). The index addresses monsterAttributes, whose entry i has
@@ -1638,28 +1638,28 @@ namespace RenviLix
                     switch (monster_type)
                     {
                         case int n when (n < monsterA1Rate):
-                            monster_number = 0;
+                            monster_index = 0;
                             break;
 
                         case int n when (n >= monsterA1Rate && n < monsterA1Rate + monsterA2Rate):
-                            monster_number = 1;
+                            monster_index = 1;
                             break;
 
                         case int n when (n >= monsterA1Rate + monsterA2Rate):
-                            monster_number = 2;
+                            monster_index = 2;
                             break;
 
                         // Unreachable while the three ranges above cover 1 to 99.
                         default:
-                            monster_number = 0;
+                            monster_index = 0;
                             break;
                     }
 
                     // 怪物出現點
-                    int monster_y = random.Next(0, shootingGroundHeight - monsterAttributes[monster_number].Monster_Image.GetPixelHeight());
+                    int monster_y = random.Next(0, shootingGroundHeight - monsterAttributes[monster_index].Monster_Image.GetPixelHeight());
 
                     // 怪物出現地方 & 移動方向(上下左右)
-                    var monsterItem = new MovingItem(0, monster_y, new MonsterAttribute(monsterAttributes[monster_number]), monster_direction, shootingPlaneSource.NPC01Points.Count(), nPCAppearTimes[3]);
+                    var monsterItem = new MovingItem(0, monster_y, new MonsterAttribute(monsterAttributes[monster_index]), monster_direction, shootingPlaneSource.NPC01Points.Count(), nPCAppearTimes[3]);
 
                     //確認敵人位置比例，防止碰撞過多，一次只加一筆
                     if (!CheckMonsterOverlapping(monsterItem))
@@ -1669,11 +1669,11 @@ namespace RenviLix
                         // tries again with fresh values. An image taller than 140 px would make
                         // Random.Next throw, and the catch would skip spawning.
                         monsterList.Add(monsterItem);
-                        if (monster_number < nPCAppearTimes.Count)
+                        if (monster_index < nPCAppearTimes.Count)
                         {
-                            nPCAppearTimes[monster_number]++;
+                            nPCAppearTimes[monster_index]++;
                         }
-                        Logger.WriteLog(16, "Monster {0}: x:{1} y:{2}", monster_number.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
+                        Logger.WriteLog(LogLevel.Debug, "Monster {0}: x:{1} y:{2}", monster_index.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
                     }
                 }
 
@@ -1707,7 +1707,7 @@ namespace RenviLix
                             // bosses) and the speed level SettingMonsterLevelPoint picks for later
                             // spawns.
                             nPCAppearTimes[3]++;
-                            Logger.WriteLog(8, "BossAppear:" + nPCAppearTimes[3].ToString());
+                            Logger.WriteLog(LogLevel.Trace, "BossAppear:" + nPCAppearTimes[3].ToString());
                         }
                     }
                     else
@@ -1722,7 +1722,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -1737,9 +1737,9 @@ namespace RenviLix
             {
                 foreach (var item in monsterList.ToArray())
                 {
-                    Rect rect1 = new Rect(item.Position_X, item.Position_Y, item.Image.GetPixelWidth(), item.Image.GetPixelHeight());
-                    Rect rect2 = new Rect(newMonster.Position_X, newMonster.Position_Y, newMonster.Image.GetPixelWidth(), newMonster.Image.GetPixelHeight());
-                    if (rect1.IntersectsWith(rect2))
+                    Rect item_rect = new Rect(item.Position_X, item.Position_Y, item.Image.GetPixelWidth(), item.Image.GetPixelHeight());
+                    Rect new_monster_rect = new Rect(newMonster.Position_X, newMonster.Position_Y, newMonster.Image.GetPixelWidth(), newMonster.Image.GetPixelHeight());
+                    if (item_rect.IntersectsWith(new_monster_rect))
                     {
                         retVal = true;
                         break;
@@ -1748,7 +1748,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1800,7 +1800,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -1874,7 +1874,7 @@ namespace RenviLix
                                 }
                                 //遊戲-怪物被射爆，紀錄玩家獲得多少分
                                 playerScore += monster.MonsterAttribute.Monster_score;
-                                Logger.WriteLog(8, "UserGetScore:" + playerScore.ToString());
+                                Logger.WriteLog(LogLevel.Trace, "UserGetScore:" + playerScore.ToString());
                                 MovingItem new_bomb = new MovingItem(monster.Position_X, monster.Position_Y, 0, 0, explosionImage);
                                 bombList.Add(new_bomb);
 
@@ -1908,7 +1908,7 @@ namespace RenviLix
                             // 刪除此次被銷毀的怪物
                             deleteList.Add(monster);
                         }
-                        else if (276 - monster.Position_X < monster.Moving_X && planeExplosionProgress == 0)
+                        else if (matrix_width - monster.Position_X < monster.Moving_X && planeExplosionProgress == 0)
                         {
                             // 讓怪物逃跑
                             playerScore -= deduction;
@@ -1929,7 +1929,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2006,7 +2006,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2045,7 +2045,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2091,7 +2091,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2128,7 +2128,7 @@ namespace RenviLix
 
                 // Send is the highest dispatcher priority, so the frame goes ahead of queued input
                 // and layout work. View B runs first and clears the hit flags it reads.
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send,
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                     (Action)delegate ()
                     {
                         // ElapsedLogger, StopCounting
@@ -2154,7 +2154,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2169,7 +2169,7 @@ namespace RenviLix
                 DrawingGroup bitmapDrawingGroup = new DrawingGroup();
 
                 // 建立背景
-                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImage, new Rect(0, 0, 276, shootingGroundHeight + 28)));
+                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImage, new Rect(0, 0, matrix_width, shootingGroundHeight + 28)));
 
                 //建立 monsterList 怪物
                 foreach (var item in monster_array)
@@ -2207,7 +2207,7 @@ namespace RenviLix
                     {
                         Children = { bitmapDrawingGroup },
                         ClipGeometry = new RectangleGeometry(
-                            new Rect(0, 0, 276, shootingGroundHeight + 28)
+                            new Rect(0, 0, matrix_width, shootingGroundHeight + 28)
                         )
                     }
                 );
@@ -2219,7 +2219,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2231,7 +2231,7 @@ namespace RenviLix
                 DrawingGroup bitmapDrawingGroup = new DrawingGroup();
 
                 // 建立背景
-                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImageEmpty, new Rect(0, 0, 276, shootingGroundHeight + 28)));
+                bitmapDrawingGroup.Children.Add(new ImageDrawing(shootingPlaneSource.BackgroundImageEmpty, new Rect(0, 0, matrix_width, shootingGroundHeight + 28)));
 
                 //建立 monsterList 怪物
                 foreach (var item in monster_array)
@@ -2295,7 +2295,7 @@ namespace RenviLix
                     {
                         Children = { bitmapDrawingGroup },
                         ClipGeometry = new RectangleGeometry(
-                            new Rect(0, 0, 276, shootingGroundHeight + 28)
+                            new Rect(0, 0, matrix_width, shootingGroundHeight + 28)
                         )
                     }
                 );
@@ -2307,7 +2307,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2359,7 +2359,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2402,7 +2402,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2426,7 +2426,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2470,7 +2470,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2485,7 +2485,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2511,7 +2511,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(1, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
             }
         }
 
@@ -2542,8 +2542,8 @@ namespace RenviLix
                 Moving_Y = moveY;
                 // Bullets, bombs and lives all come from this constructor; 5 is the size a bomb
                 // starts growing from.
-                Width = 5;
-                Height = 5;
+                Width = minExplosionScope;
+                Height = minExplosionScope;
                 Is_monster_hit = false;
                 Image = image;
                 PixelHeight = image.GetPixelHeight();
@@ -2616,26 +2616,26 @@ namespace RenviLix
                     Random random = new Random();
 
                     //影響X Y 多少分比
-                    int ex_direction = 0;
+                    int extraSpeedTenths = 0;
                     // The level index is the boss count so far, capped at npc01_points_count − 1;
                     // for example, 5 entries and 7 bosses give index 4. Because every monster type
                     // is capped by NPC01Points' count, each Monster_level list needs at least that
                     // many entries.
-                    int exAmount = Math.Min(npc01_points_count - 1, BossCount);
-                    Moving_X = MonsterAttribute.Monster_level[exAmount].X;
+                    int levelIndex = Math.Min(npc01_points_count - 1, BossCount);
+                    Moving_X = MonsterAttribute.Monster_level[levelIndex].X;
                     // Only a level with non-zero Y gets the random 0.0–0.9 extra; Y = 1, roll 7
                     // and direction −1 give Moving_Y = −1.7. A level with Y = 0 stays horizontal
                     // whatever the direction.
-                    if (MonsterAttribute.Monster_level[exAmount].Y != 0)
+                    if (MonsterAttribute.Monster_level[levelIndex].Y != 0)
                     {
-                        ex_direction = random.Next(0, 10);
+                        extraSpeedTenths = random.Next(0, 10);
                     }
 
-                    Moving_Y = (MonsterAttribute.Monster_level[exAmount].Y + (ex_direction / 10d)) * monster_direction;
+                    Moving_Y = (MonsterAttribute.Monster_level[levelIndex].Y + (extraSpeedTenths / 10d)) * monster_direction;
                 }
                 catch (Exception message)
                 {
-                    Logger.WriteLog(1, $"Error : {message.ToString()}");
+                    Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
                 }
             }
         }
