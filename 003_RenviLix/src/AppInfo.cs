@@ -169,7 +169,7 @@ namespace RenviLix
         #endregion
         #region private
 
-        Window tempWindow;
+        Window hookedWindow;
 
         #region WndProc
         const int WM_COPYDATA = 0x004A;
@@ -253,7 +253,7 @@ namespace RenviLix
         {
             try
             {
-                tempWindow = window;
+                hookedWindow = window;
                 WindowInteropHelper helper = new WindowInteropHelper(window);
                 HwndSource source = HwndSource.FromHwnd(helper.Handle);
                 source.AddHook(WndProc);
@@ -432,7 +432,7 @@ namespace RenviLix
             // throw, which is logged, and the method returns false.
             try
             {
-                bool CheckFlag = false;
+                bool needCopy = false;
                 string targetPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIVERIA", "GamingCenterLib", @"TXControl.dll");
                 string sourcePath = AppInfo.DllName_TXControl;
 
@@ -444,15 +444,15 @@ namespace RenviLix
                         {
                             // Version needs "a.b[.c[.d]]". A null or differently shaped
                             // FileVersion throws, which makes the method return false.
-                            var tPath = new Version(FileVersionInfo.GetVersionInfo(targetPath).FileVersion);
-                            var bPath = new Version(FileVersionInfo.GetVersionInfo(sourcePath).FileVersion);
+                            var targetVersion = new Version(FileVersionInfo.GetVersionInfo(targetPath).FileVersion);
+                            var sourceVersion = new Version(FileVersionInfo.GetVersionInfo(sourcePath).FileVersion);
 
-                            if (bPath > tPath) // 比較版本號
+                            if (sourceVersion > targetVersion) // 比較版本號
                             {
                                 if (CertificatesHelper.IsSignLegal(sourcePath, AppInfo.CN_BRIVERIA_List))
                                 {
                                     Logger.WriteLog((int)Logger.LogLevel.DEBUG, "The version of the target TXControl.dll file is old. Copy the dll from the source folder.");
-                                    CheckFlag = true;
+                                    needCopy = true;
                                 }
                                 else
                                 {
@@ -471,7 +471,7 @@ namespace RenviLix
                         if (CertificatesHelper.IsSignLegal(sourcePath, AppInfo.CN_BRIVERIA_List))
                         {
                             Logger.WriteLog((int)Logger.LogLevel.DEBUG, "The sign of the target TXControl.dll file is not legal. Copy the dll from the source folder.");
-                            CheckFlag = true;
+                            needCopy = true;
                         }
                         else
                         {
@@ -483,10 +483,10 @@ namespace RenviLix
                 else
                 {
                     Logger.WriteLog((int)Logger.LogLevel.DEBUG, "The the target TXControl.dll file is not exsit. Copy the dll from the source folder.");
-                    CheckFlag = true;
+                    needCopy = true;
                 }
 
-                if (CheckFlag)
+                if (needCopy)
                 {
                     System.IO.File.Copy(sourcePath, targetPath, true);
                 }
