@@ -34,7 +34,7 @@ namespace RenviLix
 
         private RegistryMonitor registrySwitchMonitor = null;
 
-        RegistryMonitor.StringEventArgs es = new RegistryMonitor.StringEventArgs(string.Empty);
+        RegistryMonitor.StringEventArgs lastRegistryEventArgs = new RegistryMonitor.StringEventArgs(string.Empty);
         /// <summary>
         /// Must be set before Start, since the reply handlers and the read-error path use it.
         /// </summary>
@@ -169,7 +169,7 @@ namespace RenviLix
             bg.RunWorkerAsync();
         }
 
-        private void ACSConnnectionLoop(object o, DoWorkEventArgs oo)
+        private void ACSConnnectionLoop(object sender, DoWorkEventArgs e)
         {
             while (true)
             {
@@ -266,12 +266,12 @@ namespace RenviLix
                     {
                         // Message types not in commandProcessTable are dropped without a log
                         // entry.
-                        if (commandProcessTable.TryGetValue(msg.What, out MsgCallback c))
+                        if (commandProcessTable.TryGetValue(msg.What, out MsgCallback callback))
                         {
                             Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Receive Message From AC, Type: {0}, Message: {1}", msg.What, ASCIIEncoding.ASCII.GetString(msg.Body));
                             try
                             {
-                                c.Invoke(msg);
+                                callback.Invoke(msg);
                             }
                             catch (Exception ex)
                             {
@@ -554,8 +554,8 @@ namespace RenviLix
             Header hr = new Header(type, body.Length);
             // The wire format is the 8-byte header followed by the body, with ContentSize equal to
             // the body length.
-            byte[] temp = ConvertStructToBuffer(ref hr).Concat(body).ToArray();
-            SendMsgToServer(temp);
+            byte[] frame = ConvertStructToBuffer(ref hr).Concat(body).ToArray();
+            SendMsgToServer(frame);
         }
 
         void SendMsgToServer(byte[] buffer)
@@ -576,13 +576,13 @@ namespace RenviLix
 
         private Message ReadMessageFromACS()
         {
-            byte[] headerbuffer = new byte[HeaderSize];
-            ReceiveAll(headerbuffer);
+            byte[] receiveBuffer = new byte[HeaderSize];
+            ReceiveAll(receiveBuffer);
 
             byte[] headerBuffer = new byte[HeaderSize];
             for (int i = 0; i < HeaderSize; ++i)
             {
-                headerBuffer[i] = headerbuffer[i];
+                headerBuffer[i] = receiveBuffer[i];
             }
 
             Header hr = new Header(headerBuffer);
@@ -597,12 +597,12 @@ namespace RenviLix
             byte[] bodyBuffer = null;
             if (hr.ContentSize > 0)
             {
-                headerbuffer = new byte[hr.ContentSize];
-                ReceiveAll(headerbuffer);
+                receiveBuffer = new byte[hr.ContentSize];
+                ReceiveAll(receiveBuffer);
                 bodyBuffer = new byte[hr.ContentSize];
                 for (int i = 0; i < hr.ContentSize; ++i)
                 {
-                    bodyBuffer[i] = headerbuffer[i];
+                    bodyBuffer[i] = receiveBuffer[i];
                 }
             }
 
@@ -656,7 +656,7 @@ namespace RenviLix
                     return;
                 }
 
-                es = (RegistryMonitor.StringEventArgs)e;
+                lastRegistryEventArgs = (RegistryMonitor.StringEventArgs)e;
                 Logger.WriteLog(LOG_LEVEL.LL_TRACE, "ACService Connect Changed, Start Connect");
 
                 // Clearing IsExit releases the wait in ACSConnnectionLoop, which starts a new
