@@ -45,9 +45,9 @@ namespace RenviLix
                     {
                         m_serviceMediator = new ServiceMediatorClass();
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", e1.ToString());
+                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", ex.ToString());
                     }
                 });
             }
@@ -116,15 +116,15 @@ namespace RenviLix
                     graph.DrawImage(bitmap, ((matrixOLEDWidth / 2) - (retainWidth / 2)), ((matrixOLEDHeight / 2) - (retainHeight / 2)), retainWidth, retainHeight);
                 }
 
-                for (int centerX = 0; centerX < 68; centerX++)
+                for (int x = 0; x < 68; x++)
                 {
-                    for (int centerY = 0; centerY < 28; centerY++)
+                    for (int y = 0; y < 28; y++)
                     {
-                        Color tmp = retainBitmap.GetPixel(centerX, centerY);
+                        Color pixel = retainBitmap.GetPixel(x, y);
                         // Weighted luminance of R, G and B only. Alpha is ignored, so the cleared
                         // background reads as 0 and white reads as 255. Cell (x, y) is stored at
                         // y*68+x.
-                        GrayColorArray[centerY * 68 + centerX] = (uint)(tmp.R * 0.3f + tmp.G * 0.59f + tmp.B * 0.11f);
+                        GrayColorArray[y * 68 + x] = (uint)(pixel.R * 0.3f + pixel.G * 0.59f + pixel.B * 0.11f);
                     }
                 }
                 // ToArray gives the background send its own copy, because GrayColorArray is
@@ -159,15 +159,15 @@ namespace RenviLix
 
                 using Bitmap changeBitmap = ConvertMatrixToSlash(retainBitmap);
 
-                for (int centerX = 0; centerX < 68; centerX++)
+                for (int x = 0; x < 68; x++)
                 {
-                    for (int centerY = 0; centerY < 28; centerY++)
+                    for (int y = 0; y < 28; y++)
                     {
                         // The +10 and +18 offsets must match marginLeft and marginTop in
                         // ConvertMatrixToSlash. Only columns 10..77 and rows 18..45 of its 136x56
                         // result are read.
-                        Color tmp = changeBitmap.GetPixel(centerX + 10, centerY + 18);
-                        GrayColorArray[centerY * 68 + centerX] = (uint)(tmp.R * 0.3f + tmp.G * 0.59f + tmp.B * 0.11f);
+                        Color pixel = changeBitmap.GetPixel(x + 10, y + 18);
+                        GrayColorArray[y * 68 + x] = (uint)(pixel.R * 0.3f + pixel.G * 0.59f + pixel.B * 0.11f);
                     }
                 }
                 SetLedMatrix(GrayColorArray.ToArray(), "Omni");
@@ -197,14 +197,14 @@ namespace RenviLix
                     // C# integer division truncates, so each two-column step moves the source one
                     // pixel diagonally. For i=10, j=18 the source is (0, 33), and for i=12, j=18
                     // it is (1, 32).
-                    int preWidth = j - marginTop + (i - marginLeft + 1) / 2;
-                    int preHeight = j - marginTop + 3 - (i - marginLeft) / 2 + (originBitmapHeight - 6);
+                    int sourceX = j - marginTop + (i - marginLeft + 1) / 2;
+                    int sourceY = j - marginTop + 3 - (i - marginLeft) / 2 + (originBitmapHeight - 6);
                     // Cells whose source falls outside the image are never set and keep the new
                     // bitmap's initial value.
-                    if (preWidth >= 0 && preWidth < originBitmap.Width
-                        && preHeight >= 0 && preHeight < originBitmap.Height)
+                    if (sourceX >= 0 && sourceX < originBitmap.Width
+                        && sourceY >= 0 && sourceY < originBitmap.Height)
                     {
-                        changeBitmap.SetPixel(i, j, originBitmap.GetPixel(preWidth, preHeight));
+                        changeBitmap.SetPixel(i, j, originBitmap.GetPixel(sourceX, sourceY));
                     }
                 }
             }
@@ -446,9 +446,9 @@ namespace RenviLix
                         break;
                 }
             }
-            catch (Exception event1)
+            catch (Exception ex)
             {
-                Logger.log_error("OnRegChanged: " + event1.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OnRegChanged: " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
             }
         }
         private void OnError(object sender, ErrorEventArgs e)
@@ -464,9 +464,9 @@ namespace RenviLix
                 // then create a new one.
                 StopRegistryMonitor();
             }
-            catch (Exception event1)
+            catch (Exception ex)
             {
-                Logger.log_error("OnError: " + event1.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OnError: " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
             }
         }
         [HandleProcessCorruptedStateExceptions]
@@ -602,9 +602,9 @@ namespace RenviLix
                     {
                         m_serviceMediator = new ServiceMediatorClass();
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", e1.ToString());
+                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", ex.ToString());
                     }
                 }
             }
