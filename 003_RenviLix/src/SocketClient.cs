@@ -123,7 +123,7 @@ namespace RenviLix
                 ContentType = b_arr[(int)HEADER_STRUCT.ContentType];
                 // The size is read in the machine's byte order, which matches how
                 // ConvertStructToBuffer writes it when sending.
-                ContentSize = BitConverter.ToInt32(b_arr, 4);
+                ContentSize = BitConverter.ToInt32(b_arr, (int)HEADER_STRUCT.ContentSize);
             }
         }
 
