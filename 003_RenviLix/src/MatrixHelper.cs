@@ -116,15 +116,15 @@ namespace RenviLix
                     graph.DrawImage(bitmap, ((matrixOLEDWidth / 2) - (retainWidth / 2)), ((matrixOLEDHeight / 2) - (retainHeight / 2)), retainWidth, retainHeight);
                 }
 
-                for (int x = 0; x < 68; x++)
+                for (int x = 0; x < matrixOLEDWidth; x++)
                 {
-                    for (int y = 0; y < 28; y++)
+                    for (int y = 0; y < matrixOLEDHeight; y++)
                     {
                         Color pixel = retainBitmap.GetPixel(x, y);
                         // Weighted luminance of R, G and B only. Alpha is ignored, so the cleared
                         // background reads as 0 and white reads as 255. Cell (x, y) is stored at
                         // y*68+x.
-                        GrayColorArray[y * 68 + x] = (uint)(pixel.R * 0.3f + pixel.G * 0.59f + pixel.B * 0.11f);
+                        GrayColorArray[y * matrixOLEDWidth + x] = (uint)(pixel.R * 0.3f + pixel.G * 0.59f + pixel.B * 0.11f);
                     }
                 }
                 // ToArray gives the background send its own copy, because GrayColorArray is
