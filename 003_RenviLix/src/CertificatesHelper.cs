@@ -128,12 +128,12 @@ namespace RenviLix
                         bool isTrusted = AuthenticodeTools.IsTrusted(filePath);
                         if (isTrusted == true)
                         {
-                            Logger.WriteLog(4, "Verify with WinVerifyTrust sucess. ({0})", filePath);
+                            Logger.WriteLog(LogType.INFO_LOG, "Verify with WinVerifyTrust sucess. ({0})", filePath);
                             return true;
                         }
                         else
                         {
-                            Logger.WriteLog(1, "Verify with WinVerifyTrust fail. ({0})", filePath);
+                            Logger.WriteLog(LogType.ERROR_LOG, "Verify with WinVerifyTrust fail. ({0})", filePath);
                         }
 
                         foreach (X509ChainElement e in ch.ChainElements)
