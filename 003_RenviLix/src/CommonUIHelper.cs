@@ -17,11 +17,9 @@ namespace RenviLix
 			try
 			{
 				DependencyObject parent = VisualTreeHelper.GetParent(element);
-				bool flag = parent != null;
-				if (flag)
+				if (parent != null)
 				{
-					bool flag2 = parent is T;
-					if (flag2)
+					if (parent is T)
 					{
 						list.Add(parent);
 					}
@@ -30,10 +28,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
-				{
-					ex.ToString()
-				});
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 			return list;
 		}
