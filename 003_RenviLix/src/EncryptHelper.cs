@@ -68,7 +68,7 @@ namespace RenviLix
         #region Windows DataProtection
         public static string Protect(string str)
         {
-            var entropy = System.Text.Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
+            var entropy = Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
             return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(str),
                                                                 entropy, DataProtectionScope.CurrentUser));
         }
@@ -76,7 +76,7 @@ namespace RenviLix
         public static string UnProtect(string str)
         {
             byte[] base64Decoded = Convert.FromBase64String(str);
-            var entropy = System.Text.Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
+            var entropy = Encoding.ASCII.GetBytes(AppInfo.Decrypt_Key);
             return Encoding.UTF8.GetString(ProtectedData.Unprotect(base64Decoded,
                                                                     entropy, DataProtectionScope.CurrentUser));
         }

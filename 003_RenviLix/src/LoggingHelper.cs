@@ -55,10 +55,10 @@ namespace RenviLix
                 string Ins_Dir = (string)RegistryHelper.Get(AppInfo.ProgramRegSubKey, Microsoft.Win32.RegistryHive.LocalMachine, "InstalledDir");
                 // When running from a library, the entry assembly's path is used, so the install
                 // check below looks at the host exe.
-                string currentpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                string currentpath = Assembly.GetExecutingAssembly().Location;
                 if (!currentpath.EndsWith(".exe"))
                 {
-                    currentpath = System.Reflection.Assembly.GetEntryAssembly().Location;
+                    currentpath = Assembly.GetEntryAssembly().Location;
                 }
                 // Substring match against the registry install directory. Installed copies log
                 // under CommonApplicationData, and other copies log next to the exe under
@@ -175,7 +175,7 @@ namespace RenviLix
                 // Frame 0 is this method and frame 1 is WriteLog. If the frame is missing, the
                 // exception is ignored and an empty name is returned.
                 StackFrame sf = st.GetFrame(2);
-                System.Reflection.MethodBase mb = sf.GetMethod();
+                MethodBase mb = sf.GetMethod();
                 switch (type)
                 {
                     case "Method":
