@@ -94,7 +94,7 @@ namespace RenviLix
                     // it is exactly equal.
                     WinApiHelper.GetWindowText(hwnd.ToInt32(), sb, 256);
 
-                    if (sb.ToString() == "BRIVERIAMascot")
+                    if (sb.ToString() == AppInfo.AppTitle)
                     {
 
                         hWnd = hwnd;
