@@ -107,8 +107,8 @@ namespace RenviLix
                 // 3/2 factor in integer arithmetic. For 200x50 the width wins, giving 68 wide and
                 // 68*50*2/(200*3)=11 high, drawn at (0, 9). For 100x100 the height wins, giving 28
                 // high and 28*100*3/200=42 wide, drawn at (13, 0).
-                int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (Convert.ToInt32(matrixOLEDHeight * bitmap.Width * 3 / (bitmap.Height * 2)));
-                int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (Convert.ToInt32(matrixOLEDWidth * bitmap.Height * 2 / (bitmap.Width * 3)));
+                int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (matrixOLEDHeight * bitmap.Width * 3 / (bitmap.Height * 2));
+                int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (matrixOLEDWidth * bitmap.Height * 2 / (bitmap.Width * 3));
                 using Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
                 using (Graphics graph = Graphics.FromImage(retainBitmap))
                 {
@@ -148,8 +148,8 @@ namespace RenviLix
                 double callHeight = (double)bitmap.Height / matrixOLEDHeight;
                 // Same fit as the upright panel but without the 3/2 factor. For 148x36 the width
                 // wins, giving 74 wide and 74*36/148=18 high, drawn at (0, 9).
-                int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (Convert.ToInt32(matrixOLEDHeight * bitmap.Width / bitmap.Height));
-                int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (Convert.ToInt32(matrixOLEDWidth * bitmap.Height / bitmap.Width));
+                int retainWidth = callWidth > callHeight ? matrixOLEDWidth : (matrixOLEDHeight * bitmap.Width / bitmap.Height);
+                int retainHeight = callHeight > callWidth ? matrixOLEDHeight : (matrixOLEDWidth * bitmap.Height / bitmap.Width);
                 using Bitmap retainBitmap = new Bitmap(matrixOLEDWidth, matrixOLEDHeight);
                 using (Graphics graph = Graphics.FromImage(retainBitmap))
                 {
