@@ -18,7 +18,7 @@ namespace RenviLix
             {
                 if( string.IsNullOrEmpty(_CurrentCulture) ) 
                 {
-                    _CurrentCulture = Windows.System.UserProfile.GlobalizationPreferences.Languages[0];
+                    _CurrentCulture = GlobalizationPreferences.Languages[0];
                 }
 
                 return _CurrentCulture;
@@ -35,7 +35,7 @@ namespace RenviLix
             {
                 if( string.IsNullOrEmpty( _CurrentGeographicRegion ) ) 
                 {
-                    _CurrentGeographicRegion = Windows.System.UserProfile.GlobalizationPreferences.HomeGeographicRegion;
+                    _CurrentGeographicRegion = GlobalizationPreferences.HomeGeographicRegion;
                 }
 
                 return _CurrentGeographicRegion;
