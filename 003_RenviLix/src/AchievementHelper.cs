@@ -26,11 +26,9 @@ namespace RenviLix
 				// An empty dictionary is treated like a missing one. The counter allows six init
 				// calls, but Init_UserRecord loads only on its first call, so later calls return
 				// the current value.
-				bool flag = AchievementHelper._UserRecord == null || AchievementHelper._UserRecord.Items.Count == 0;
-				if (flag)
+				if (AchievementHelper._UserRecord == null || AchievementHelper._UserRecord.Items.Count == 0)
 				{
-					bool flag2 = AchievementHelper.retryCount_UserRecord <= 5;
-					if (flag2)
+					if (AchievementHelper.retryCount_UserRecord <= 5)
 					{
 						AchievementHelper.retryCount_UserRecord++;
 						AchievementHelper.Init_UserRecord();
@@ -50,11 +48,9 @@ namespace RenviLix
 			{
 				// An empty item list is treated like missing data. Init_UserAchievementData loads
 				// only on its first call.
-				bool flag = AchievementHelper._UserAchievementData == null || AchievementHelper._UserAchievementData.UserAchievementItemList.Count == 0;
-				if (flag)
+				if (AchievementHelper._UserAchievementData == null || AchievementHelper._UserAchievementData.UserAchievementItemList.Count == 0)
 				{
-					bool flag2 = AchievementHelper.retryCount_UserAchievementData <= 5;
-					if (flag2)
+					if (AchievementHelper.retryCount_UserAchievementData <= 5)
 					{
 						AchievementHelper.retryCount_UserAchievementData++;
 						AchievementHelper.Init_UserAchievementData();
@@ -97,33 +93,28 @@ namespace RenviLix
 			try
 			{
 				JsonHelper.SaveUserUsageData(AchievementHelper.UserRecord);
-				bool flag = convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem;
-				if (flag)
+				if (convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem)
 				{
 					long num;
 					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out num);
 					foreach (AchievementItem item in AchievementHelper.UserAchievementData.UserAchievementItemList)
 					{
 						AchievementConditionClass achievementConditionClass = null;
-						bool flag2 = item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass);
-						if (flag2)
+						if (item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass))
 						{
 							item.TriggerUICounter += 1;
 							// The Times types compare the counter with TargetCompletedtimes.
 							// MaxValue uses TargetValue as a floor and minValue uses it as a
 							// ceiling.
-							bool flag3 = achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times;
-							if (flag3)
+							if (achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times)
 							{
-								bool flag4 = num >= achievementConditionClass.TargetCompletedtimes;
-								if (flag4)
+								if (num >= achievementConditionClass.TargetCompletedtimes)
 								{
 									AchievementHelper.UpdateAndSaveAchievement(item);
 								}
 								else
 								{
-									bool flag5 = isResetStatus;
-									if (flag5)
+									if (isResetStatus)
 									{
 										item.Accomplished = false;
 										item.IsUnlocked = false;
@@ -132,18 +123,15 @@ namespace RenviLix
 							}
 							else
 							{
-								bool flag6 = achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue;
-								if (flag6)
+								if (achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue)
 								{
-									bool flag7 = num >= achievementConditionClass.TargetValue;
-									if (flag7)
+									if (num >= achievementConditionClass.TargetValue)
 									{
 										AchievementHelper.UpdateAndSaveAchievement(item);
 									}
 									else
 									{
-										bool flag8 = isResetStatus;
-										if (flag8)
+										if (isResetStatus)
 										{
 											item.Accomplished = false;
 											item.IsUnlocked = false;
@@ -152,18 +140,15 @@ namespace RenviLix
 								}
 								else
 								{
-									bool flag9 = achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue;
-									if (flag9)
+									if (achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue)
 									{
-										bool flag10 = num <= achievementConditionClass.TargetValue;
-										if (flag10)
+										if (num <= achievementConditionClass.TargetValue)
 										{
 											AchievementHelper.UpdateAndSaveAchievement(item);
 										}
 										else
 										{
-											bool flag11 = isResetStatus;
-											if (flag11)
+											if (isResetStatus)
 											{
 												item.Accomplished = false;
 												item.IsUnlocked = false;
@@ -182,8 +167,7 @@ namespace RenviLix
 						}
 					}
 					// Badges are rechecked only when the changed counter feeds the badge score.
-					bool flag12 = AchievementDataList.MilestoneCondition_TagList.Contains(convertEvent.Usage_Dictionary_Key);
-					if (flag12)
+					if (AchievementDataList.MilestoneCondition_TagList.Contains(convertEvent.Usage_Dictionary_Key))
 					{
 						AchievementHelper.CompareMilstone();
 					}
@@ -209,13 +193,11 @@ namespace RenviLix
 			{
 				foreach (AchievementBadgeItem achievementBadgeItem in AchievementHelper.UserAchievementData.AchievementBadgeItemList)
 				{
-					bool flag = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) == 100;
-					if (!flag)
+					if (AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100)
 					{
 						break;
 					}
-					bool isUnlocked = achievementBadgeItem.isUnlocked;
-					if (!isUnlocked)
+					if (!achievementBadgeItem.isUnlocked)
 					{
 						AchievementHelper.ShowToast(achievementBadgeItem);
 						achievementBadgeItem.isUnlocked = true;
@@ -243,8 +225,7 @@ namespace RenviLix
 				foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 				{
 					UserUsageRecord_Tag user_Tag = (UserUsageRecord_Tag)obj;
-					bool flag = AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag));
-					if (flag)
+					if (AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag)))
 					{
 						AchievementHelper.CompareAchievement(new UserRecordDictionary.UserRecordEventArgs(UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem, user_Tag), true);
 					}
@@ -268,8 +249,7 @@ namespace RenviLix
 			try
 			{
 				AchievementItem achievementItem = AchievementHelper.UserAchievementData.UserAchievementItemList.FirstOrDefault((AchievementItem x) => x.AchievementName == achievement.AchievementName);
-				bool flag = achievementItem != null && !achievementItem.Accomplished;
-				if (flag)
+				if (achievementItem != null && !achievementItem.Accomplished)
 				{
 					achievementItem.Accomplished = true;
 					AchievementHelper.ShowToast(achievement);
@@ -419,8 +399,7 @@ namespace RenviLix
 				double num8 = num4 * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)num5 * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)num6 * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)num7 * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
 				// isSQTest fills the open-day and point shares, but not the unlock share. A target
 				// of 0 gives the full share here, since any non-negative count meets it.
-				bool flag = num >= (long)openDays_Target || AchievementHelper.isSQTest;
-				if (flag)
+				if (num >= (long)openDays_Target || AchievementHelper.isSQTest)
 				{
 					result += 30;
 				}
@@ -429,8 +408,7 @@ namespace RenviLix
 					// For example, 3 of 10 open days gives floor(9.0) = 9.
 					result += (int)Math.Floor((double)num / (double)openDays_Target * 30.0);
 				}
-				bool flag2 = num2 >= unlockCount_Target;
-				if (flag2)
+				if (num2 >= unlockCount_Target)
 				{
 					result += 30;
 				}
@@ -438,8 +416,7 @@ namespace RenviLix
 				{
 					result += (int)Math.Floor((double)num2 / (double)unlockCount_Target * 30.0);
 				}
-				bool flag3 = num8 >= (double)point_Target || AchievementHelper.isSQTest;
-				if (flag3)
+				if (num8 >= (double)point_Target || AchievementHelper.isSQTest)
 				{
 					result += 40;
 				}
@@ -447,8 +424,7 @@ namespace RenviLix
 				{
 					result += (int)Math.Floor(num8 / (double)point_Target * 40.0);
 				}
-				bool flag4 = achievementBadgeUserControl != null;
-				if (flag4)
+				if (achievementBadgeUserControl != null)
 				{
 					// Optionally pushes the score to the given badge control's progress bar.
 					achievementBadgeUserControl.ProcessBarValue = result;
@@ -474,28 +450,24 @@ namespace RenviLix
 		{
 			try
 			{
-				bool flag = AchievementHelper.isUserAchievementData_Inited;
-				if (!flag)
+				if (!AchievementHelper.isUserAchievementData_Inited)
 				{
 					// Set before loading, so a failed load is not retried.
 					AchievementHelper.isUserAchievementData_Inited = true;
 					AchievementData achievementData = JsonHelper.LoadUserAchievementData("", true);
-					bool flag2 = achievementData == null;
-					if (flag2)
+					if (achievementData == null)
 					{
 						achievementData = new AchievementData();
 					}
 					List<AchievementItem> list3 = achievementData.UserAchievementItemList;
-					bool flag4 = list3 == null;
-					if (flag4)
+					if (list3 == null)
 					{
 						list3 = new List<AchievementItem>();
 					}
 					List<AchievementItem> list4 = new List<AchievementItem>();
 					foreach (AchievementItem predefineAchievement in AchievementDataList.AchievementItemList)
 					{
-						bool flag5 = list3.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
-						if (flag5)
+						if (list3.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName))
 						{
 							AchievementItem userAchievementItem = list3.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
 							AchievementItem item = new AchievementItem(predefineAchievement.AchievementName, predefineAchievement.AchievementClassifies, predefineAchievement.AchievementCondition, predefineAchievement.AchievementAward)
@@ -512,16 +484,14 @@ namespace RenviLix
 						}
 					}
 					List<AchievementBadgeItem> list7 = achievementData.AchievementBadgeItemList;
-					bool flag6 = list7 == null;
-					if (flag6)
+					if (list7 == null)
 					{
 						list7 = new List<AchievementBadgeItem>();
 					}
 					List<AchievementBadgeItem> list8 = new List<AchievementBadgeItem>();
 					foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
 					{
-						bool flag7 = list7.Any((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
-						if (flag7)
+						if (list7.Any((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel))
 						{
 							AchievementBadgeItem achievementBadgeItem2 = list7.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
 							AchievementBadgeItem achievementBadgeItem3 = new AchievementBadgeItem(achievementBadgeItem.BadgeLevel, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target, achievementBadgeItem.AchievementAward)
@@ -557,13 +527,11 @@ namespace RenviLix
 		{
 			try
 			{
-				bool flag = AchievementHelper.isUserRecord_Inited;
-				if (!flag)
+				if (!AchievementHelper.isUserRecord_Inited)
 				{
 					AchievementHelper.isUserRecord_Inited = true;
 					UserRecordDictionary userRecordDictionary = JsonHelper.LoadUserUsageData();
-					bool flag2 = userRecordDictionary != null;
-					if (flag2)
+					if (userRecordDictionary != null)
 					{
 						AchievementHelper._UserRecord = userRecordDictionary;
 					}
@@ -575,8 +543,7 @@ namespace RenviLix
 					foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 					{
 						UserUsageRecord_Tag tag = (UserUsageRecord_Tag)obj;
-						bool flag3 = AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag);
-						if (!flag3)
+						if (!AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag))
 						{
 							AchievementHelper._UserRecord.AddItem(tag, 0L);
 							needSaveUserRecord = true;
@@ -585,8 +552,7 @@ namespace RenviLix
 					foreach (object obj2 in Enum.GetValues(typeof(UserScoreRecord_Tag)))
 					{
 						UserScoreRecord_Tag user_Tag = (UserScoreRecord_Tag)obj2;
-						bool flag4 = !AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag);
-						if (flag4)
+						if (!AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag))
 						{
 							List<int> value = new List<int>
 							{
@@ -600,8 +566,7 @@ namespace RenviLix
 							needSaveUserRecord = true;
 						}
 					}
-					bool flag5 = needSaveUserRecord;
-					if (flag5)
+					if (needSaveUserRecord)
 					{
 						JsonHelper.SaveUserUsageData(AchievementHelper._UserRecord);
 					}
@@ -629,21 +594,18 @@ namespace RenviLix
 			{
 				foreach (AchievementItem achievementItem in AchievementHelper.UserAchievementData.UserAchievementItemList)
 				{
-					bool flag = achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAwardType.Animation && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.none;
-					if (flag)
+					if (achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAwardType.Animation && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.none)
 					{
 						list.Add(new DialogContentItem((AnimationTag_Action)achievementItem.AchievementAward.Award));
 					}
 				}
 				foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
 				{
-					bool flag2 = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100;
-					if (flag2)
+					if (AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100)
 					{
 						break;
 					}
-					bool flag3 = filterList_Badge.Any((AchievementBadgeLevel x) => x == achievementBadgeItem.BadgeLevel);
-					if (flag3)
+					if (filterList_Badge.Any((AchievementBadgeLevel x) => x == achievementBadgeItem.BadgeLevel))
 					{
 						list.Add(new DialogContentItem(achievementBadgeItem.AchievementAward));
 					}
