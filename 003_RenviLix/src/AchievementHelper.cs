@@ -95,8 +95,8 @@ namespace RenviLix
 				JsonHelper.SaveUserUsageData(AchievementHelper.UserRecord);
 				if (convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem)
 				{
-					long num;
-					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out num);
+					long recordValue;
+					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out recordValue);
 					foreach (AchievementItem item in AchievementHelper.UserAchievementData.UserAchievementItemList)
 					{
 						AchievementConditionClass achievementConditionClass = null;
@@ -108,7 +108,7 @@ namespace RenviLix
 							// ceiling.
 							if (achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times)
 							{
-								if (num >= achievementConditionClass.TargetCompletedtimes)
+								if (recordValue >= achievementConditionClass.TargetCompletedtimes)
 								{
 									AchievementHelper.UpdateAndSaveAchievement(item);
 								}
@@ -125,7 +125,7 @@ namespace RenviLix
 							{
 								if (achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue)
 								{
-									if (num >= achievementConditionClass.TargetValue)
+									if (recordValue >= achievementConditionClass.TargetValue)
 									{
 										AchievementHelper.UpdateAndSaveAchievement(item);
 									}
@@ -142,7 +142,7 @@ namespace RenviLix
 								{
 									if (achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue)
 									{
-										if (num <= achievementConditionClass.TargetValue)
+										if (recordValue <= achievementConditionClass.TargetValue)
 										{
 											AchievementHelper.UpdateAndSaveAchievement(item);
 										}
@@ -222,9 +222,8 @@ namespace RenviLix
 		{
 			try
 			{
-				foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+				foreach (UserUsageRecord_Tag user_Tag in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 				{
-					UserUsageRecord_Tag user_Tag = (UserUsageRecord_Tag)obj;
 					if (AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag)))
 					{
 						AchievementHelper.CompareAchievement(new UserRecordDictionary.UserRecordEventArgs(UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem, user_Tag), true);
@@ -279,15 +278,15 @@ namespace RenviLix
 				string content = string.Empty;
 				try
 				{
-					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Title_{0}", achievement.AchievementName));
-					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Achievements");
-					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					string title = MultiLanguageHelper.GetString(string.Format("String_Achievement_Title_{0}", achievement.AchievementName));
+					string header = MultiLanguageHelper.GetString("String_Achievement_Header_Achievements");
+					string message = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
 					// The localized content has a "[task name]" placeholder, filled here with the
 					// title.
-					text = text.Replace("[task name]", @string);
+					message = message.Replace("[task name]", title);
 					// The argument is the achievement name, which comes back in the activation
 					// arguments when the toast is clicked.
-					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument(achievement.AchievementName.ToString());
+					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(header, null, null, null, null, null).AddText(message, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument(achievement.AchievementName.ToString());
 					content = toastContentBuilder.Content.GetContent();
 					toastContentBuilder.Show();
 				}
@@ -308,11 +307,11 @@ namespace RenviLix
 			{
 				try
 				{
-					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Badge_{0}", achievementBadgeItem.BadgeLevel));
-					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
-					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
-					text = text.Replace("[task name]", @string);
-					new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument("Milestone").Show();
+					string title = MultiLanguageHelper.GetString(string.Format("String_Achievement_Badge_{0}", achievementBadgeItem.BadgeLevel));
+					string header = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
+					string message = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					message = message.Replace("[task name]", title);
+					new ToastContentBuilder().AddText(header, null, null, null, null, null).AddText(message, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument("Milestone").Show();
 				}
 				catch (Exception ex)
 				{
@@ -332,11 +331,11 @@ namespace RenviLix
 		{
 			try
 			{
-				string text = userUsageRecord_Tag.ToString().Split(new char[]
+				string tagPrefix = userUsageRecord_Tag.ToString().Split(new char[]
 				{
 					'_'
 				})[0];
-				switch (text)
+				switch (tagPrefix)
 				{
 				case "CM":
 					return Achievement_Classification.ContextMenu;
@@ -377,52 +376,52 @@ namespace RenviLix
 			int result = 0;
 			try
 			{
-				long num = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_OpenDays, out num);
-				int num2 = (from x in AchievementHelper.UserAchievementData.UserAchievementItemList
+				long openDays = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_OpenDays, out openDays);
+				int unlockedCount = (from x in AchievementHelper.UserAchievementData.UserAchievementItemList
 				where x.IsUnlocked
 				select x).Count<AchievementItem>();
-				long num3 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out num3);
+				long totalUseTimeSeconds = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out totalUseTimeSeconds);
 				// Use time is stored in seconds, so 7200 gives 2 hours.
-				double num4 = (double)num3 / 3600.0;
-				long num5 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out num5);
-				long num6 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_WalkAround_WAM_HitTimes, out num6);
-				long num7 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out num7);
+				double totalUseTimeHours = (double)totalUseTimeSeconds / 3600.0;
+				long feedTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out feedTimes);
+				long wamHitTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_WalkAround_WAM_HitTimes, out wamHitTimes);
+				long destroyInteractiveTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out destroyInteractiveTimes);
 				// Points are hours ×20, feeds ×80, whack-a-mole hits ×3 and destroy interactions
 				// ×3. For example, 2 hours and 1 feed give 40 + 80 = 120; against a target of 300
 				// that share is floor(120 / 300 × 40) = 16. A partial share is rounded down, so
 				// the full share comes only with the target.
-				double num8 = num4 * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)num5 * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)num6 * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)num7 * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
+				double weightedPoint = totalUseTimeHours * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)feedTimes * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)wamHitTimes * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)destroyInteractiveTimes * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
 				// isSQTest fills the open-day and point shares, but not the unlock share. A target
 				// of 0 gives the full share here, since any non-negative count meets it.
-				if (num >= (long)openDays_Target || AchievementHelper.isSQTest)
+				if (openDays >= (long)openDays_Target || AchievementHelper.isSQTest)
 				{
 					result += 30;
 				}
 				else
 				{
 					// For example, 3 of 10 open days gives floor(9.0) = 9.
-					result += (int)Math.Floor((double)num / (double)openDays_Target * 30.0);
+					result += (int)Math.Floor((double)openDays / (double)openDays_Target * 30.0);
 				}
-				if (num2 >= unlockCount_Target)
+				if (unlockedCount >= unlockCount_Target)
 				{
 					result += 30;
 				}
 				else
 				{
-					result += (int)Math.Floor((double)num2 / (double)unlockCount_Target * 30.0);
+					result += (int)Math.Floor((double)unlockedCount / (double)unlockCount_Target * 30.0);
 				}
-				if (num8 >= (double)point_Target || AchievementHelper.isSQTest)
+				if (weightedPoint >= (double)point_Target || AchievementHelper.isSQTest)
 				{
 					result += 40;
 				}
 				else
 				{
-					result += (int)Math.Floor(num8 / (double)point_Target * 40.0);
+					result += (int)Math.Floor(weightedPoint / (double)point_Target * 40.0);
 				}
 				if (achievementBadgeUserControl != null)
 				{
@@ -459,53 +458,53 @@ namespace RenviLix
 					{
 						achievementData = new AchievementData();
 					}
-					List<AchievementItem> list3 = achievementData.UserAchievementItemList;
-					if (list3 == null)
+					List<AchievementItem> userAchievementList = achievementData.UserAchievementItemList;
+					if (userAchievementList == null)
 					{
-						list3 = new List<AchievementItem>();
+						userAchievementList = new List<AchievementItem>();
 					}
-					List<AchievementItem> list4 = new List<AchievementItem>();
+					List<AchievementItem> mergedAchievementList = new List<AchievementItem>();
 					foreach (AchievementItem predefineAchievement in AchievementDataList.AchievementItemList)
 					{
-						if (list3.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName))
+						if (userAchievementList.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName))
 						{
-							AchievementItem userAchievementItem = list3.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
+							AchievementItem userAchievementItem = userAchievementList.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
 							AchievementItem item = new AchievementItem(predefineAchievement.AchievementName, predefineAchievement.AchievementClassifies, predefineAchievement.AchievementCondition, predefineAchievement.AchievementAward)
 							{
 								IsUnlocked = userAchievementItem.IsUnlocked,
 								Accomplished = userAchievementItem.Accomplished
 							};
-							list4.Add(item);
+							mergedAchievementList.Add(item);
 						}
 						else
 						{
 							// A new achievement starts as the predefined instance itself.
-							list4.Add(predefineAchievement);
+							mergedAchievementList.Add(predefineAchievement);
 						}
 					}
-					List<AchievementBadgeItem> list7 = achievementData.AchievementBadgeItemList;
-					if (list7 == null)
+					List<AchievementBadgeItem> userBadgeList = achievementData.AchievementBadgeItemList;
+					if (userBadgeList == null)
 					{
-						list7 = new List<AchievementBadgeItem>();
+						userBadgeList = new List<AchievementBadgeItem>();
 					}
-					List<AchievementBadgeItem> list8 = new List<AchievementBadgeItem>();
-					foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
+					List<AchievementBadgeItem> mergedBadgeList = new List<AchievementBadgeItem>();
+					foreach (AchievementBadgeItem predefineBadgeItem in AchievementDataList.AchievementBadgeItemList)
 					{
-						if (list7.Any((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel))
+						if (userBadgeList.Any((AchievementBadgeItem x) => x.BadgeLevel == predefineBadgeItem.BadgeLevel))
 						{
-							AchievementBadgeItem achievementBadgeItem2 = list7.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
-							AchievementBadgeItem achievementBadgeItem3 = new AchievementBadgeItem(achievementBadgeItem.BadgeLevel, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target, achievementBadgeItem.AchievementAward)
+							AchievementBadgeItem userBadgeItem = userBadgeList.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == predefineBadgeItem.BadgeLevel);
+							AchievementBadgeItem badgeItem = new AchievementBadgeItem(predefineBadgeItem.BadgeLevel, predefineBadgeItem.Opendays_Target, predefineBadgeItem.UnlockCount_Target, predefineBadgeItem.Point_Target, predefineBadgeItem.AchievementAward)
 							{
-								isUnlocked = achievementBadgeItem2.isUnlocked
+								isUnlocked = userBadgeItem.isUnlocked
 							};
-							list8.Add(achievementBadgeItem3);
+							mergedBadgeList.Add(badgeItem);
 						}
 						else
 						{
-							list8.Add(achievementBadgeItem);
+							mergedBadgeList.Add(predefineBadgeItem);
 						}
 					}
-					AchievementHelper._UserAchievementData = new AchievementData(list4, list8);
+					AchievementHelper._UserAchievementData = new AchievementData(mergedAchievementList, mergedBadgeList);
 					JsonHelper.SaveUserAchievementData(AchievementHelper._UserAchievementData);
 				}
 			}
@@ -540,18 +539,16 @@ namespace RenviLix
 						AchievementHelper._UserRecord = new UserRecordDictionary();
 					}
 					bool needSaveUserRecord = false;
-					foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+					foreach (UserUsageRecord_Tag tag in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 					{
-						UserUsageRecord_Tag tag = (UserUsageRecord_Tag)obj;
 						if (!AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag))
 						{
 							AchievementHelper._UserRecord.AddItem(tag, 0L);
 							needSaveUserRecord = true;
 						}
 					}
-					foreach (object obj2 in Enum.GetValues(typeof(UserScoreRecord_Tag)))
+					foreach (UserScoreRecord_Tag user_Tag in Enum.GetValues(typeof(UserScoreRecord_Tag)))
 					{
-						UserScoreRecord_Tag user_Tag = (UserScoreRecord_Tag)obj2;
 						if (!AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag))
 						{
 							List<int> value = new List<int>
