@@ -3,6 +3,7 @@ using RenviLix.UserControl_Mascot.Achievement;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace RenviLix
@@ -75,7 +76,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -157,7 +158,7 @@ namespace RenviLix
 									}
 									else
 									{
-										Logger.WriteLog(1, "Error : Unhandled AchievementCondition_TargetType : {0}", new object[]
+										Logger.WriteLog(LogType.ERROR_LOG, "Error : Unhandled AchievementCondition_TargetType : {0}", new object[]
 										{
 											achievementConditionClass.TargetType.ToString()
 										});
@@ -175,7 +176,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -207,7 +208,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -232,7 +233,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -252,7 +253,7 @@ namespace RenviLix
 				{
 					achievementItem.Accomplished = true;
 					AchievementHelper.ShowToast(achievement);
-					Logger.WriteLog(4, "成就達成 : {0}", new object[]
+					Logger.WriteLog(LogType.INFO_LOG, "成就達成 : {0}", new object[]
 					{
 						achievement.AchievementName.ToString()
 					});
@@ -261,7 +262,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -273,7 +274,7 @@ namespace RenviLix
 			// Runs on the thread pool so building and showing the toast does not hold the caller.
 			// Errors are logged inside because nothing observes the task. The XML is kept so that
 			// a failed show logs what was sent.
-			System.Threading.Tasks.Task.Run(delegate()
+			Task.Run(delegate()
 			{
 				string content = string.Empty;
 				try
@@ -286,13 +287,13 @@ namespace RenviLix
 					message = message.Replace("[task name]", title);
 					// The argument is the achievement name, which comes back in the activation
 					// arguments when the toast is clicked.
-					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(header, null, null, null, null, null).AddText(message, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument(achievement.AchievementName.ToString());
+					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(header).AddText(message).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon)).AddArgument(achievement.AchievementName.ToString());
 					content = toastContentBuilder.Content.GetContent();
 					toastContentBuilder.Show();
 				}
 				catch (Exception ex)
 				{
-					Logger.WriteLog(1, "Error : {0}\n Xml data : {1}", new object[]
+					Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}\n Xml data : {1}", new object[]
 					{
 						ex.ToString(),
 						content
@@ -303,7 +304,7 @@ namespace RenviLix
 
 		private static void ShowToast(AchievementBadgeItem achievementBadgeItem)
 		{
-			System.Threading.Tasks.Task.Run(delegate()
+			Task.Run(delegate()
 			{
 				try
 				{
@@ -311,11 +312,11 @@ namespace RenviLix
 					string header = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
 					string message = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
 					message = message.Replace("[task name]", title);
-					new ToastContentBuilder().AddText(header, null, null, null, null, null).AddText(message, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument("Milestone").Show();
+					new ToastContentBuilder().AddText(header).AddText(message).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon)).AddArgument("Milestone").Show();
 				}
 				catch (Exception ex)
 				{
-					Logger.WriteLog(1, "Error : {0}", new object[]
+					Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 					{
 						ex.ToString()
 					});
@@ -357,7 +358,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -384,7 +385,7 @@ namespace RenviLix
 				long totalUseTimeSeconds = 0L;
 				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out totalUseTimeSeconds);
 				// Use time is stored in seconds, so 7200 gives 2 hours.
-				double totalUseTimeHours = (double)totalUseTimeSeconds / 3600.0;
+				double totalUseTimeHours = totalUseTimeSeconds / 3600.0;
 				long feedTimes = 0L;
 				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out feedTimes);
 				long wamHitTimes = 0L;
@@ -395,17 +396,17 @@ namespace RenviLix
 				// ×3. For example, 2 hours and 1 feed give 40 + 80 = 120; against a target of 300
 				// that share is floor(120 / 300 × 40) = 16. A partial share is rounded down, so
 				// the full share comes only with the target.
-				double weightedPoint = totalUseTimeHours * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)feedTimes * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)wamHitTimes * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)destroyInteractiveTimes * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
+				double weightedPoint = totalUseTimeHours * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + feedTimes * AchievementHelper.Weight_PI_FeedMode_FeedTimes + wamHitTimes * AchievementHelper.Weight_WAM_WalkAround_HitTimes + destroyInteractiveTimes * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
 				// isSQTest fills the open-day and point shares, but not the unlock share. A target
 				// of 0 gives the full share here, since any non-negative count meets it.
-				if (openDays >= (long)openDays_Target || AchievementHelper.isSQTest)
+				if (openDays >= openDays_Target || AchievementHelper.isSQTest)
 				{
 					result += 30;
 				}
 				else
 				{
 					// For example, 3 of 10 open days gives floor(9.0) = 9.
-					result += (int)Math.Floor((double)openDays / (double)openDays_Target * 30.0);
+					result += (int)Math.Floor((double)openDays / openDays_Target * 30.0);
 				}
 				if (unlockedCount >= unlockCount_Target)
 				{
@@ -413,15 +414,15 @@ namespace RenviLix
 				}
 				else
 				{
-					result += (int)Math.Floor((double)unlockedCount / (double)unlockCount_Target * 30.0);
+					result += (int)Math.Floor((double)unlockedCount / unlockCount_Target * 30.0);
 				}
-				if (weightedPoint >= (double)point_Target || AchievementHelper.isSQTest)
+				if (weightedPoint >= point_Target || AchievementHelper.isSQTest)
 				{
 					result += 40;
 				}
 				else
 				{
-					result += (int)Math.Floor(weightedPoint / (double)point_Target * 40.0);
+					result += (int)Math.Floor(weightedPoint / point_Target * 40.0);
 				}
 				if (achievementBadgeUserControl != null)
 				{
@@ -431,7 +432,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -510,7 +511,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -571,7 +572,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -610,7 +611,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
