@@ -50,39 +50,37 @@ namespace RenviLix
 		/// </summary>
 		public static FormattedText GetFormattedText(this FlowDocument doc, Visual visual)
 		{
-			bool flag = doc == null;
-			if (flag)
+			if (doc == null)
 			{
 				throw new ArgumentNullException("doc");
 			}
 			string text = FlowDocumentExtensions.GetText(doc);
 			FormattedText formattedText = new FormattedText(text, CultureInfo.CurrentCulture, doc.FlowDirection, new Typeface(doc.FontFamily, doc.FontStyle, doc.FontWeight, doc.FontStretch), doc.FontSize, doc.Foreground, VisualTreeHelper.GetDpi(visual).PixelsPerDip);
-			int num = 0;
+			int offset = 0;
 			IEnumerator<TextElement> enumerator = FlowDocumentExtensions.GetRunsAndParagraphs(doc).GetEnumerator();
 			try
 			{
 				while (enumerator.MoveNext())
 				{
 					Run run = enumerator.Current as Run;
-					bool flag2 = run != null;
-					if (flag2)
+					if (run != null)
 					{
 						int length = run.Text.Length;
-						formattedText.SetFontFamily(run.FontFamily, num, length);
-						formattedText.SetFontStyle(run.FontStyle, num, length);
-						formattedText.SetFontWeight(run.FontWeight, num, length);
-						formattedText.SetFontSize(run.FontSize, num, length);
-						formattedText.SetForegroundBrush(run.Foreground, num, length);
-						formattedText.SetFontStretch(run.FontStretch, num, length);
-						formattedText.SetTextDecorations(run.TextDecorations, num, length);
-						num += length;
+						formattedText.SetFontFamily(run.FontFamily, offset, length);
+						formattedText.SetFontStyle(run.FontStyle, offset, length);
+						formattedText.SetFontWeight(run.FontWeight, offset, length);
+						formattedText.SetFontSize(run.FontSize, offset, length);
+						formattedText.SetForegroundBrush(run.Foreground, offset, length);
+						formattedText.SetFontStretch(run.FontStretch, offset, length);
+						formattedText.SetTextDecorations(run.TextDecorations, offset, length);
+						offset += length;
 					}
 					else
 					{
 						// A paragraph end stands for the newline that GetText inserted. With "Hi"
 						// and "Yo" in two paragraphs, the second run starts at offset 2 +
 						// NewLine.Length.
-						num += Environment.NewLine.Length;
+						offset += Environment.NewLine.Length;
 					}
 				}
 			}
@@ -104,8 +102,7 @@ namespace RenviLix
 			{
 				while (enumerator.MoveNext())
 				{
-					TextElement text = enumerator.Current;
-					Run run = text as Run;
+					Run run = enumerator.Current as Run;
 					stringBuilder.Append((run != null) ? run.Text : Environment.NewLine);
 				}
 			}
