@@ -13,7 +13,7 @@ namespace RenviLix
 		{
 			try
 			{
-				Logger.WriteLog(8, "Setting changed : {0}, Triggered by : {1}, From {2} to {3}", new object[]
+				Logger.WriteLog(LogType.TRACE_LOG, "Setting changed : {0}, Triggered by : {1}, From {2} to {3}", new object[]
 				{
 					e.propertyName,
 					e.calledFunctionName,
@@ -23,7 +23,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -35,7 +35,7 @@ namespace RenviLix
 			{
 				if (AppConfigHelper.SaveConfigTimer == null)
 				{
-					AppConfigHelper.SaveConfigTimer = new Timer(1000.0);
+					AppConfigHelper.SaveConfigTimer = new Timer(AppConfigHelper.debounceTime);
 					AppConfigHelper.SaveConfigTimer.Elapsed += new ElapsedEventHandler(AppConfigHelper.OnSettingChangedEvent);
 					AppConfigHelper.SaveConfigTimer.AutoReset = false;
 					AppConfigHelper.SaveConfigTimer.Start();
@@ -46,11 +46,11 @@ namespace RenviLix
 					AppConfigHelper.SaveConfigTimer.Start();
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
-					ex2.ToString()
+					ex.ToString()
 				});
 			}
 		}
@@ -62,12 +62,12 @@ namespace RenviLix
 		{
 			try
 			{
-				Logger.WriteLog(8, "Save the config file");
+				Logger.WriteLog(LogType.TRACE_LOG, "Save the config file");
 				JsonHelper.SaveAppConfig(false);
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -78,8 +78,7 @@ namespace RenviLix
 		{
 			try
 			{
-				bool flag = newAppConfig.AppConfigSettingChanged == null || AppConfigHelper.isNeedRegisterDefaultEvent(newAppConfig);
-				if (flag)
+				if (newAppConfig.AppConfigSettingChanged == null || AppConfigHelper.isNeedRegisterDefaultEvent(newAppConfig))
 				{
 					// Removing the handler first keeps at most one subscription of it.
 					newAppConfig.AppConfigSettingChanged -= new ValueChangedEventHandler(AppConfigHelper.OnAppConfigSettingChanged);
@@ -88,7 +87,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -106,8 +105,7 @@ namespace RenviLix
 			{
 				foreach (Delegate @delegate in appConfig.AppConfigSettingChanged.GetInvocationList())
 				{
-					bool flag = @delegate.Method.Name == "OnAppConfigSettingChanged";
-					if (flag)
+					if (@delegate.Method.Name == "OnAppConfigSettingChanged")
 					{
 						result = false;
 					}
@@ -115,7 +113,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
