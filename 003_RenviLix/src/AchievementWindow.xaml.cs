@@ -146,7 +146,7 @@ namespace RenviLix
                     AchievementItem achievementItem = (AchievementItem)animationUserControl.DataContext;
                     // A static 60 x 60 first frame is shown only while no animation data is
                     // loaded. A control already filled by InitAnimation keeps its frames.
-                    if (achievementItem.AchievementAward.PreviewType == RenviLix.AchievementAwardPreviewType.Animation && animationUserControl.AnimationTag != AnimationTag_Action.unknown)
+                    if (achievementItem.AchievementAward.PreviewType == AchievementAwardPreviewType.Animation && animationUserControl.AnimationTag != AnimationTag_Action.unknown)
                     {
                         string ResourcePath = $"pack://application:,,,/Resource/Achievement/PreviewIcon_Aniamtion/{animationUserControl.AnimationTag.ToString()}.png";
                         if (animationUserControl.AnimationData == null)
@@ -156,7 +156,7 @@ namespace RenviLix
                             animationUserControl.ShowFirstFrame(ImageHelper.OpenBitmapImage(ResourcePath));
                         }
                     }
-                    else if (achievementItem.AchievementAward.PreviewType == RenviLix.AchievementAwardPreviewType.Image)
+                    else if (achievementItem.AchievementAward.PreviewType == AchievementAwardPreviewType.Image)
                     {
                         string ResourcePath = "";
                         // A string Award is used as the image path. Any other Award, or null,
@@ -386,15 +386,15 @@ namespace RenviLix
         {
             try
             {
-                int num = 0;
+                int unlockCount = 0;
                 // Counts IsUnlocked alone, regardless of Accomplished. For example, 3 unlocked
                 // items out of 10 give 3.
                 foreach (var item in AchievementHelper.UserAchievementData.UserAchievementItemList)
                 {
                     if (item.IsUnlocked)
-                        num += 1;
+                        unlockCount += 1;
                 }
-                AchievementTotalUnlock = num;
+                AchievementTotalUnlock = unlockCount;
             }
             catch (Exception ex)
             {
