@@ -3,6 +3,7 @@ using RenviLix.UserControl_Mascot.Achievement;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace RenviLix
@@ -26,11 +27,9 @@ namespace RenviLix
 				// An empty dictionary is treated like a missing one. The counter allows six init
 				// calls, but Init_UserRecord loads only on its first call, so later calls return
 				// the current value.
-				bool flag = AchievementHelper._UserRecord == null || AchievementHelper._UserRecord.Items.Count == 0;
-				if (flag)
+				if (AchievementHelper._UserRecord == null || AchievementHelper._UserRecord.Items.Count == 0)
 				{
-					bool flag2 = AchievementHelper.retryCount_UserRecord <= 5;
-					if (flag2)
+					if (AchievementHelper.retryCount_UserRecord <= 5)
 					{
 						AchievementHelper.retryCount_UserRecord++;
 						AchievementHelper.Init_UserRecord();
@@ -50,11 +49,9 @@ namespace RenviLix
 			{
 				// An empty item list is treated like missing data. Init_UserAchievementData loads
 				// only on its first call.
-				bool flag = AchievementHelper._UserAchievementData == null || AchievementHelper._UserAchievementData.UserAchievementItemList.Count == 0;
-				if (flag)
+				if (AchievementHelper._UserAchievementData == null || AchievementHelper._UserAchievementData.UserAchievementItemList.Count == 0)
 				{
-					bool flag2 = AchievementHelper.retryCount_UserAchievementData <= 5;
-					if (flag2)
+					if (AchievementHelper.retryCount_UserAchievementData <= 5)
 					{
 						AchievementHelper.retryCount_UserAchievementData++;
 						AchievementHelper.Init_UserAchievementData();
@@ -79,7 +76,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -97,33 +94,28 @@ namespace RenviLix
 			try
 			{
 				JsonHelper.SaveUserUsageData(AchievementHelper.UserRecord);
-				bool flag = convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem;
-				if (flag)
+				if (convertEvent.Event == UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem)
 				{
-					long num;
-					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out num);
+					long recordValue;
+					AchievementHelper.UserRecord.Items.TryGetValue(convertEvent.Usage_Dictionary_Key, out recordValue);
 					foreach (AchievementItem item in AchievementHelper.UserAchievementData.UserAchievementItemList)
 					{
 						AchievementConditionClass achievementConditionClass = null;
-						bool flag2 = item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass);
-						if (flag2)
+						if (item.AchievementCondition.ContainsKey(convertEvent.Usage_Dictionary_Key) && item.AchievementCondition.TryGetValue(convertEvent.Usage_Dictionary_Key, out achievementConditionClass))
 						{
 							item.TriggerUICounter += 1;
 							// The Times types compare the counter with TargetCompletedtimes.
 							// MaxValue uses TargetValue as a floor and minValue uses it as a
 							// ceiling.
-							bool flag3 = achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times;
-							if (flag3)
+							if (achievementConditionClass.TargetType == AchievementCondition_TargetType.Completedtimes || achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue_Times || achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue_Times)
 							{
-								bool flag4 = num >= achievementConditionClass.TargetCompletedtimes;
-								if (flag4)
+								if (recordValue >= achievementConditionClass.TargetCompletedtimes)
 								{
 									AchievementHelper.UpdateAndSaveAchievement(item);
 								}
 								else
 								{
-									bool flag5 = isResetStatus;
-									if (flag5)
+									if (isResetStatus)
 									{
 										item.Accomplished = false;
 										item.IsUnlocked = false;
@@ -132,18 +124,15 @@ namespace RenviLix
 							}
 							else
 							{
-								bool flag6 = achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue;
-								if (flag6)
+								if (achievementConditionClass.TargetType == AchievementCondition_TargetType.MaxValue)
 								{
-									bool flag7 = num >= achievementConditionClass.TargetValue;
-									if (flag7)
+									if (recordValue >= achievementConditionClass.TargetValue)
 									{
 										AchievementHelper.UpdateAndSaveAchievement(item);
 									}
 									else
 									{
-										bool flag8 = isResetStatus;
-										if (flag8)
+										if (isResetStatus)
 										{
 											item.Accomplished = false;
 											item.IsUnlocked = false;
@@ -152,18 +141,15 @@ namespace RenviLix
 								}
 								else
 								{
-									bool flag9 = achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue;
-									if (flag9)
+									if (achievementConditionClass.TargetType == AchievementCondition_TargetType.minValue)
 									{
-										bool flag10 = num <= achievementConditionClass.TargetValue;
-										if (flag10)
+										if (recordValue <= achievementConditionClass.TargetValue)
 										{
 											AchievementHelper.UpdateAndSaveAchievement(item);
 										}
 										else
 										{
-											bool flag11 = isResetStatus;
-											if (flag11)
+											if (isResetStatus)
 											{
 												item.Accomplished = false;
 												item.IsUnlocked = false;
@@ -172,7 +158,7 @@ namespace RenviLix
 									}
 									else
 									{
-										Logger.WriteLog(1, "Error : Unhandled AchievementCondition_TargetType : {0}", new object[]
+										Logger.WriteLog(LogType.ERROR_LOG, "Error : Unhandled AchievementCondition_TargetType : {0}", new object[]
 										{
 											achievementConditionClass.TargetType.ToString()
 										});
@@ -182,8 +168,7 @@ namespace RenviLix
 						}
 					}
 					// Badges are rechecked only when the changed counter feeds the badge score.
-					bool flag12 = AchievementDataList.MilestoneCondition_TagList.Contains(convertEvent.Usage_Dictionary_Key);
-					if (flag12)
+					if (AchievementDataList.MilestoneCondition_TagList.Contains(convertEvent.Usage_Dictionary_Key))
 					{
 						AchievementHelper.CompareMilstone();
 					}
@@ -191,7 +176,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -209,13 +194,11 @@ namespace RenviLix
 			{
 				foreach (AchievementBadgeItem achievementBadgeItem in AchievementHelper.UserAchievementData.AchievementBadgeItemList)
 				{
-					bool flag = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) == 100;
-					if (!flag)
+					if (AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100)
 					{
 						break;
 					}
-					bool isUnlocked = achievementBadgeItem.isUnlocked;
-					if (!isUnlocked)
+					if (!achievementBadgeItem.isUnlocked)
 					{
 						AchievementHelper.ShowToast(achievementBadgeItem);
 						achievementBadgeItem.isUnlocked = true;
@@ -225,7 +208,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -240,11 +223,9 @@ namespace RenviLix
 		{
 			try
 			{
-				foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+				foreach (UserUsageRecord_Tag user_Tag in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 				{
-					UserUsageRecord_Tag user_Tag = (UserUsageRecord_Tag)obj;
-					bool flag = AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag));
-					if (flag)
+					if (AchievementHelper.UserAchievementData.UserAchievementItemList.Any((AchievementItem x) => x.AchievementCondition.ContainsKey(user_Tag)))
 					{
 						AchievementHelper.CompareAchievement(new UserRecordDictionary.UserRecordEventArgs(UserRecordDictionary.UserRecordEventArgs.EventType.UpdateItem, user_Tag), true);
 					}
@@ -252,7 +233,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -268,12 +249,11 @@ namespace RenviLix
 			try
 			{
 				AchievementItem achievementItem = AchievementHelper.UserAchievementData.UserAchievementItemList.FirstOrDefault((AchievementItem x) => x.AchievementName == achievement.AchievementName);
-				bool flag = achievementItem != null && !achievementItem.Accomplished;
-				if (flag)
+				if (achievementItem != null && !achievementItem.Accomplished)
 				{
 					achievementItem.Accomplished = true;
 					AchievementHelper.ShowToast(achievement);
-					Logger.WriteLog(4, "成就達成 : {0}", new object[]
+					Logger.WriteLog(LogType.INFO_LOG, "成就達成 : {0}", new object[]
 					{
 						achievement.AchievementName.ToString()
 					});
@@ -282,7 +262,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -294,26 +274,26 @@ namespace RenviLix
 			// Runs on the thread pool so building and showing the toast does not hold the caller.
 			// Errors are logged inside because nothing observes the task. The XML is kept so that
 			// a failed show logs what was sent.
-			System.Threading.Tasks.Task.Run(delegate()
+			Task.Run(delegate()
 			{
 				string content = string.Empty;
 				try
 				{
-					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Title_{0}", achievement.AchievementName));
-					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Achievements");
-					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					string title = MultiLanguageHelper.GetString(string.Format("String_Achievement_Title_{0}", achievement.AchievementName));
+					string header = MultiLanguageHelper.GetString("String_Achievement_Header_Achievements");
+					string message = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
 					// The localized content has a "[task name]" placeholder, filled here with the
 					// title.
-					text = text.Replace("[task name]", @string);
+					message = message.Replace("[task name]", title);
 					// The argument is the achievement name, which comes back in the activation
 					// arguments when the toast is clicked.
-					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument(achievement.AchievementName.ToString());
+					ToastContentBuilder toastContentBuilder = new ToastContentBuilder().AddText(header).AddText(message).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon)).AddArgument(achievement.AchievementName.ToString());
 					content = toastContentBuilder.Content.GetContent();
 					toastContentBuilder.Show();
 				}
 				catch (Exception ex)
 				{
-					Logger.WriteLog(1, "Error : {0}\n Xml data : {1}", new object[]
+					Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}\n Xml data : {1}", new object[]
 					{
 						ex.ToString(),
 						content
@@ -324,19 +304,19 @@ namespace RenviLix
 
 		private static void ShowToast(AchievementBadgeItem achievementBadgeItem)
 		{
-			System.Threading.Tasks.Task.Run(delegate()
+			Task.Run(delegate()
 			{
 				try
 				{
-					string @string = MultiLanguageHelper.GetString(string.Format("String_Achievement_Badge_{0}", achievementBadgeItem.BadgeLevel));
-					string string2 = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
-					string text = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
-					text = text.Replace("[task name]", @string);
-					new ToastContentBuilder().AddText(string2, null, null, null, null, null).AddText(text, null, null, null, null, null).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon), null, null, null).AddArgument("Milestone").Show();
+					string title = MultiLanguageHelper.GetString(string.Format("String_Achievement_Badge_{0}", achievementBadgeItem.BadgeLevel));
+					string header = MultiLanguageHelper.GetString("String_Achievement_Header_Milestones");
+					string message = MultiLanguageHelper.GetString("String_Achievement_Toast_Content");
+					message = message.Replace("[task name]", title);
+					new ToastContentBuilder().AddText(header).AddText(message).AddAppLogoOverride(new Uri(AppInfo.Path_RootIcon)).AddArgument("Milestone").Show();
 				}
 				catch (Exception ex)
 				{
-					Logger.WriteLog(1, "Error : {0}", new object[]
+					Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 					{
 						ex.ToString()
 					});
@@ -352,11 +332,11 @@ namespace RenviLix
 		{
 			try
 			{
-				string text = userUsageRecord_Tag.ToString().Split(new char[]
+				string tagPrefix = userUsageRecord_Tag.ToString().Split(new char[]
 				{
 					'_'
 				})[0];
-				switch (text)
+				switch (tagPrefix)
 				{
 				case "CM":
 					return Achievement_Classification.ContextMenu;
@@ -378,7 +358,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -397,58 +377,54 @@ namespace RenviLix
 			int result = 0;
 			try
 			{
-				long num = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_OpenDays, out num);
-				int num2 = (from x in AchievementHelper.UserAchievementData.UserAchievementItemList
+				long openDays = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_OpenDays, out openDays);
+				int unlockedCount = (from x in AchievementHelper.UserAchievementData.UserAchievementItemList
 				where x.IsUnlocked
 				select x).Count<AchievementItem>();
-				long num3 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out num3);
+				long totalUseTimeSeconds = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.OMNI_TotalUseTime, out totalUseTimeSeconds);
 				// Use time is stored in seconds, so 7200 gives 2 hours.
-				double num4 = (double)num3 / 3600.0;
-				long num5 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out num5);
-				long num6 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_WalkAround_WAM_HitTimes, out num6);
-				long num7 = 0L;
-				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out num7);
+				double totalUseTimeHours = totalUseTimeSeconds / 3600.0;
+				long feedTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_FeedTimes, out feedTimes);
+				long wamHitTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_WalkAround_WAM_HitTimes, out wamHitTimes);
+				long destroyInteractiveTimes = 0L;
+				AchievementHelper.UserRecord.Items.TryGetValue(UserUsageRecord_Tag.PI_DestroyMode_DestroyInteractive, out destroyInteractiveTimes);
 				// Points are hours ×20, feeds ×80, whack-a-mole hits ×3 and destroy interactions
 				// ×3. For example, 2 hours and 1 feed give 40 + 80 = 120; against a target of 300
 				// that share is floor(120 / 300 × 40) = 16. A partial share is rounded down, so
 				// the full share comes only with the target.
-				double num8 = num4 * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + (double)num5 * AchievementHelper.Weight_PI_FeedMode_FeedTimes + (double)num6 * AchievementHelper.Weight_WAM_WalkAround_HitTimes + (double)num7 * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
+				double weightedPoint = totalUseTimeHours * AchievementHelper.Weight_OMNI_TotalUseTime_Hour + feedTimes * AchievementHelper.Weight_PI_FeedMode_FeedTimes + wamHitTimes * AchievementHelper.Weight_WAM_WalkAround_HitTimes + destroyInteractiveTimes * AchievementHelper.Weight_PI_DestroyMode_DestroyInteractive;
 				// isSQTest fills the open-day and point shares, but not the unlock share. A target
 				// of 0 gives the full share here, since any non-negative count meets it.
-				bool flag = num >= (long)openDays_Target || AchievementHelper.isSQTest;
-				if (flag)
+				if (openDays >= openDays_Target || AchievementHelper.isSQTest)
 				{
 					result += 30;
 				}
 				else
 				{
 					// For example, 3 of 10 open days gives floor(9.0) = 9.
-					result += (int)Math.Floor((double)num / (double)openDays_Target * 30.0);
+					result += (int)Math.Floor((double)openDays / openDays_Target * 30.0);
 				}
-				bool flag2 = num2 >= unlockCount_Target;
-				if (flag2)
+				if (unlockedCount >= unlockCount_Target)
 				{
 					result += 30;
 				}
 				else
 				{
-					result += (int)Math.Floor((double)num2 / (double)unlockCount_Target * 30.0);
+					result += (int)Math.Floor((double)unlockedCount / unlockCount_Target * 30.0);
 				}
-				bool flag3 = num8 >= (double)point_Target || AchievementHelper.isSQTest;
-				if (flag3)
+				if (weightedPoint >= point_Target || AchievementHelper.isSQTest)
 				{
 					result += 40;
 				}
 				else
 				{
-					result += (int)Math.Floor(num8 / (double)point_Target * 40.0);
+					result += (int)Math.Floor(weightedPoint / point_Target * 40.0);
 				}
-				bool flag4 = achievementBadgeUserControl != null;
-				if (flag4)
+				if (achievementBadgeUserControl != null)
 				{
 					// Optionally pushes the score to the given badge control's progress bar.
 					achievementBadgeUserControl.ProcessBarValue = result;
@@ -456,7 +432,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -474,74 +450,68 @@ namespace RenviLix
 		{
 			try
 			{
-				bool flag = AchievementHelper.isUserAchievementData_Inited;
-				if (!flag)
+				if (!AchievementHelper.isUserAchievementData_Inited)
 				{
 					// Set before loading, so a failed load is not retried.
 					AchievementHelper.isUserAchievementData_Inited = true;
 					AchievementData achievementData = JsonHelper.LoadUserAchievementData("", true);
-					bool flag2 = achievementData == null;
-					if (flag2)
+					if (achievementData == null)
 					{
 						achievementData = new AchievementData();
 					}
-					List<AchievementItem> list3 = achievementData.UserAchievementItemList;
-					bool flag4 = list3 == null;
-					if (flag4)
+					List<AchievementItem> userAchievementList = achievementData.UserAchievementItemList;
+					if (userAchievementList == null)
 					{
-						list3 = new List<AchievementItem>();
+						userAchievementList = new List<AchievementItem>();
 					}
-					List<AchievementItem> list4 = new List<AchievementItem>();
+					List<AchievementItem> mergedAchievementList = new List<AchievementItem>();
 					foreach (AchievementItem predefineAchievement in AchievementDataList.AchievementItemList)
 					{
-						bool flag5 = list3.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
-						if (flag5)
+						if (userAchievementList.Any((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName))
 						{
-							AchievementItem userAchievementItem = list3.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
+							AchievementItem userAchievementItem = userAchievementList.FirstOrDefault((AchievementItem x) => x.AchievementName == predefineAchievement.AchievementName);
 							AchievementItem item = new AchievementItem(predefineAchievement.AchievementName, predefineAchievement.AchievementClassifies, predefineAchievement.AchievementCondition, predefineAchievement.AchievementAward)
 							{
 								IsUnlocked = userAchievementItem.IsUnlocked,
 								Accomplished = userAchievementItem.Accomplished
 							};
-							list4.Add(item);
+							mergedAchievementList.Add(item);
 						}
 						else
 						{
 							// A new achievement starts as the predefined instance itself.
-							list4.Add(predefineAchievement);
+							mergedAchievementList.Add(predefineAchievement);
 						}
 					}
-					List<AchievementBadgeItem> list7 = achievementData.AchievementBadgeItemList;
-					bool flag6 = list7 == null;
-					if (flag6)
+					List<AchievementBadgeItem> userBadgeList = achievementData.AchievementBadgeItemList;
+					if (userBadgeList == null)
 					{
-						list7 = new List<AchievementBadgeItem>();
+						userBadgeList = new List<AchievementBadgeItem>();
 					}
-					List<AchievementBadgeItem> list8 = new List<AchievementBadgeItem>();
-					foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
+					List<AchievementBadgeItem> mergedBadgeList = new List<AchievementBadgeItem>();
+					foreach (AchievementBadgeItem predefineBadgeItem in AchievementDataList.AchievementBadgeItemList)
 					{
-						bool flag7 = list7.Any((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
-						if (flag7)
+						if (userBadgeList.Any((AchievementBadgeItem x) => x.BadgeLevel == predefineBadgeItem.BadgeLevel))
 						{
-							AchievementBadgeItem achievementBadgeItem2 = list7.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == achievementBadgeItem.BadgeLevel);
-							AchievementBadgeItem achievementBadgeItem3 = new AchievementBadgeItem(achievementBadgeItem.BadgeLevel, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target, achievementBadgeItem.AchievementAward)
+							AchievementBadgeItem userBadgeItem = userBadgeList.FirstOrDefault((AchievementBadgeItem x) => x.BadgeLevel == predefineBadgeItem.BadgeLevel);
+							AchievementBadgeItem badgeItem = new AchievementBadgeItem(predefineBadgeItem.BadgeLevel, predefineBadgeItem.Opendays_Target, predefineBadgeItem.UnlockCount_Target, predefineBadgeItem.Point_Target, predefineBadgeItem.AchievementAward)
 							{
-								isUnlocked = achievementBadgeItem2.isUnlocked
+								isUnlocked = userBadgeItem.isUnlocked
 							};
-							list8.Add(achievementBadgeItem3);
+							mergedBadgeList.Add(badgeItem);
 						}
 						else
 						{
-							list8.Add(achievementBadgeItem);
+							mergedBadgeList.Add(predefineBadgeItem);
 						}
 					}
-					AchievementHelper._UserAchievementData = new AchievementData(list4, list8);
+					AchievementHelper._UserAchievementData = new AchievementData(mergedAchievementList, mergedBadgeList);
 					JsonHelper.SaveUserAchievementData(AchievementHelper._UserAchievementData);
 				}
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -557,13 +527,11 @@ namespace RenviLix
 		{
 			try
 			{
-				bool flag = AchievementHelper.isUserRecord_Inited;
-				if (!flag)
+				if (!AchievementHelper.isUserRecord_Inited)
 				{
 					AchievementHelper.isUserRecord_Inited = true;
 					UserRecordDictionary userRecordDictionary = JsonHelper.LoadUserUsageData();
-					bool flag2 = userRecordDictionary != null;
-					if (flag2)
+					if (userRecordDictionary != null)
 					{
 						AchievementHelper._UserRecord = userRecordDictionary;
 					}
@@ -572,21 +540,17 @@ namespace RenviLix
 						AchievementHelper._UserRecord = new UserRecordDictionary();
 					}
 					bool needSaveUserRecord = false;
-					foreach (object obj in Enum.GetValues(typeof(UserUsageRecord_Tag)))
+					foreach (UserUsageRecord_Tag tag in Enum.GetValues(typeof(UserUsageRecord_Tag)))
 					{
-						UserUsageRecord_Tag tag = (UserUsageRecord_Tag)obj;
-						bool flag3 = AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag);
-						if (!flag3)
+						if (!AchievementHelper._UserRecord.Items.Any((KeyValuePair<UserUsageRecord_Tag, long> x) => x.Key == tag))
 						{
 							AchievementHelper._UserRecord.AddItem(tag, 0L);
 							needSaveUserRecord = true;
 						}
 					}
-					foreach (object obj2 in Enum.GetValues(typeof(UserScoreRecord_Tag)))
+					foreach (UserScoreRecord_Tag user_Tag in Enum.GetValues(typeof(UserScoreRecord_Tag)))
 					{
-						UserScoreRecord_Tag user_Tag = (UserScoreRecord_Tag)obj2;
-						bool flag4 = !AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag);
-						if (flag4)
+						if (!AchievementHelper._UserRecord.ScoreBoard.Any((KeyValuePair<UserScoreRecord_Tag, List<int>> x) => x.Key == user_Tag))
 						{
 							List<int> value = new List<int>
 							{
@@ -600,8 +564,7 @@ namespace RenviLix
 							needSaveUserRecord = true;
 						}
 					}
-					bool flag5 = needSaveUserRecord;
-					if (flag5)
+					if (needSaveUserRecord)
 					{
 						JsonHelper.SaveUserUsageData(AchievementHelper._UserRecord);
 					}
@@ -609,7 +572,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
@@ -629,21 +592,18 @@ namespace RenviLix
 			{
 				foreach (AchievementItem achievementItem in AchievementHelper.UserAchievementData.UserAchievementItemList)
 				{
-					bool flag = achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAwardType.Animation && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.none;
-					if (flag)
+					if (achievementItem.IsUnlocked && filterList_Achievement.Any((Achievement_Tag x) => x == achievementItem.AchievementName) && achievementItem.AchievementAward.AwardType == AchievementAwardType.Animation && (AnimationTag_Action)achievementItem.AchievementAward.Award != AnimationTag_Action.none)
 					{
 						list.Add(new DialogContentItem((AnimationTag_Action)achievementItem.AchievementAward.Award));
 					}
 				}
 				foreach (AchievementBadgeItem achievementBadgeItem in AchievementDataList.AchievementBadgeItemList)
 				{
-					bool flag2 = AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100;
-					if (flag2)
+					if (AchievementHelper.CalBadgePoint(null, achievementBadgeItem.Opendays_Target, achievementBadgeItem.UnlockCount_Target, achievementBadgeItem.Point_Target) != 100)
 					{
 						break;
 					}
-					bool flag3 = filterList_Badge.Any((AchievementBadgeLevel x) => x == achievementBadgeItem.BadgeLevel);
-					if (flag3)
+					if (filterList_Badge.Any((AchievementBadgeLevel x) => x == achievementBadgeItem.BadgeLevel))
 					{
 						list.Add(new DialogContentItem(achievementBadgeItem.AchievementAward));
 					}
@@ -651,7 +611,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]
 				{
 					ex.ToString()
 				});
