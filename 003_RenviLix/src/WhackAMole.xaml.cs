@@ -41,7 +41,7 @@ namespace RenviLix {
         private const int mole_change_time = 800;
         private const int Bonus_change_time = 1600;
         bool isMoneyTimeTriggered = false;
-        AnimationHandler_WAM AnimationHandler_SlotGame_Matrix;
+        AnimationHandler_WAM AnimationHandler_WAM_Matrix;
         private int SingleGameHitCounts = 0;
         private List<bool> bonusMoleList;
         private int bonusMoleList_Index;
@@ -116,7 +116,7 @@ namespace RenviLix {
                 GetPlayBound();
                 //初始畫滑鼠鼠同時得到畫素大小
                 InitCursor();
-                AnimationHandler_SlotGame_Matrix = new AnimationHandler_WAM(AnimationLayer.Character_Matrix, mainWindowViewModel.AnimationLibraryHandler, matrixHelper);
+                AnimationHandler_WAM_Matrix = new AnimationHandler_WAM(AnimationLayer.Character_Matrix, mainWindowViewModel.AnimationLibraryHandler, matrixHelper);
 
                 // Setting IsChecked to true here raises Checked, which runs Mute_CheckedChanged.
                 // That writes the same value back to appConfig and applies SoundMute before any
@@ -352,7 +352,7 @@ namespace RenviLix {
                 windowStatus = MainWindow.tempMainWindow.ShowHideMainWindow(false, true, false);
                 mainWindowViewModel?.RecentMatrixDisplay.Add("WAM");
 
-                AnimationHandler_SlotGame_Matrix.StartPlay();
+                AnimationHandler_WAM_Matrix.StartPlay();
 
                 StartGame();
             } catch (Exception ex) {
@@ -441,7 +441,7 @@ namespace RenviLix {
                     this.Activate();
                 }
                 Stop_Game();
-                AnimationHandler_SlotGame_Matrix.PlayAnimationFrameTimer.Stop();
+                AnimationHandler_WAM_Matrix.PlayAnimationFrameTimer.Stop();
                 ClearAllMole();
             } catch (Exception ex) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
@@ -476,8 +476,8 @@ namespace RenviLix {
 
                 CursorAnimationFrameList = null;
 
-                AnimationHandler_SlotGame_Matrix.Dispose();
-                AnimationHandler_SlotGame_Matrix = null;
+                AnimationHandler_WAM_Matrix.Dispose();
+                AnimationHandler_WAM_Matrix = null;
                 Animation_CombinedData_WAM_HammerDebut = null;
                 Animation_CombinedData_WAM_HammerLeave = null;
                 Animation_CombinedData_WAM_HammerHit = null;
@@ -504,7 +504,7 @@ namespace RenviLix {
                             // The mole's tag is read before its animation data is replaced by the
                             // hit animation, and that tag is what UpdateScore scores: a normal or
                             // a bonus mole.
-                            var didHitcorrctly = clickUc.AnimationTag;
+                            var hitMoleTag = clickUc.AnimationTag;
                             clickUc.Stop();
                             // Turning off hit testing means a mole can be scored only once, and
                             // later clicks fall through to the window's miss handling.
@@ -512,7 +512,7 @@ namespace RenviLix {
                             clickUc.AnimationData = GetAnimation(AnimationTag_Action.WAM_OMNIHit);
                             clickUc.frameDelay = HitAnimation_Delay;
 
-                            UpdateScore(didHitcorrctly);
+                            UpdateScore(hitMoleTag);
 
                             clickUc.Restart();
 
@@ -623,8 +623,8 @@ namespace RenviLix {
                 // The number of bonus ticks that fit in one round: floor(20000 / 1600) = 12. Each
                 // bonus tick uses one entry of bonusMoleList, and only entries that are true spawn
                 // a bonus mole.
-                int randomNumber = (int)Math.Floor((double)TotalPalyTime / Bonus_change_time);
-                bonusMoleList = MathExtension.GenerateRandomBoolList(Desire_Bonus_Mole_Count, randomNumber);
+                int bonusTickCount = (int)Math.Floor((double)TotalPalyTime / Bonus_change_time);
+                bonusMoleList = MathExtension.GenerateRandomBoolList(Desire_Bonus_Mole_Count, bonusTickCount);
 
                 SoundPlay("WAM_HammerStart");
             } catch (Exception ex) {
@@ -648,18 +648,18 @@ namespace RenviLix {
                 AchievementHelper.UserRecord.UpdateScoreBoard(UserScoreRecord_Tag.WAM_ScoreBoard, Player_Score, 5);
                 TotalScoreTitleDisplay.Text = Player_Score.ToString();
                 int count = 0;
-                foreach (int i in AchievementHelper.UserRecord.ScoreBoard[UserScoreRecord_Tag.WAM_ScoreBoard]) {
+                foreach (int score in AchievementHelper.UserRecord.ScoreBoard[UserScoreRecord_Tag.WAM_ScoreBoard]) {
                     switch (count) {
                         case 0:
-                            Score_1.Text = i.ToString(); break;
+                            Score_1.Text = score.ToString(); break;
                         case 1:
-                            Score_2.Text = i.ToString(); break;
+                            Score_2.Text = score.ToString(); break;
                         case 2:
-                            Score_3.Text = i.ToString(); break;
+                            Score_3.Text = score.ToString(); break;
                         case 3:
-                            Score_4.Text = i.ToString(); break;
+                            Score_4.Text = score.ToString(); break;
                         case 4:
-                            Score_5.Text = i.ToString(); break;
+                            Score_5.Text = score.ToString(); break;
                         default: break;
                     }
                     count++;
