@@ -85,8 +85,8 @@ namespace RenviLix
                     // and switching to a new random clip.
                     if (repeatCounter == 0)
                     {
-                        EventParameter specificPlayList = this.PlayList[MathExtension.GetRandomValue(0, this.PlayList.Count() - 1)];
-                        UpdateAnimationImmediately(specificPlayList);
+                        EventParameter nextEventParameter = this.PlayList[MathExtension.GetRandomValue(0, this.PlayList.Count() - 1)];
+                        UpdateAnimationImmediately(nextEventParameter);
                     }
                     else
                     {
@@ -110,8 +110,8 @@ namespace RenviLix
                 if (SupportedModeHelper.isSupport_WAM_Matrix)
                 {
                     #region play random action
-                    EventParameter specificPlayList = this.PlayList[MathExtension.GetRandomValue(0, this.PlayList.Count() - 1)];
-                    UpdateAnimationImmediately(specificPlayList);
+                    EventParameter nextEventParameter = this.PlayList[MathExtension.GetRandomValue(0, this.PlayList.Count() - 1)];
+                    UpdateAnimationImmediately(nextEventParameter);
                     #endregion
                 }
                 else
