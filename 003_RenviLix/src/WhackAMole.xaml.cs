@@ -73,8 +73,8 @@ namespace RenviLix {
         private const int HitAnimation_Delay_Default = 84;
         private const int HitAnimation_Delay_Min = 42;
         private const int HitAnimation_Delay_Decrease = 4;
-        System.Windows.Input.Cursor hammer_Default = null;
-        System.Windows.Input.Cursor hammer_Hit = null;
+        Cursor hammer_Default = null;
+        Cursor hammer_Hit = null;
         Animation_CombinedData CursorAnimationFrameList;
         #endregion Cursor
 
@@ -134,8 +134,8 @@ namespace RenviLix {
 
                 // With the input method off, key presses such as Escape arrive as plain KeyDown
                 // events.
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, InputMethodState.Off);
+                InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "WAM_HammerStart", Path = "SFX_WhackAMole_Hammer Start.mp3", SupportPlayers = 1 });
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "SFX_UI_Click", Path = "SFX_UI_Click.mp3", SupportPlayers = 2 });
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "SFX_UI_Hover", Path = "SFX_UI_Hover.mp3", SupportPlayers = 2 });
@@ -394,7 +394,7 @@ namespace RenviLix {
                     try {
                         // Capture is released on every button-up, whether or not the game is
                         // running.
-                        Mouse.Capture((IInputElement)null);
+                        Mouse.Capture(null);
 
                         if ((Cursor_timer != null && !Cursor_timer.Enabled) && (playing_timer_NoUI != null && playing_timer_NoUI.Enabled)) {
                             this.Cursor = hammer_Default;
@@ -699,10 +699,9 @@ namespace RenviLix {
         /// <param name="animation_FrameDelay"></param>
         private void Generate_Mole(AnimationTag_Action moleType, int animation_FrameDelay = 0) {
             try {
-                AnimationTag_Action tempActionType = moleType;
                 Size animationSizeMiddle = new Size(200, 200);
                 // Moles are 200×200 and are placed at random.
-                AnimationUserControl A_UC = GetAnimationUserControl(animationSizeMiddle, GetAnimation(tempActionType), GetRandomPosition(animationSizeMiddle), false);
+                AnimationUserControl A_UC = GetAnimationUserControl(animationSizeMiddle, GetAnimation(moleType), GetRandomPosition(animationSizeMiddle), false);
                 if (animation_FrameDelay > 0) {
                     A_UC.frameDelay = animation_FrameDelay;
                 }
@@ -711,7 +710,7 @@ namespace RenviLix {
                 A_UC.Start();
                 SoundPlay("WAM_OMNIAppear");
                 SoundPlay("WAM_Background");
-                UpdateTotalScore(tempActionType);
+                UpdateTotalScore(moleType);
             } catch (Exception e) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
             }
@@ -792,11 +791,11 @@ namespace RenviLix {
             int changeNumber = moneyTime_DefaultNumber;
             try {
                 var screenRect = DpiHelper.GetScreenRectFromScreenInfo(MainWindowViewModel.currentScreen);
-                double rate = ((double)screenRect.Height * (double)screenRect.Width) / (double)baseWindowArea;
+                double rate = (screenRect.Height * screenRect.Width) / baseWindowArea;
                 // The base count is scaled by screen area relative to baseWindowArea, then by 0.8,
                 // and capped at 80. A 1920×1080 screen gives a rate of 2.25, so floor(20 × 2.25 ×
                 // 0.8) = 36. If the screen query throws, the default of 20 is returned.
-                changeNumber = Math.Min((int)Math.Floor((double)changeNumber * rate * 0.8), moneyTime_MaxNumber);
+                changeNumber = Math.Min((int)Math.Floor(changeNumber * rate * 0.8), moneyTime_MaxNumber);
             } catch (Exception e) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
             }
