@@ -774,19 +774,19 @@ namespace RenviLix
                     isWin = false;
                     // Counts per symbol, indexed 1 to image_count. Index 0 is never counted
                     // because rolls start at 1.
-                    int[] array = new int[image_count + 1];
+                    int[] symbolCounts = new int[image_count + 1];
                     // Every reel except the last gets a free roll from 1 to image_count.
                     for (int i = 0; i < SlotFrameList.Count - 1; i++)
                     {
                         SlotFrameList[i].Slot_Result = rnd.Next(1, image_count + 1);
-                        array[SlotFrameList[i].Slot_Result]++;
+                        symbolCounts[SlotFrameList[i].Slot_Result]++;
                     }
 
                     // True only when all the rolled reels show the first reel's symbol. The last
                     // reel is then offset from that symbol by 1 to 5 places with wrap-around, so a
                     // losing row is never three of a kind. For example, symbol 4 with offset 2
                     // gives 6 % 6 = 0, which maps to 6.
-                    if (array[SlotFrameList[0].Slot_Result] == SlotFrameList.Count - 1)
+                    if (symbolCounts[SlotFrameList[0].Slot_Result] == SlotFrameList.Count - 1)
                     {
                         SlotFrameList[SlotFrameList.Count - 1].Slot_Result = (SlotFrameList[0].Slot_Result + rnd.Next(1, (image_count + 1) - 1)) % image_count;
                         if (SlotFrameList[SlotFrameList.Count - 1].Slot_Result == 0)
