@@ -420,8 +420,7 @@ namespace RenviLix
                             // The reels start here. playing_timer starts last, after the Operating
                             // animation has been requested.
                             slotFrame.SlotMachineTimer.Start();
-                            int frame_id = slotFrame.frame_id;
-                            ElapsedLogger.Action($"SlotGame Ticker {frame_id}", ElapsedLogger.Stage.Start);
+                            ElapsedLogger.Action($"SlotGame Ticker {slotFrame.frame_id}", ElapsedLogger.Stage.Start);
                         }
                         StandBy_timer.Stop();
                         PlayPress_timer.Stop();
@@ -464,8 +463,7 @@ namespace RenviLix
                         foreach (SlotFrame slotFrame in SlotFrameList)
                         {
                             slotFrame.SlotMachineTimer.Stop();
-                            int frame_id = slotFrame.frame_id;
-                            ElapsedLogger.Action($"SlotGame Ticker {frame_id}", ElapsedLogger.Stage.Stop);
+                            ElapsedLogger.Action($"SlotGame Ticker {slotFrame.frame_id}", ElapsedLogger.Stage.Stop);
                         }
                         StandBy_timer.Stop();
                         PlayPress_timer.Stop();
@@ -481,8 +479,7 @@ namespace RenviLix
                                 // Logs a stop only for reels that were spinning.
                                 if (TimerPause(ref slotFrame.SlotMachineTimer))
                                 {
-                                    int frame_id = slotFrame.frame_id;
-                                    ElapsedLogger.Action($"SlotGame Ticker {frame_id}", ElapsedLogger.Stage.Stop);
+                                    ElapsedLogger.Action($"SlotGame Ticker {slotFrame.frame_id}", ElapsedLogger.Stage.Stop);
                                 }
                             }
                             TimerPause(ref StandBy_timer);
@@ -977,7 +974,7 @@ namespace RenviLix
         {
             try
             {
-                SlotFrame.SlotMachineUpdateArgs args = (SlotFrame.SlotMachineUpdateArgs)(object)e;
+                SlotFrame.SlotMachineUpdateArgs args = (SlotFrame.SlotMachineUpdateArgs)e;
                 // A negative position means that view has no new frame. When both are negative,
                 // nothing is posted.
                 if (args.UI_Position < 0 && args.Matrix_Position < 0)
