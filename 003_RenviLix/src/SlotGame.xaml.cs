@@ -78,7 +78,7 @@ namespace RenviLix
         /// Score per star; the seven digits show only the remainder.
         /// </summary>
         private int star_level = 10000000;
-        private List<System.Windows.Point> StarPositionPoints;
+        private List<Point> StarPositionPoints;
 
         private List<BitmapImage> NumImageList = new List<BitmapImage>(){
                 new BitmapImage(new Uri("pack://application:,,,/Resource/SlotImage/briveria_mg_nb_0.png", UriKind.Absolute)),
@@ -217,12 +217,12 @@ namespace RenviLix
                 // digit images directly.
                 score_image_timer.Interval = TimeSpan.FromMilliseconds(30);
                 score_image_timer.Tick += ScoreImageTicker;
-                StarPositionPoints = new List<System.Windows.Point>(){
-                    new System.Windows.Point(228,120),
-                    new System.Windows.Point(212,108),
-                    new System.Windows.Point(196,96),
-                    new System.Windows.Point(180,84),
-                    new System.Windows.Point(164,72),
+                StarPositionPoints = new List<Point>(){
+                    new Point(228,120),
+                    new Point(212,108),
+                    new Point(196,96),
+                    new Point(180,84),
+                    new Point(164,72),
                 };
                 // Fills the win table for rolls 0 to 29. Pattern 1 gets 1 entry, pattern 2 gets 2,
                 // pattern 3 gets 4, pattern 4 gets 7, and patterns 5 and 6 get 8 each, 30 in all.
@@ -984,7 +984,7 @@ namespace RenviLix
 
                 SlotFrame slotFrame = (SlotFrame)sender;
                 // Send priority runs the image swap ahead of other queued dispatcher work.
-                Dispatcher?.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, (Action)(() =>
+                Dispatcher?.BeginInvoke(DispatcherPriority.Send, (Action)(() =>
                    {
                        if (args.UI_Position >= 0)
                        {
@@ -1218,10 +1218,10 @@ namespace RenviLix
                 // digits, so 23,456,789 shows 3456789 plus two stars.
                 for (int num_lower_count = 7; num_lower_count > 0; num_lower_count--)
                 {
-                    var image = new System.Windows.Controls.Image();
+                    var image = new Image();
                     image.Width = num_width;
                     image.Height = num_height;
-                    image.Margin = new System.Windows.Thickness(num_margin, 0, 0, 0);
+                    image.Margin = new Thickness(num_margin, 0, 0, 0);
                     // Example: 4500 has length 4, so places 7 to 5 are blank and places 4 to 1
                     // show 4, 5, 0, 0.
                     if (num_lower_count > (previous_result_money % star_level).ToString().Length)
@@ -1259,10 +1259,10 @@ namespace RenviLix
                 // first three images are empty.
                 for (int starCount = 5; starCount > 0; starCount--)
                 {
-                    var image = new System.Windows.Controls.Image();
+                    var image = new Image();
                     image.Width = star_width;
                     image.Height = star_height;
-                    image.Margin = new System.Windows.Thickness(star_margin, 0, 0, 0);
+                    image.Margin = new Thickness(star_margin, 0, 0, 0);
                     if (starCount <= starNum)
                     {
                         image.Source = new BitmapImage(new Uri("pack://application:,,,/Resource/SlotImage/briveria_mg_star.png", UriKind.Absolute));
@@ -1412,7 +1412,7 @@ namespace RenviLix
                     // after which a MouseLeftButtonUp is raised here by hand. The landing sound
                     // plays only if the window actually moved.
                     Task.Delay(10).ContinueWith(_ =>
-                    { Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { if (Mouse.LeftButton == MouseButtonState.Pressed) { System.Windows.Point beforePos = new System.Windows.Point(Left, Top); DragMove(); RaiseEvent(new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, MouseButton.Left) { RoutedEvent = MouseLeftButtonUpEvent }); if (!System.Windows.Point.Equals(beforePos, new System.Windows.Point(Left, Top))) { SoundPlay("SlotMachine_Ground"); } } })); });
+                    { Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { if (Mouse.LeftButton == MouseButtonState.Pressed) { Point beforePos = new Point(Left, Top); DragMove(); RaiseEvent(new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, MouseButton.Left) { RoutedEvent = MouseLeftButtonUpEvent }); if (!Point.Equals(beforePos, new Point(Left, Top))) { SoundPlay("SlotMachine_Ground"); } } })); });
                 }
             }
             catch (Exception ex)
@@ -1599,7 +1599,7 @@ namespace RenviLix
 
         private void CPU_Test_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Controls.MenuItem menuItem = (System.Windows.Controls.MenuItem)sender;
+            MenuItem menuItem = (MenuItem)sender;
             isCPUTest = menuItem.IsChecked;
             if (!isCPUTest)
             {
