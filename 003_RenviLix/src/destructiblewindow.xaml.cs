@@ -448,18 +448,18 @@ namespace RenviLix
             try
             {
                 // 有効な時間とそうでないものを分ける
-                ObservableCollection<DamagedItem> temp = new ObservableCollection<DamagedItem>();
+                ObservableCollection<DamagedItem> validItems = new ObservableCollection<DamagedItem>();
                 foreach (DamagedItem damageItem in damagedItem_List)
                 {
                     if (damageItem.ExpireTime > DateTime.Now)
                     {
-                        temp.Add(damageItem);
+                        validItems.Add(damageItem);
                     }
                 }
 
                 // The list is replaced by a new collection holding only items whose ExpireTime is
                 // still in the future. Items set to DateTime.MinValue are dropped here.
-                damagedItem_List = temp;
+                damagedItem_List = validItems;
             }
             catch (Exception ex)
             {
@@ -509,7 +509,7 @@ namespace RenviLix
         /// </summary>
         private bool isNeedUpdateWindow(MainWindowViewModel.ScreenInfo mainWindowScreenInfo)
         {
-            bool flag = false;
+            bool isNeedUpdate = false;
             try
             {
                 System.Windows.Forms.Screen screen = DpiHelper.GetScreenFromWindow(this);
@@ -522,7 +522,7 @@ namespace RenviLix
                     this.Height != currentWindowRect.Height)
                 {
                     // もし差異があった場合はアップデートする。
-                    flag = true;
+                    isNeedUpdate = true;
                 }
             }
             catch (Exception ex)
@@ -530,7 +530,7 @@ namespace RenviLix
                 Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
             }
 
-            return flag;
+            return isNeedUpdate;
         }
 
         #endregion
