@@ -68,7 +68,7 @@ namespace RenviLix
             /// <summary>
             /// How long each damage item stays, in milliseconds.
             /// </summary>
-            public double LifeTime = 10000;
+            public double LifeTime = lifeTime;
 
             public DestroyAnimation(AnimationTag_Action animationTag_Action, List<DestroyFrame> destroyFrames)
             {
@@ -229,7 +229,7 @@ namespace RenviLix
                 // here rather than in the constructor.
                 IntPtr hwnd = new WindowInteropHelper(this).Handle;
 
-                int exstyle = (int)WinApiHelper.GetWindowLong(hwnd, (int)WindowLongsFlags.GWL_EXSTYLE);
+                int exstyle = WinApiHelper.GetWindowLong(hwnd, (int)WindowLongsFlags.GWL_EXSTYLE);
                 // The flag is OR'ed into the existing extended style so the layered style that
                 // AllowsTransparency needs is kept. WS_EX_TRANSPARENT lets mouse input pass
                 // through to the windows below.
