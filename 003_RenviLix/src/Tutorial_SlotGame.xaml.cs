@@ -67,7 +67,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void StartGame()
@@ -82,7 +82,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -96,7 +96,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }
