@@ -60,7 +60,7 @@ namespace RenviLix {
         /// This is the frame delay currently used for moles and hit animations. Initialize_Game
         /// resets it to the default at the start of each round.
         /// </summary>
-        private int HitAnimation_Delay = 84;
+        private int HitAnimation_Delay = HitAnimation_Delay_Default;
         private int audioCount = 10;
 
         Tutorial_WhackAMole tutorial_WhackAMole;
