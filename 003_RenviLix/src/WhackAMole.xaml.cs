@@ -41,7 +41,7 @@ namespace RenviLix {
         private const int mole_change_time = 800;
         private const int Bonus_change_time = 1600;
         bool isMoneyTimeTriggered = false;
-        AnimationHandler_WAM AnimationHandler_SlotGame_Matrix;
+        AnimationHandler_WAM AnimationHandler_WAM_Matrix;
         private int SingleGameHitCounts = 0;
         private List<bool> bonusMoleList;
         private int bonusMoleList_Index;
@@ -60,7 +60,7 @@ namespace RenviLix {
         /// This is the frame delay currently used for moles and hit animations. Initialize_Game
         /// resets it to the default at the start of each round.
         /// </summary>
-        private int HitAnimation_Delay = 84;
+        private int HitAnimation_Delay = HitAnimation_Delay_Default;
         private int audioCount = 10;
 
         Tutorial_WhackAMole tutorial_WhackAMole;
@@ -73,8 +73,8 @@ namespace RenviLix {
         private const int HitAnimation_Delay_Default = 84;
         private const int HitAnimation_Delay_Min = 42;
         private const int HitAnimation_Delay_Decrease = 4;
-        System.Windows.Input.Cursor hammer_Default = null;
-        System.Windows.Input.Cursor hammer_Hit = null;
+        Cursor hammer_Default = null;
+        Cursor hammer_Hit = null;
         Animation_CombinedData CursorAnimationFrameList;
         #endregion Cursor
 
@@ -116,7 +116,7 @@ namespace RenviLix {
                 GetPlayBound();
                 //初始畫滑鼠鼠同時得到畫素大小
                 InitCursor();
-                AnimationHandler_SlotGame_Matrix = new AnimationHandler_WAM(AnimationLayer.Character_Matrix, mainWindowViewModel.AnimationLibraryHandler, matrixHelper);
+                AnimationHandler_WAM_Matrix = new AnimationHandler_WAM(AnimationLayer.Character_Matrix, mainWindowViewModel.AnimationLibraryHandler, matrixHelper);
 
                 // Setting IsChecked to true here raises Checked, which runs Mute_CheckedChanged.
                 // That writes the same value back to appConfig and applies SoundMute before any
@@ -134,8 +134,8 @@ namespace RenviLix {
 
                 // With the input method off, key presses such as Escape arrive as plain KeyDown
                 // events.
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, InputMethodState.Off);
+                InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "WAM_HammerStart", Path = "SFX_WhackAMole_Hammer Start.mp3", SupportPlayers = 1 });
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "SFX_UI_Click", Path = "SFX_UI_Click.mp3", SupportPlayers = 2 });
                 sounds_path.Add(new AudioPlayerSetting() { AudioName = "SFX_UI_Hover", Path = "SFX_UI_Hover.mp3", SupportPlayers = 2 });
@@ -352,7 +352,7 @@ namespace RenviLix {
                 windowStatus = MainWindow.tempMainWindow.ShowHideMainWindow(false, true, false);
                 mainWindowViewModel?.RecentMatrixDisplay.Add("WAM");
 
-                AnimationHandler_SlotGame_Matrix.StartPlay();
+                AnimationHandler_WAM_Matrix.StartPlay();
 
                 StartGame();
             } catch (Exception ex) {
@@ -394,7 +394,7 @@ namespace RenviLix {
                     try {
                         // Capture is released on every button-up, whether or not the game is
                         // running.
-                        Mouse.Capture((IInputElement)null);
+                        Mouse.Capture(null);
 
                         if ((Cursor_timer != null && !Cursor_timer.Enabled) && (playing_timer_NoUI != null && playing_timer_NoUI.Enabled)) {
                             this.Cursor = hammer_Default;
@@ -441,7 +441,7 @@ namespace RenviLix {
                     this.Activate();
                 }
                 Stop_Game();
-                AnimationHandler_SlotGame_Matrix.PlayAnimationFrameTimer.Stop();
+                AnimationHandler_WAM_Matrix.PlayAnimationFrameTimer.Stop();
                 ClearAllMole();
             } catch (Exception ex) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
@@ -476,8 +476,8 @@ namespace RenviLix {
 
                 CursorAnimationFrameList = null;
 
-                AnimationHandler_SlotGame_Matrix.Dispose();
-                AnimationHandler_SlotGame_Matrix = null;
+                AnimationHandler_WAM_Matrix.Dispose();
+                AnimationHandler_WAM_Matrix = null;
                 Animation_CombinedData_WAM_HammerDebut = null;
                 Animation_CombinedData_WAM_HammerLeave = null;
                 Animation_CombinedData_WAM_HammerHit = null;
@@ -504,7 +504,7 @@ namespace RenviLix {
                             // The mole's tag is read before its animation data is replaced by the
                             // hit animation, and that tag is what UpdateScore scores: a normal or
                             // a bonus mole.
-                            var didHitcorrctly = clickUc.AnimationTag;
+                            var hitMoleTag = clickUc.AnimationTag;
                             clickUc.Stop();
                             // Turning off hit testing means a mole can be scored only once, and
                             // later clicks fall through to the window's miss handling.
@@ -512,7 +512,7 @@ namespace RenviLix {
                             clickUc.AnimationData = GetAnimation(AnimationTag_Action.WAM_OMNIHit);
                             clickUc.frameDelay = HitAnimation_Delay;
 
-                            UpdateScore(didHitcorrctly);
+                            UpdateScore(hitMoleTag);
 
                             clickUc.Restart();
 
@@ -623,8 +623,8 @@ namespace RenviLix {
                 // The number of bonus ticks that fit in one round: floor(20000 / 1600) = 12. Each
                 // bonus tick uses one entry of bonusMoleList, and only entries that are true spawn
                 // a bonus mole.
-                int randomNumber = (int)Math.Floor((double)TotalPalyTime / Bonus_change_time);
-                bonusMoleList = MathExtension.GenerateRandomBoolList(Desire_Bonus_Mole_Count, randomNumber);
+                int bonusTickCount = (int)Math.Floor((double)TotalPalyTime / Bonus_change_time);
+                bonusMoleList = MathExtension.GenerateRandomBoolList(Desire_Bonus_Mole_Count, bonusTickCount);
 
                 SoundPlay("WAM_HammerStart");
             } catch (Exception ex) {
@@ -648,18 +648,18 @@ namespace RenviLix {
                 AchievementHelper.UserRecord.UpdateScoreBoard(UserScoreRecord_Tag.WAM_ScoreBoard, Player_Score, 5);
                 TotalScoreTitleDisplay.Text = Player_Score.ToString();
                 int count = 0;
-                foreach (int i in AchievementHelper.UserRecord.ScoreBoard[UserScoreRecord_Tag.WAM_ScoreBoard]) {
+                foreach (int score in AchievementHelper.UserRecord.ScoreBoard[UserScoreRecord_Tag.WAM_ScoreBoard]) {
                     switch (count) {
                         case 0:
-                            Score_1.Text = i.ToString(); break;
+                            Score_1.Text = score.ToString(); break;
                         case 1:
-                            Score_2.Text = i.ToString(); break;
+                            Score_2.Text = score.ToString(); break;
                         case 2:
-                            Score_3.Text = i.ToString(); break;
+                            Score_3.Text = score.ToString(); break;
                         case 3:
-                            Score_4.Text = i.ToString(); break;
+                            Score_4.Text = score.ToString(); break;
                         case 4:
-                            Score_5.Text = i.ToString(); break;
+                            Score_5.Text = score.ToString(); break;
                         default: break;
                     }
                     count++;
@@ -699,10 +699,9 @@ namespace RenviLix {
         /// <param name="animation_FrameDelay"></param>
         private void Generate_Mole(AnimationTag_Action moleType, int animation_FrameDelay = 0) {
             try {
-                AnimationTag_Action tempActionType = moleType;
                 Size animationSizeMiddle = new Size(200, 200);
                 // Moles are 200×200 and are placed at random.
-                AnimationUserControl A_UC = GetAnimationUserControl(animationSizeMiddle, GetAnimation(tempActionType), GetRandomPosition(animationSizeMiddle), false);
+                AnimationUserControl A_UC = GetAnimationUserControl(animationSizeMiddle, GetAnimation(moleType), GetRandomPosition(animationSizeMiddle), false);
                 if (animation_FrameDelay > 0) {
                     A_UC.frameDelay = animation_FrameDelay;
                 }
@@ -711,7 +710,7 @@ namespace RenviLix {
                 A_UC.Start();
                 SoundPlay("WAM_OMNIAppear");
                 SoundPlay("WAM_Background");
-                UpdateTotalScore(tempActionType);
+                UpdateTotalScore(moleType);
             } catch (Exception e) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
             }
@@ -792,11 +791,11 @@ namespace RenviLix {
             int changeNumber = moneyTime_DefaultNumber;
             try {
                 var screenRect = DpiHelper.GetScreenRectFromScreenInfo(MainWindowViewModel.currentScreen);
-                double rate = ((double)screenRect.Height * (double)screenRect.Width) / (double)baseWindowArea;
+                double rate = (screenRect.Height * screenRect.Width) / baseWindowArea;
                 // The base count is scaled by screen area relative to baseWindowArea, then by 0.8,
                 // and capped at 80. A 1920×1080 screen gives a rate of 2.25, so floor(20 × 2.25 ×
                 // 0.8) = 36. If the screen query throws, the default of 20 is returned.
-                changeNumber = Math.Min((int)Math.Floor((double)changeNumber * rate * 0.8), moneyTime_MaxNumber);
+                changeNumber = Math.Min((int)Math.Floor(changeNumber * rate * 0.8), moneyTime_MaxNumber);
             } catch (Exception e) {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
             }
