@@ -1706,7 +1706,7 @@ namespace RenviLix
                         AnimationHandler_Background.PlayAnimationFrameTimer.Stop();
                         // Holds the simple-mode frames before SimpleModeUI replaces them with a
                         // single empty placeholder frame.
-                        var temp1 = AnimationHandler_SimpleMode.SelectedAnimationFrame;
+                        var simpleModeFrames = AnimationHandler_SimpleMode.SelectedAnimationFrame;
                         // With simple mode supported, SimpleModeUI sets the character layer's
                         // maximum size to zero. The window size then comes only from the other
                         // layers.
@@ -1717,7 +1717,7 @@ namespace RenviLix
                         // AnimationFrameList that owned it is disposed as well. The copies keep
                         // the last image visible after its source is released.
                         ObservableCollection<AnimationFrame> tempFrame = new ObservableCollection<AnimationFrame>();
-                        temp1.ToList().ForEach(_frame =>
+                        simpleModeFrames.ToList().ForEach(_frame =>
                         {
                             tempFrame.Add(_frame.Clone());
                             _frame.Dispose();
@@ -2762,18 +2762,18 @@ namespace RenviLix
         /// </summary>
         public bool SimpleModeOnOff(bool isSetToSimpleMode, bool isSetProperty, bool isPlayAnimation)
         {
-            bool flag = false;
+            bool isSwitchStarted = false;
             try
             {
                 if (isMouseDoubleClicking)
                 {
                     Logger.WriteLog((int)LogLevel.MyUILogic, "isMouseDoubleClicking");
-                    return flag;
+                    return isSwitchStarted;
                 }
                 if (isProcessing_SimpleMode_Info)
                 {
                     Logger.WriteLog((int)LogLevel.MyUILogic, "isProcessing_SimpleMode_Info");
-                    return flag;
+                    return isSwitchStarted;
                 }
 
                 // isSimpleMode is set before the switch begins. MouseDoubleClick may set it back
@@ -2783,7 +2783,7 @@ namespace RenviLix
                     isSimpleMode = isSetToSimpleMode;
                 }
                 MouseDoubleClick(isSetToSimpleMode, isPlayAnimation);
-                flag = true;
+                isSwitchStarted = true;
 
             }
             catch (Exception ex)
@@ -2791,7 +2791,7 @@ namespace RenviLix
                 Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
             }
 
-            return flag;
+            return isSwitchStarted;
         }
 
         public void SetSubWindowToForeground(bool isTopmost)
@@ -2839,20 +2839,20 @@ namespace RenviLix
                 AnimationTag_Action animationTag_Action = AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action;
                 Animation_CombinedData Animation_Character_CombinedData = new Animation_CombinedData();
                 EventParameter Animation_Character_Data = Animation_Character_CombinedData.Event_Parameter;
-                AnimationGroup group1 = Animation_Character_Data.AnimationGroupParameter;
-                group1.Layer = AnimationLayer.Character;
+                AnimationGroup characterGroup = Animation_Character_Data.AnimationGroupParameter;
+                characterGroup.Layer = AnimationLayer.Character;
                 Animation_CombinedData Animation_Character_MatrixCombinedData = new Animation_CombinedData();
                 EventParameter Animation_Character_MatrixData = Animation_Character_MatrixCombinedData.Event_Parameter;
-                AnimationGroup group2 = Animation_Character_MatrixData.AnimationGroupParameter;
-                group2.Layer = AnimationLayer.Character_Matrix;
+                AnimationGroup matrixGroup = Animation_Character_MatrixData.AnimationGroupParameter;
+                matrixGroup.Layer = AnimationLayer.Character_Matrix;
                 switch (newAnimationType)
                 {
                     case AnimationTag_CurrentPosture.Stand:
                         {
                             {
                                 moveHelper.StopMove();
-                                group1.Character_Action = AnimationTag_Action.Stand;
-                                group2.Character_Action = AnimationTag_Action.Stand;
+                                characterGroup.Character_Action = AnimationTag_Action.Stand;
+                                matrixGroup.Character_Action = AnimationTag_Action.Stand;
                                 newAnimationType = AnimationTag_CurrentPosture.Stand;
                                 // Stand is forced immediately only when the current action belongs
                                 // to the walk-around set. Any other running action is left to
