@@ -909,7 +909,7 @@ namespace RenviLix
                         if (System.IO.Directory.Exists(Path.Combine(AppInfo.BaseDir , "Customize")))
                         {
                             playWindow = new PlayWindow();
-                            playWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                            playWindow.Owner = MainWindow.tempMainWindow;
                             Task.Run(() =>
                             {
                                 try
@@ -1176,7 +1176,7 @@ namespace RenviLix
                 if (DateTime.Now.Date > appConfig.OpenDays_TimeStamp.Date)
                 {
                     AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.OMNI_OpenDays, 1);
-                    AchievementHelper.UserRecord.SaveItem(UserUsageRecord_Tag.OMNI_LastLaunchDate, (long)DataCollectionHelper.GetCurrentTime());
+                    AchievementHelper.UserRecord.SaveItem(UserUsageRecord_Tag.OMNI_LastLaunchDate, DataCollectionHelper.GetCurrentTime());
                     appConfig.OpenDays_TimeStamp = DateTime.Now;
                 }
             }
@@ -1443,7 +1443,7 @@ namespace RenviLix
                             }
                             if (!animationDebugWindow.IsVisible)
                             {
-                                animationDebugWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                animationDebugWindow.Owner = MainWindow.tempMainWindow;
                                 animationDebugWindow.Show();
                             }
                         }
@@ -1454,7 +1454,7 @@ namespace RenviLix
                             if (introWindow == null || !introWindow.IsVisible)
                             {
                                 introWindow = new IntroWindow();
-                                introWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                introWindow.Owner = MainWindow.tempMainWindow;
                                 if (introWindow.ShowDialog() == false)
                                 {
                                     Task.Run(() =>
@@ -1493,7 +1493,7 @@ namespace RenviLix
                             }
                             if (!dialogBlockWindow.IsVisible)
                             {
-                                dialogBlockWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                dialogBlockWindow.Owner = MainWindow.tempMainWindow;
                                 dialogBlockWindow.Show();
                             }
                         }
@@ -1502,7 +1502,7 @@ namespace RenviLix
                         if (RegistryHelper.isDebugMode)
                         {
                             NoteWindow noteWindow = new NoteWindow();
-                            noteWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                            noteWindow.Owner = MainWindow.tempMainWindow;
                             noteWindow.Show();
                         }
                         return;
@@ -1874,7 +1874,7 @@ namespace RenviLix
                             if (playWindow == null)
                             {
                                 playWindow = new PlayWindow();
-                                playWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                playWindow.Owner = MainWindow.tempMainWindow;
                                 playWindow.Show();
                             }
                             else
@@ -1901,7 +1901,7 @@ namespace RenviLix
                         break;
                     case "TestWindow_Entrance":
                         TestWindow_Entrance testWindow_Entrance = new TestWindow_Entrance();
-                        testWindow_Entrance.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                        testWindow_Entrance.Owner = MainWindow.tempMainWindow;
                         testWindow_Entrance.Show();
                         break;
                 }
@@ -2099,7 +2099,7 @@ namespace RenviLix
                 jObject["WinEvent"] = e.WinEvent;
                 Logger.WriteLog((int)LogLevel.Foreground, "{0}", jObject.ToString(Formatting.None));
 
-                IntPtr hmonitor = DpiHelper.GethmonitorFromScreen((Screen)currentScreen.screen);
+                IntPtr hmonitor = DpiHelper.GethmonitorFromScreen(currentScreen.screen);
                 Logger.WriteLog((int)LogLevel.Foreground, "Current monitor hmonitor : {0}", hmonitor);
                 // Only a full-screen window on the mascot's own monitor hides it, and only when
                 // the mascot is topmost and not hidden by the user. Full-screen windows on other
@@ -2424,7 +2424,7 @@ namespace RenviLix
                             if (dialogBlockWindow == null)
                             {
                                 dialogBlockWindow = new DialogBlockWindow(Scale);
-                                dialogBlockWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                dialogBlockWindow.Owner = MainWindow.tempMainWindow;
                                 dialogBlockWindow.Show();
                             }
                             dialogBlockWindow.UpdateText(e.DialogContentItem.ContentList.FirstOrDefault(x => x.StartFrame == e.FrameCounter));
@@ -3036,14 +3036,14 @@ namespace RenviLix
                             // minimised.
                             if (slotGame == null)
                             {
-                                slotGame = new SlotGame((System.Windows.Window)MainWindow.tempMainWindow);
-                                slotGame.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                slotGame = new SlotGame(MainWindow.tempMainWindow);
+                                slotGame.Owner = MainWindow.tempMainWindow;
                                 slotGame.Closed += MiniGameClosed;
                                 slotGame.Game_Activated += MiniGameActivated;
                                 if (appConfig.isFirstOpenSlotGame)
                                 {
                                     Tutorial_SlotGame tutorial_SlotGame = new Tutorial_SlotGame(slotGame);
-                                    tutorial_SlotGame.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_SlotGame.Owner = MainWindow.tempMainWindow;
                                     tutorial_SlotGame.Closed += MiniGameClosed;
                                     // The first-open flag is written straight to appConfig and
                                     // cleared only when the modal tutorial returns false. The
@@ -3071,15 +3071,15 @@ namespace RenviLix
                         {
                             if (shootingPlane == null)
                             {
-                                shootingPlane = new ShootingPlane((System.Windows.Window)MainWindow.tempMainWindow);
-                                shootingPlane.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                shootingPlane = new ShootingPlane(MainWindow.tempMainWindow);
+                                shootingPlane.Owner = MainWindow.tempMainWindow;
                                 shootingPlane.Closed += MiniGameClosed;
                                 shootingPlane.Game_Activated += MiniGameActivated;
 
                                 if (appConfig.isFirstOpenShootingPlane)
                                 {
                                     Tutorial_PlaneShooting tutorial_PlaneShooting = new Tutorial_PlaneShooting(shootingPlane);
-                                    tutorial_PlaneShooting.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_PlaneShooting.Owner = MainWindow.tempMainWindow;
                                     tutorial_PlaneShooting.Closed += MiniGameClosed;
                                     if (tutorial_PlaneShooting.ShowDialog() == false)
                                     {
@@ -3101,15 +3101,15 @@ namespace RenviLix
                         {
                             if (whackAMole == null)
                             {
-                                whackAMole = new WhackAMole((System.Windows.Window)MainWindow.tempMainWindow);
-                                whackAMole.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                whackAMole = new WhackAMole(MainWindow.tempMainWindow);
+                                whackAMole.Owner = MainWindow.tempMainWindow;
                                 whackAMole.Closed += MiniGameClosed;
                                 whackAMole.Game_Activated += MiniGameActivated;
 
                                 if (appConfig.isFirstOpenWAM)
                                 {
                                     Tutorial_WhackAMole tutorial_WhackAMole = new Tutorial_WhackAMole();
-                                    tutorial_WhackAMole.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_WhackAMole.Owner = MainWindow.tempMainWindow;
                                     tutorial_WhackAMole.Closed += MiniGameClosed;
                                     // Earlier start-button handlers are removed before this one is
                                     // added, so the button only shows this game.
