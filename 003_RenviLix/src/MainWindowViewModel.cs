@@ -566,7 +566,7 @@ namespace RenviLix
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                        Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
                     }
                 }
             }
@@ -1034,11 +1034,11 @@ namespace RenviLix
             {
                 // The matrix disappear animation is started but not awaited. Closing waits only
                 // for the character's one-shot, and returns false only if an exception is caught.
-                EventParameter Animation_Matrix_Disappear = new EventParameter() { Level=500, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Disappear) };
+                EventParameter Animation_Matrix_Disappear = new EventParameter() { Level = AppInfo.AnimationLevel_5, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Disappear) };
                 AnimationHandler_Character_Matrix.UpdateAnimationImmediately(Animation_Matrix_Disappear, false);
                 AnimationHandler_Character_Matrix.PlayAnimationFrameTimer.Start();
 
-                EventParameter Animation_Character_Disappear = new EventParameter() { Level = 500, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Disappear) };
+                EventParameter Animation_Character_Disappear = new EventParameter() { Level = AppInfo.AnimationLevel_5, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Disappear) };
                 await AnimationHandler_Character.PlayOnce(Animation_Character_Disappear);
             }
             catch (Exception ex)
@@ -1063,14 +1063,14 @@ namespace RenviLix
                     EventParameter eventParameter = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.FullPower),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 60000,
                         ExpireTime = DateTime.Now.AddMinutes(1),
                     };
                     EventParameter eventParameterMatrix = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.FullPower),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 60000,
                         ExpireTime = DateTime.Now.AddMinutes(1),
                     };
@@ -1128,14 +1128,14 @@ namespace RenviLix
                     EventParameter eventParameter = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Charging),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 5000,
                         ExpireTime = DateTime.Now.AddSeconds(5),
                     };
                     EventParameter eventParameterMatrix = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Charging),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 5000,
                         ExpireTime = DateTime.Now.AddSeconds(5),
                     };
@@ -1157,14 +1157,14 @@ namespace RenviLix
                 EventParameter eventParameter = new EventParameter()
                 {
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.OClock),
-                    Level = 200,
+                    Level = AppInfo.AnimationLevel_2,
                     TimeOut = 60000,
                     ExpireTime = DateTime.Now.AddMinutes(1),
                 };
                 EventParameter eventParameterMatrix = new EventParameter()
                 {
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.OClock),
-                    Level = 200,
+                    Level = AppInfo.AnimationLevel_2,
                     TimeOut = 60000,
                     ExpireTime = DateTime.Now.AddMinutes(1),
                 };
@@ -1341,7 +1341,7 @@ namespace RenviLix
                 };
                 EventParameter Animation_Character_MatrixData = new EventParameter()
                 {
-                    Level = 300,
+                    Level = AppInfo.AnimationLevel_3,
                     TimeOut = Count,
                     ExpireTime = DateTime.Now.AddMilliseconds(Count),
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix),
@@ -1682,7 +1682,7 @@ namespace RenviLix
                             // one-shots, so the second animation plays in the smaller, centred
                             // window.
                             UpdateWindowMaxSize(Scale_SimpleMode, true, true);
-                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode, new System.Drawing.Size((int)(300 * Scale_SimpleMode), (int)(300 * Scale_SimpleMode)));
+                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode, new System.Drawing.Size((int)(AppInfo.DefaultWidth * Scale_SimpleMode), (int)(AppInfo.DefaultHeight * Scale_SimpleMode)));
                         }
                         else
                         {
@@ -1748,7 +1748,7 @@ namespace RenviLix
                             Animation_SimpleMode_Data = AnimationLibraryHandler.GetAnimation_Combined(new Animation_CombinedData(Animation_SimpleMode));
                             Animation_Character_CombinedData = AnimationLibraryHandler.GetAnimation_Combined(new Animation_CombinedData(Animation_Character_Data));
 
-                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode_Data, new System.Drawing.Size((int)(300 * Scale_SimpleMode), (int)(300 * Scale_SimpleMode)));
+                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode_Data, new System.Drawing.Size((int)(AppInfo.DefaultWidth * Scale_SimpleMode), (int)(AppInfo.DefaultHeight * Scale_SimpleMode)));
                             // The character layer gets its default maximum size back before the
                             // resize, so the window is at full size again before the character's
                             // one-shot plays.
