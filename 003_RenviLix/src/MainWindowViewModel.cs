@@ -906,7 +906,7 @@ namespace RenviLix
                         // In debug mode with a Customize folder, the play window is shown and
                         // hidden right away on the dispatcher, so the window exists and later
                         // toggles only change its visibility.
-                        if (System.IO.Directory.Exists(Path.Combine(AppInfo.BaseDir , "Customize")))
+                        if (Directory.Exists(Path.Combine(AppInfo.BaseDir , "Customize")))
                         {
                             playWindow = new PlayWindow();
                             playWindow.Owner = MainWindow.tempMainWindow;
@@ -1028,7 +1028,7 @@ namespace RenviLix
             }
         }
 
-        public async Task<bool> Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        public async Task<bool> Window_Closing(object sender, CancelEventArgs e)
         {
             try
             {
@@ -1653,7 +1653,7 @@ namespace RenviLix
                 if (SetToSimpleMode)
                     originalSize = GetWindowMaxSize();
                 else
-                    originalSize = System.Windows.Size.Empty;
+                    originalSize = Size.Empty;
 
                 EventParameter Animation_Character_Data = new EventParameter()
                 {
@@ -1869,7 +1869,7 @@ namespace RenviLix
                     case "PlayWindow":
                         // The play window opens only in debug mode with a Customize folder. After
                         // that, each signal toggles its visibility.
-                        if (RegistryHelper.isDebugMode && System.IO.Directory.Exists(System.IO.Path.Combine(AppInfo.BaseDir, "Customize")))
+                        if (RegistryHelper.isDebugMode && Directory.Exists(Path.Combine(AppInfo.BaseDir, "Customize")))
                         {
                             if (playWindow == null)
                             {
@@ -2380,7 +2380,7 @@ namespace RenviLix
                     {
                         if (destructibleWindow != null)
                         {
-                            destructibleWindow.UpdateWindow(new System.Windows.Rect(Windows_Left, Windows_Top, Windows_Width, Windows_Height), currentScreen, e.AnimationTag_Action, e.FrameCounter, Scale);
+                            destructibleWindow.UpdateWindow(new Rect(Windows_Left, Windows_Top, Windows_Width, Windows_Height), currentScreen, e.AnimationTag_Action, e.FrameCounter, Scale);
                         }
                     });
                 }
@@ -2484,7 +2484,7 @@ namespace RenviLix
                     {
                         // Each time a whack-a-mole or destroy action starts, the window jumps to a
                         // random position on the current screen.
-                        Point point = MathExtension.GetRandomPosition(new System.Windows.Size(Windows_Width, Windows_Height), currentScreen);
+                        Point point = MathExtension.GetRandomPosition(new Size(Windows_Width, Windows_Height), currentScreen);
                         Windows_Left = point.X;
                         Windows_Top = point.Y;
                     }
@@ -2604,9 +2604,9 @@ namespace RenviLix
         /// Returns the largest unscaled width and height over AnimationHandlerList. It returns 0 x
         /// 0 if the list is empty or an exception is caught.
         /// </summary>
-        public System.Windows.Size GetWindowMaxSize()
+        public Size GetWindowMaxSize()
         {
-            System.Windows.Size size = new System.Windows.Size();
+            Size size = new Size();
             try
             {
                 foreach (AnimationHandler_Main animationHandler in AnimationHandlerList)
@@ -3063,7 +3063,7 @@ namespace RenviLix
                             }
                             else
                             {
-                                if (slotGame.WindowState == System.Windows.WindowState.Minimized) { slotGame.WindowState = System.Windows.WindowState.Normal; }
+                                if (slotGame.WindowState == WindowState.Minimized) { slotGame.WindowState = WindowState.Normal; }
                             }
                         }
                         break;
@@ -3093,7 +3093,7 @@ namespace RenviLix
                             }
                             else
                             {
-                                if (shootingPlane.WindowState == System.Windows.WindowState.Minimized) { shootingPlane.WindowState = System.Windows.WindowState.Normal; }
+                                if (shootingPlane.WindowState == WindowState.Minimized) { shootingPlane.WindowState = WindowState.Normal; }
                             }
                         }
                         break;
