@@ -3158,11 +3158,11 @@ namespace RenviLix
                 // The first roll is made once, outside the loop. At 50 or below all five queued
                 // steps are graffiti. Above 50, each step is then a coin flip between the big and
                 // the small hammer.
-                int offset = MathExtension.GetRandomValue(0, 100);
+                int firstRoll = MathExtension.GetRandomValue(0, 100);
 
                 for (int i = 1; i <= 5; i++)
                 {
-                    if (offset <= 50)
+                    if (firstRoll <= 50)
                     {
                         AnimationHandler_Character.AnimationLibraryHandler.AddAnimationToQueue(AnimationLayer.Character, Parameter.EventAnimation_DestroyMode_DestroyMode_Graffiti);
                         AnimationHandler_Character_Matrix.AnimationLibraryHandler.AddAnimationToQueue(AnimationLayer.Character_Matrix, Parameter.EventAnimation_DestroyMode_DestroyMode_Graffiti_Matrix);
