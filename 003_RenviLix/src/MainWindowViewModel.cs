@@ -566,7 +566,7 @@ namespace RenviLix
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                        Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
                     }
                 }
             }
@@ -906,10 +906,10 @@ namespace RenviLix
                         // In debug mode with a Customize folder, the play window is shown and
                         // hidden right away on the dispatcher, so the window exists and later
                         // toggles only change its visibility.
-                        if (System.IO.Directory.Exists(Path.Combine(AppInfo.BaseDir , "Customize")))
+                        if (Directory.Exists(Path.Combine(AppInfo.BaseDir , "Customize")))
                         {
                             playWindow = new PlayWindow();
-                            playWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                            playWindow.Owner = MainWindow.tempMainWindow;
                             Task.Run(() =>
                             {
                                 try
@@ -1028,17 +1028,17 @@ namespace RenviLix
             }
         }
 
-        public async Task<bool> Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        public async Task<bool> Window_Closing(object sender, CancelEventArgs e)
         {
             try
             {
                 // The matrix disappear animation is started but not awaited. Closing waits only
                 // for the character's one-shot, and returns false only if an exception is caught.
-                EventParameter Animation_Matrix_Disappear = new EventParameter() { Level=500, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Disappear) };
+                EventParameter Animation_Matrix_Disappear = new EventParameter() { Level = AppInfo.AnimationLevel_5, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Disappear) };
                 AnimationHandler_Character_Matrix.UpdateAnimationImmediately(Animation_Matrix_Disappear, false);
                 AnimationHandler_Character_Matrix.PlayAnimationFrameTimer.Start();
 
-                EventParameter Animation_Character_Disappear = new EventParameter() { Level = 500, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Disappear) };
+                EventParameter Animation_Character_Disappear = new EventParameter() { Level = AppInfo.AnimationLevel_5, AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Disappear) };
                 await AnimationHandler_Character.PlayOnce(Animation_Character_Disappear);
             }
             catch (Exception ex)
@@ -1063,14 +1063,14 @@ namespace RenviLix
                     EventParameter eventParameter = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.FullPower),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 60000,
                         ExpireTime = DateTime.Now.AddMinutes(1),
                     };
                     EventParameter eventParameterMatrix = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.FullPower),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 60000,
                         ExpireTime = DateTime.Now.AddMinutes(1),
                     };
@@ -1128,14 +1128,14 @@ namespace RenviLix
                     EventParameter eventParameter = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Charging),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 5000,
                         ExpireTime = DateTime.Now.AddSeconds(5),
                     };
                     EventParameter eventParameterMatrix = new EventParameter()
                     {
                         AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.Charging),
-                        Level = 200,
+                        Level = AppInfo.AnimationLevel_2,
                         TimeOut = 5000,
                         ExpireTime = DateTime.Now.AddSeconds(5),
                     };
@@ -1157,14 +1157,14 @@ namespace RenviLix
                 EventParameter eventParameter = new EventParameter()
                 {
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.OClock),
-                    Level = 200,
+                    Level = AppInfo.AnimationLevel_2,
                     TimeOut = 60000,
                     ExpireTime = DateTime.Now.AddMinutes(1),
                 };
                 EventParameter eventParameterMatrix = new EventParameter()
                 {
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix, AnimationTag_Action.OClock),
-                    Level = 200,
+                    Level = AppInfo.AnimationLevel_2,
                     TimeOut = 60000,
                     ExpireTime = DateTime.Now.AddMinutes(1),
                 };
@@ -1176,7 +1176,7 @@ namespace RenviLix
                 if (DateTime.Now.Date > appConfig.OpenDays_TimeStamp.Date)
                 {
                     AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.OMNI_OpenDays, 1);
-                    AchievementHelper.UserRecord.SaveItem(UserUsageRecord_Tag.OMNI_LastLaunchDate, (long)DataCollectionHelper.GetCurrentTime());
+                    AchievementHelper.UserRecord.SaveItem(UserUsageRecord_Tag.OMNI_LastLaunchDate, DataCollectionHelper.GetCurrentTime());
                     appConfig.OpenDays_TimeStamp = DateTime.Now;
                 }
             }
@@ -1341,7 +1341,7 @@ namespace RenviLix
                 };
                 EventParameter Animation_Character_MatrixData = new EventParameter()
                 {
-                    Level = 300,
+                    Level = AppInfo.AnimationLevel_3,
                     TimeOut = Count,
                     ExpireTime = DateTime.Now.AddMilliseconds(Count),
                     AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character_Matrix),
@@ -1443,7 +1443,7 @@ namespace RenviLix
                             }
                             if (!animationDebugWindow.IsVisible)
                             {
-                                animationDebugWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                animationDebugWindow.Owner = MainWindow.tempMainWindow;
                                 animationDebugWindow.Show();
                             }
                         }
@@ -1454,7 +1454,7 @@ namespace RenviLix
                             if (introWindow == null || !introWindow.IsVisible)
                             {
                                 introWindow = new IntroWindow();
-                                introWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                introWindow.Owner = MainWindow.tempMainWindow;
                                 if (introWindow.ShowDialog() == false)
                                 {
                                     Task.Run(() =>
@@ -1493,7 +1493,7 @@ namespace RenviLix
                             }
                             if (!dialogBlockWindow.IsVisible)
                             {
-                                dialogBlockWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                dialogBlockWindow.Owner = MainWindow.tempMainWindow;
                                 dialogBlockWindow.Show();
                             }
                         }
@@ -1502,7 +1502,7 @@ namespace RenviLix
                         if (RegistryHelper.isDebugMode)
                         {
                             NoteWindow noteWindow = new NoteWindow();
-                            noteWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                            noteWindow.Owner = MainWindow.tempMainWindow;
                             noteWindow.Show();
                         }
                         return;
@@ -1653,7 +1653,7 @@ namespace RenviLix
                 if (SetToSimpleMode)
                     originalSize = GetWindowMaxSize();
                 else
-                    originalSize = System.Windows.Size.Empty;
+                    originalSize = Size.Empty;
 
                 EventParameter Animation_Character_Data = new EventParameter()
                 {
@@ -1682,7 +1682,7 @@ namespace RenviLix
                             // one-shots, so the second animation plays in the smaller, centred
                             // window.
                             UpdateWindowMaxSize(Scale_SimpleMode, true, true);
-                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode, new System.Drawing.Size((int)(300 * Scale_SimpleMode), (int)(300 * Scale_SimpleMode)));
+                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode, new System.Drawing.Size((int)(AppInfo.DefaultWidth * Scale_SimpleMode), (int)(AppInfo.DefaultHeight * Scale_SimpleMode)));
                         }
                         else
                         {
@@ -1706,7 +1706,7 @@ namespace RenviLix
                         AnimationHandler_Background.PlayAnimationFrameTimer.Stop();
                         // Holds the simple-mode frames before SimpleModeUI replaces them with a
                         // single empty placeholder frame.
-                        var temp1 = AnimationHandler_SimpleMode.SelectedAnimationFrame;
+                        var simpleModeFrames = AnimationHandler_SimpleMode.SelectedAnimationFrame;
                         // With simple mode supported, SimpleModeUI sets the character layer's
                         // maximum size to zero. The window size then comes only from the other
                         // layers.
@@ -1717,7 +1717,7 @@ namespace RenviLix
                         // AnimationFrameList that owned it is disposed as well. The copies keep
                         // the last image visible after its source is released.
                         ObservableCollection<AnimationFrame> tempFrame = new ObservableCollection<AnimationFrame>();
-                        temp1.ToList().ForEach(_frame =>
+                        simpleModeFrames.ToList().ForEach(_frame =>
                         {
                             tempFrame.Add(_frame.Clone());
                             _frame.Dispose();
@@ -1748,7 +1748,7 @@ namespace RenviLix
                             Animation_SimpleMode_Data = AnimationLibraryHandler.GetAnimation_Combined(new Animation_CombinedData(Animation_SimpleMode));
                             Animation_Character_CombinedData = AnimationLibraryHandler.GetAnimation_Combined(new Animation_CombinedData(Animation_Character_Data));
 
-                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode_Data, new System.Drawing.Size((int)(300 * Scale_SimpleMode), (int)(300 * Scale_SimpleMode)));
+                            await AnimationHandler_SimpleMode.PlayOnce(Animation_SimpleMode_Data, new System.Drawing.Size((int)(AppInfo.DefaultWidth * Scale_SimpleMode), (int)(AppInfo.DefaultHeight * Scale_SimpleMode)));
                             // The character layer gets its default maximum size back before the
                             // resize, so the window is at full size again before the character's
                             // one-shot plays.
@@ -1869,12 +1869,12 @@ namespace RenviLix
                     case "PlayWindow":
                         // The play window opens only in debug mode with a Customize folder. After
                         // that, each signal toggles its visibility.
-                        if (RegistryHelper.isDebugMode && System.IO.Directory.Exists(System.IO.Path.Combine(AppInfo.BaseDir, "Customize")))
+                        if (RegistryHelper.isDebugMode && Directory.Exists(Path.Combine(AppInfo.BaseDir, "Customize")))
                         {
                             if (playWindow == null)
                             {
                                 playWindow = new PlayWindow();
-                                playWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                playWindow.Owner = MainWindow.tempMainWindow;
                                 playWindow.Show();
                             }
                             else
@@ -1901,7 +1901,7 @@ namespace RenviLix
                         break;
                     case "TestWindow_Entrance":
                         TestWindow_Entrance testWindow_Entrance = new TestWindow_Entrance();
-                        testWindow_Entrance.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                        testWindow_Entrance.Owner = MainWindow.tempMainWindow;
                         testWindow_Entrance.Show();
                         break;
                 }
@@ -2099,7 +2099,7 @@ namespace RenviLix
                 jObject["WinEvent"] = e.WinEvent;
                 Logger.WriteLog((int)LogLevel.Foreground, "{0}", jObject.ToString(Formatting.None));
 
-                IntPtr hmonitor = DpiHelper.GethmonitorFromScreen((Screen)currentScreen.screen);
+                IntPtr hmonitor = DpiHelper.GethmonitorFromScreen(currentScreen.screen);
                 Logger.WriteLog((int)LogLevel.Foreground, "Current monitor hmonitor : {0}", hmonitor);
                 // Only a full-screen window on the mascot's own monitor hides it, and only when
                 // the mascot is topmost and not hidden by the user. Full-screen windows on other
@@ -2380,7 +2380,7 @@ namespace RenviLix
                     {
                         if (destructibleWindow != null)
                         {
-                            destructibleWindow.UpdateWindow(new System.Windows.Rect(Windows_Left, Windows_Top, Windows_Width, Windows_Height), currentScreen, e.AnimationTag_Action, e.FrameCounter, Scale);
+                            destructibleWindow.UpdateWindow(new Rect(Windows_Left, Windows_Top, Windows_Width, Windows_Height), currentScreen, e.AnimationTag_Action, e.FrameCounter, Scale);
                         }
                     });
                 }
@@ -2424,7 +2424,7 @@ namespace RenviLix
                             if (dialogBlockWindow == null)
                             {
                                 dialogBlockWindow = new DialogBlockWindow(Scale);
-                                dialogBlockWindow.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                dialogBlockWindow.Owner = MainWindow.tempMainWindow;
                                 dialogBlockWindow.Show();
                             }
                             dialogBlockWindow.UpdateText(e.DialogContentItem.ContentList.FirstOrDefault(x => x.StartFrame == e.FrameCounter));
@@ -2484,7 +2484,7 @@ namespace RenviLix
                     {
                         // Each time a whack-a-mole or destroy action starts, the window jumps to a
                         // random position on the current screen.
-                        Point point = MathExtension.GetRandomPosition(new System.Windows.Size(Windows_Width, Windows_Height), currentScreen);
+                        Point point = MathExtension.GetRandomPosition(new Size(Windows_Width, Windows_Height), currentScreen);
                         Windows_Left = point.X;
                         Windows_Top = point.Y;
                     }
@@ -2604,9 +2604,9 @@ namespace RenviLix
         /// Returns the largest unscaled width and height over AnimationHandlerList. It returns 0 x
         /// 0 if the list is empty or an exception is caught.
         /// </summary>
-        public System.Windows.Size GetWindowMaxSize()
+        public Size GetWindowMaxSize()
         {
-            System.Windows.Size size = new System.Windows.Size();
+            Size size = new Size();
             try
             {
                 foreach (AnimationHandler_Main animationHandler in AnimationHandlerList)
@@ -2762,18 +2762,18 @@ namespace RenviLix
         /// </summary>
         public bool SimpleModeOnOff(bool isSetToSimpleMode, bool isSetProperty, bool isPlayAnimation)
         {
-            bool flag = false;
+            bool isSwitchStarted = false;
             try
             {
                 if (isMouseDoubleClicking)
                 {
                     Logger.WriteLog((int)LogLevel.MyUILogic, "isMouseDoubleClicking");
-                    return flag;
+                    return isSwitchStarted;
                 }
                 if (isProcessing_SimpleMode_Info)
                 {
                     Logger.WriteLog((int)LogLevel.MyUILogic, "isProcessing_SimpleMode_Info");
-                    return flag;
+                    return isSwitchStarted;
                 }
 
                 // isSimpleMode is set before the switch begins. MouseDoubleClick may set it back
@@ -2783,7 +2783,7 @@ namespace RenviLix
                     isSimpleMode = isSetToSimpleMode;
                 }
                 MouseDoubleClick(isSetToSimpleMode, isPlayAnimation);
-                flag = true;
+                isSwitchStarted = true;
 
             }
             catch (Exception ex)
@@ -2791,7 +2791,7 @@ namespace RenviLix
                 Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
             }
 
-            return flag;
+            return isSwitchStarted;
         }
 
         public void SetSubWindowToForeground(bool isTopmost)
@@ -2839,20 +2839,20 @@ namespace RenviLix
                 AnimationTag_Action animationTag_Action = AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action;
                 Animation_CombinedData Animation_Character_CombinedData = new Animation_CombinedData();
                 EventParameter Animation_Character_Data = Animation_Character_CombinedData.Event_Parameter;
-                AnimationGroup group1 = Animation_Character_Data.AnimationGroupParameter;
-                group1.Layer = AnimationLayer.Character;
+                AnimationGroup characterGroup = Animation_Character_Data.AnimationGroupParameter;
+                characterGroup.Layer = AnimationLayer.Character;
                 Animation_CombinedData Animation_Character_MatrixCombinedData = new Animation_CombinedData();
                 EventParameter Animation_Character_MatrixData = Animation_Character_MatrixCombinedData.Event_Parameter;
-                AnimationGroup group2 = Animation_Character_MatrixData.AnimationGroupParameter;
-                group2.Layer = AnimationLayer.Character_Matrix;
+                AnimationGroup matrixGroup = Animation_Character_MatrixData.AnimationGroupParameter;
+                matrixGroup.Layer = AnimationLayer.Character_Matrix;
                 switch (newAnimationType)
                 {
                     case AnimationTag_CurrentPosture.Stand:
                         {
                             {
                                 moveHelper.StopMove();
-                                group1.Character_Action = AnimationTag_Action.Stand;
-                                group2.Character_Action = AnimationTag_Action.Stand;
+                                characterGroup.Character_Action = AnimationTag_Action.Stand;
+                                matrixGroup.Character_Action = AnimationTag_Action.Stand;
                                 newAnimationType = AnimationTag_CurrentPosture.Stand;
                                 // Stand is forced immediately only when the current action belongs
                                 // to the walk-around set. Any other running action is left to
@@ -3036,14 +3036,14 @@ namespace RenviLix
                             // minimised.
                             if (slotGame == null)
                             {
-                                slotGame = new SlotGame((System.Windows.Window)MainWindow.tempMainWindow);
-                                slotGame.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                slotGame = new SlotGame(MainWindow.tempMainWindow);
+                                slotGame.Owner = MainWindow.tempMainWindow;
                                 slotGame.Closed += MiniGameClosed;
                                 slotGame.Game_Activated += MiniGameActivated;
                                 if (appConfig.isFirstOpenSlotGame)
                                 {
                                     Tutorial_SlotGame tutorial_SlotGame = new Tutorial_SlotGame(slotGame);
-                                    tutorial_SlotGame.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_SlotGame.Owner = MainWindow.tempMainWindow;
                                     tutorial_SlotGame.Closed += MiniGameClosed;
                                     // The first-open flag is written straight to appConfig and
                                     // cleared only when the modal tutorial returns false. The
@@ -3063,7 +3063,7 @@ namespace RenviLix
                             }
                             else
                             {
-                                if (slotGame.WindowState == System.Windows.WindowState.Minimized) { slotGame.WindowState = System.Windows.WindowState.Normal; }
+                                if (slotGame.WindowState == WindowState.Minimized) { slotGame.WindowState = WindowState.Normal; }
                             }
                         }
                         break;
@@ -3071,15 +3071,15 @@ namespace RenviLix
                         {
                             if (shootingPlane == null)
                             {
-                                shootingPlane = new ShootingPlane((System.Windows.Window)MainWindow.tempMainWindow);
-                                shootingPlane.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                shootingPlane = new ShootingPlane(MainWindow.tempMainWindow);
+                                shootingPlane.Owner = MainWindow.tempMainWindow;
                                 shootingPlane.Closed += MiniGameClosed;
                                 shootingPlane.Game_Activated += MiniGameActivated;
 
                                 if (appConfig.isFirstOpenShootingPlane)
                                 {
                                     Tutorial_PlaneShooting tutorial_PlaneShooting = new Tutorial_PlaneShooting(shootingPlane);
-                                    tutorial_PlaneShooting.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_PlaneShooting.Owner = MainWindow.tempMainWindow;
                                     tutorial_PlaneShooting.Closed += MiniGameClosed;
                                     if (tutorial_PlaneShooting.ShowDialog() == false)
                                     {
@@ -3093,7 +3093,7 @@ namespace RenviLix
                             }
                             else
                             {
-                                if (shootingPlane.WindowState == System.Windows.WindowState.Minimized) { shootingPlane.WindowState = System.Windows.WindowState.Normal; }
+                                if (shootingPlane.WindowState == WindowState.Minimized) { shootingPlane.WindowState = WindowState.Normal; }
                             }
                         }
                         break;
@@ -3101,15 +3101,15 @@ namespace RenviLix
                         {
                             if (whackAMole == null)
                             {
-                                whackAMole = new WhackAMole((System.Windows.Window)MainWindow.tempMainWindow);
-                                whackAMole.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                whackAMole = new WhackAMole(MainWindow.tempMainWindow);
+                                whackAMole.Owner = MainWindow.tempMainWindow;
                                 whackAMole.Closed += MiniGameClosed;
                                 whackAMole.Game_Activated += MiniGameActivated;
 
                                 if (appConfig.isFirstOpenWAM)
                                 {
                                     Tutorial_WhackAMole tutorial_WhackAMole = new Tutorial_WhackAMole();
-                                    tutorial_WhackAMole.Owner = (System.Windows.Window)MainWindow.tempMainWindow;
+                                    tutorial_WhackAMole.Owner = MainWindow.tempMainWindow;
                                     tutorial_WhackAMole.Closed += MiniGameClosed;
                                     // Earlier start-button handlers are removed before this one is
                                     // added, so the button only shows this game.
@@ -3158,11 +3158,11 @@ namespace RenviLix
                 // The first roll is made once, outside the loop. At 50 or below all five queued
                 // steps are graffiti. Above 50, each step is then a coin flip between the big and
                 // the small hammer.
-                int offset = MathExtension.GetRandomValue(0, 100);
+                int firstRoll = MathExtension.GetRandomValue(0, 100);
 
                 for (int i = 1; i <= 5; i++)
                 {
-                    if (offset <= 50)
+                    if (firstRoll <= 50)
                     {
                         AnimationHandler_Character.AnimationLibraryHandler.AddAnimationToQueue(AnimationLayer.Character, Parameter.EventAnimation_DestroyMode_DestroyMode_Graffiti);
                         AnimationHandler_Character_Matrix.AnimationLibraryHandler.AddAnimationToQueue(AnimationLayer.Character_Matrix, Parameter.EventAnimation_DestroyMode_DestroyMode_Graffiti_Matrix);
