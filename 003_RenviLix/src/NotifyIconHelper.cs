@@ -86,7 +86,7 @@ namespace RenviLix
 
                     // Reached only when the right-click was refused, to record which condition
                     // blocked it.
-                    Logger.WriteLog((int)Logger.LogLevel.Trace,
+                    Logger.WriteLog(Logger.LogLevel.Trace,
                         "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
                         MainWindowViewModel.MainWindowViewModelHelper.isMouseDoubleClicking,
                         MainWindowViewModel.MainWindowViewModelHelper.isProcessing_SimpleMode_Info,
@@ -173,7 +173,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -200,7 +200,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -239,7 +239,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 

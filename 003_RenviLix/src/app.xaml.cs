@@ -52,13 +52,13 @@ namespace RenviLix
                 if (Logger.init("Mascot_" + DateTime.Now.ToString("yyyyMMdd"), targetPath) != 0)
                 {
                     Logger.init("Mascot_" + DateTime.Now.ToString("yyyyMMdd-HH-mm-ss"), targetPath);
-                    Logger.enable((int)Logger.LogLevel.DETAIL);
+                    Logger.enable(Logger.LogLevel.DETAIL);
                     Logger.log_info("The log file been occupied => Create new", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 }
 
                 // Runs on both paths. SetLogLevel afterwards may still change the level from the
                 // registry.
-                Logger.enable((int)Logger.LogLevel.DETAIL);
+                Logger.enable(Logger.LogLevel.DETAIL);
                 Logger.log_info("----------------------------Log Start----------------------------", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 Logger.log_info("Version : " + Assembly.GetExecutingAssembly().GetName().Version.ToString(), MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 RegistryHelper.SetLogLevel();
@@ -68,7 +68,7 @@ namespace RenviLix
                 {
                     foreach (var arg in args)
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.DEBUG, "arg : {0}", arg);
+                        Logger.WriteLog(Logger.LogLevel.DEBUG, "arg : {0}", arg);
                     }
                 }
             }
@@ -94,14 +94,14 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.INFO, "The StartUp flag is Off, start data collection if necessary");
+                        Logger.WriteLog(Logger.LogLevel.INFO, "The StartUp flag is Off, start data collection if necessary");
 
                         var dataCollecionHelper = new RenviLix.Helper.DataCollectionHelper();
 
                         dataCollecionHelper.Startup();
                         dataCollecionHelper.Uninitial();
 
-                        Logger.WriteLog((int)Logger.LogLevel.DETAIL, "The StartUp flag is Off, shutdown the app");
+                        Logger.WriteLog(Logger.LogLevel.DETAIL, "The StartUp flag is Off, shutdown the app");
                         Current.Shutdown();
                         System.Environment.Exit(0);
                     }
@@ -135,7 +135,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.DETAIL, "The app is opened duplicate, shutdown the app");
+                        Logger.WriteLog(Logger.LogLevel.DETAIL, "The app is opened duplicate, shutdown the app");
                         MutexHelper.FindMascot();
                         Current.Shutdown();
                         System.Environment.Exit(0);
@@ -222,7 +222,7 @@ namespace RenviLix
                     MainWindowViewModel vm = (MainWindowViewModel)MainWindow.DataContext;
                     vm.UpdateAppTopmost();
 
-                    Logger.WriteLog((int)Logger.LogLevel.DEBUG, "Update the state of the Topmost : {0}", vm.isTopmost);
+                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Update the state of the Topmost : {0}", vm.isTopmost);
                     // The synthetic Left key-up needs a presentation source, so it is skipped when
                     // none is active. Its Source "AppDeactivated" distinguishes it from a real
                     // keystroke.
@@ -240,7 +240,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
             }
         }
 
@@ -257,17 +257,17 @@ namespace RenviLix
                 var gpuPreference = RegistryHelper.Get(AppInfo.UserGpuPreferencesRegSubKey, Microsoft.Win32.RegistryHive.CurrentUser, AppInfo.BaseExe);
                 if (gpuPreference == null)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.DETAIL, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
+                    Logger.WriteLog(Logger.LogLevel.DETAIL, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
                     RegistryHelper.Set(AppInfo.UserGpuPreferencesRegSubKey, Microsoft.Win32.RegistryHive.CurrentUser, AppInfo.BaseExe, AppInfo.GpuPreferencesMode);
                 }
                 else
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.DETAIL, "GpuPreference is not null. (current : {0})", (string)gpuPreference);
+                    Logger.WriteLog(Logger.LogLevel.DETAIL, "GpuPreference is not null. (current : {0})", (string)gpuPreference);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
             }
         }
     }
