@@ -78,7 +78,7 @@ namespace RenviLix
         private bool configLoaded = false;
         private DataCollectionHelper collectionHelper;
 
-        public System.Threading.Tasks.Task lastMouseUpTask;
+        public Task lastMouseUpTask;
 
         /// <summary>
         /// 暫存視窗狀態
@@ -1278,7 +1278,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.log_trace(string.Format("Close SecretKeyGrid, Count:{0}, Max:{1}", CurrentCount, MaxCount), System.Reflection.MethodInfo.GetCurrentMethod());
+                    Logger.log_trace(string.Format("Close SecretKeyGrid, Count:{0}, Max:{1}", CurrentCount, MaxCount), MethodInfo.GetCurrentMethod());
                     SecretKeyGrid.Visibility = Visibility.Collapsed;
                 }
             }

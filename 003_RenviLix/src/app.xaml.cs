@@ -26,7 +26,7 @@ namespace RenviLix
         public App()
         {
             // args[0] is the executable path, so any switch is read from args[1].
-            string[] args = System.Environment.GetCommandLineArgs();
+            string[] args = Environment.GetCommandLineArgs();
             try
             {
                 string targetPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIVERIA", App.MutexName, "Log");
@@ -74,7 +74,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.WriteLine("Error : " + ex.ToString());
+                Trace.WriteLine("Error : " + ex.ToString());
             }
 
             CheckGpuPreference();
@@ -103,7 +103,7 @@ namespace RenviLix
 
                         Logger.WriteLog(Logger.LogLevel.DETAIL, "The StartUp flag is Off, shutdown the app");
                         Current.Shutdown();
-                        System.Environment.Exit(0);
+                        Environment.Exit(0);
                     }
                 }
                 else if (args.Count() >= 2 && args[1].ToString().Equals(AppInfo.Command_duplicate))
@@ -138,7 +138,7 @@ namespace RenviLix
                         Logger.WriteLog(Logger.LogLevel.DETAIL, "The app is opened duplicate, shutdown the app");
                         MutexHelper.FindMascot();
                         Current.Shutdown();
-                        System.Environment.Exit(0);
+                        Environment.Exit(0);
                     }
                 }
             }
