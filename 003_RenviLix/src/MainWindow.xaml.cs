@@ -177,7 +177,7 @@ namespace RenviLix
                 #endregion
                 #region 設定 Version
                 object regResult = RegistryHelper.Get(AppInfo.MSI_RegistryPath, RegistryHive.LocalMachine, "DisplayVersion");
-                if (regResult != null && regResult.GetType() == typeof(string)) { dataContext.Version = string.Format("Version : {0}", ((string)regResult)); }
+                if (regResult != null && regResult.GetType() == typeof(string)) { dataContext.Version = string.Format("Version : {0}", regResult); }
                 #endregion
                 dataContext.Start();
                 JsonHelper.LoadAppConfig(VisualTreeHelper.GetDpi(this));
@@ -420,7 +420,7 @@ namespace RenviLix
                 {
                     // Logs whether WS_EX_TOPMOST is actually set, to compare with the configured
                     // value before UpdateAppTopmost reasserts it.
-                    if (((int)WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & WinApiHelper.WS_EX_TOPMOST) != 0)
+                    if ((WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & WinApiHelper.WS_EX_TOPMOST) != 0)
                     {
                         Logger.WriteLog(LogLevel.Stop, "isTopmost");
                     }
