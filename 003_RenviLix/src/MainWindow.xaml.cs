@@ -505,8 +505,7 @@ namespace RenviLix
                         if (!fastSwapWindow.IsVisible)
                         {
                             fastSwapWindow.Owner = this;
-                            Rect fastWindowPosition = new Rect();
-                            fastWindowPosition = fastSwapWindow.GetDefaultWindowPosition(fastSwapWindow.Width, fastSwapWindow.Height, dataContext.appConfig, this);
+                            Rect fastWindowPosition = fastSwapWindow.GetDefaultWindowPosition(fastSwapWindow.Width, fastSwapWindow.Height, dataContext.appConfig, this);
                             fastSwapWindow.SetPosition(fastWindowPosition);
                             fastSwapWindow.FastSwapRecInit();
                             fastSwapWindow.Show();
@@ -1558,8 +1557,7 @@ namespace RenviLix
                     if (actionTag == AnimationTag_Action.WAM_OMNIAppear || actionTag == AnimationTag_Action.WAM_OMNIMissHit)
                     {
                         double cursorScale = CursorHelper.MascotScaleConverter(dataContext.Scale);
-                        Cursor cs = CursorHelper.CreateCursor(CursorHelper.GetCursorImage("Hammer_Hit", cursorScale), (int)(CursorHelper.hammer_Offset_X * cursorScale), (int)(CursorHelper.hammer_Offset_Y * cursorScale));
-                        Cursor = cs;
+                        Cursor = CursorHelper.CreateCursor(CursorHelper.GetCursorImage("Hammer_Hit", cursorScale), (int)(CursorHelper.hammer_Offset_X * cursorScale), (int)(CursorHelper.hammer_Offset_Y * cursorScale));
                     }
                     PositionBeforeMoved = new Point(Left, Top);
                     if (dataContext.isWalkAround
