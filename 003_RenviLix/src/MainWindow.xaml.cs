@@ -523,8 +523,8 @@ namespace RenviLix
                             dataContext.isApplyEffect = menuItem.IsChecked;
                         }
                         // The external-app message is sent, and the apply-effect window shown, only
-                        // when the effect is on and ApplyEffectStatus is 2.
-                        if (dataContext.isApplyEffect && dataContext.ApplyEffectStatus == 2)
+                        // when the effect is on and ApplyEffectStatus is CAN_APPLY.
+                        if (dataContext.isApplyEffect && dataContext.ApplyEffectStatus == STATUS_Renew.CAN_APPLY)
                         {
                             SocketClient.GetInstance().SendToServer(SocketClient.ACMSG_TYPE.ACMSG_SWITCH_EXTERNAL_APP_ON_ACTIVATE_APP, "");
                             if (applyEffectWindow == null)
