@@ -250,8 +250,8 @@ namespace RenviLix
                 introWindow.Owner = tempMainWindow;
                 // ShowDialog blocks until the intro closes. Only a false result is handled: it
                 // shows the mascot if the intro was read, otherwise it closes the app.
-                bool? dialog = introWindow.ShowDialog();
-                if (dialog == false)
+                bool? dialogResult = introWindow.ShowDialog();
+                if (dialogResult == false)
                 {
                     if (introWindow.isReadIntroWindow)
                     {
@@ -695,11 +695,11 @@ namespace RenviLix
         {
             try
             {
-                ToggleButton menuItem = sender as ToggleButton;
-                if (menuItem.Name == "Menu_isShowSystemStatus")
+                ToggleButton toggleButton = sender as ToggleButton;
+                if (toggleButton.Name == "Menu_isShowSystemStatus")
                 {
                     // IsChecked is a bool?; an indeterminate (null) state counts as on.
-                    dataContext.appConfig.isShowSystemInfoWindow = menuItem.IsChecked != false;
+                    dataContext.appConfig.isShowSystemInfoWindow = toggleButton.IsChecked != false;
                 }
 
             }

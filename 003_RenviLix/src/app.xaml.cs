@@ -30,10 +30,10 @@ namespace RenviLix
             try
             {
                 string targetPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIVERIA", App.MutexName, "Log");
-                string exePath = (string)RegistryHelper.Get(AppInfo.ProgramRegSubKey, Microsoft.Win32.RegistryHive.LocalMachine, "InstalledDir");
+                string installedDir = (string)RegistryHelper.Get(AppInfo.ProgramRegSubKey, Microsoft.Win32.RegistryHive.LocalMachine, "InstalledDir");
                 // The log goes under common application data when running from the registered
                 // install folder, and otherwise into a Log folder beside the executable.
-                if (!string.IsNullOrWhiteSpace(exePath) && Assembly.GetExecutingAssembly().Location.Contains(exePath))
+                if (!string.IsNullOrWhiteSpace(installedDir) && Assembly.GetExecutingAssembly().Location.Contains(installedDir))
                 {
                     targetPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIVERIA", App.MutexName, "Log");
                 }
