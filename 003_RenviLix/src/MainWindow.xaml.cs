@@ -78,7 +78,7 @@ namespace RenviLix
         private bool configLoaded = false;
         private DataCollectionHelper collectionHelper;
 
-        public System.Threading.Tasks.Task lastMouseUpTask;
+        public Task lastMouseUpTask;
 
         /// <summary>
         /// 暫存視窗狀態
@@ -177,7 +177,7 @@ namespace RenviLix
                 #endregion
                 #region 設定 Version
                 object regResult = RegistryHelper.Get(AppInfo.MSI_RegistryPath, RegistryHive.LocalMachine, "DisplayVersion");
-                if (regResult != null && regResult.GetType() == typeof(string)) { dataContext.Version = string.Format("Version : {0}", ((string)regResult)); }
+                if (regResult != null && regResult.GetType() == typeof(string)) { dataContext.Version = string.Format("Version : {0}", regResult); }
                 #endregion
                 dataContext.Start();
                 JsonHelper.LoadAppConfig(VisualTreeHelper.GetDpi(this));
@@ -250,8 +250,8 @@ namespace RenviLix
                 introWindow.Owner = tempMainWindow;
                 // ShowDialog blocks until the intro closes. Only a false result is handled: it
                 // shows the mascot if the intro was read, otherwise it closes the app.
-                bool? dialog = introWindow.ShowDialog();
-                if (dialog == false)
+                bool? dialogResult = introWindow.ShowDialog();
+                if (dialogResult == false)
                 {
                     if (introWindow.isReadIntroWindow)
                     {
@@ -420,7 +420,7 @@ namespace RenviLix
                 {
                     // Logs whether WS_EX_TOPMOST is actually set, to compare with the configured
                     // value before UpdateAppTopmost reasserts it.
-                    if (((int)WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & WinApiHelper.WS_EX_TOPMOST) != 0)
+                    if ((WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & WinApiHelper.WS_EX_TOPMOST) != 0)
                     {
                         Logger.WriteLog(LogLevel.Stop, "isTopmost");
                     }
@@ -505,8 +505,7 @@ namespace RenviLix
                         if (!fastSwapWindow.IsVisible)
                         {
                             fastSwapWindow.Owner = this;
-                            Rect fastWindowPosition = new Rect();
-                            fastWindowPosition = fastSwapWindow.GetDefaultWindowPosition(fastSwapWindow.Width, fastSwapWindow.Height, dataContext.appConfig, this);
+                            Rect fastWindowPosition = fastSwapWindow.GetDefaultWindowPosition(fastSwapWindow.Width, fastSwapWindow.Height, dataContext.appConfig, this);
                             fastSwapWindow.SetPosition(fastWindowPosition);
                             fastSwapWindow.FastSwapRecInit();
                             fastSwapWindow.Show();
@@ -524,8 +523,8 @@ namespace RenviLix
                             dataContext.isApplyEffect = menuItem.IsChecked;
                         }
                         // The external-app message is sent, and the apply-effect window shown, only
-                        // when the effect is on and ApplyEffectStatus is 2.
-                        if (dataContext.isApplyEffect && dataContext.ApplyEffectStatus == 2)
+                        // when the effect is on and ApplyEffectStatus is CAN_APPLY.
+                        if (dataContext.isApplyEffect && dataContext.ApplyEffectStatus == STATUS_Renew.CAN_APPLY)
                         {
                             SocketClient.GetInstance().SendToServer(SocketClient.ACMSG_TYPE.ACMSG_SWITCH_EXTERNAL_APP_ON_ACTIVATE_APP, "");
                             if (applyEffectWindow == null)
@@ -696,11 +695,11 @@ namespace RenviLix
         {
             try
             {
-                ToggleButton menuItem = sender as ToggleButton;
-                if (menuItem.Name == "Menu_isShowSystemStatus")
+                ToggleButton toggleButton = sender as ToggleButton;
+                if (toggleButton.Name == "Menu_isShowSystemStatus")
                 {
                     // IsChecked is a bool?; an indeterminate (null) state counts as on.
-                    dataContext.appConfig.isShowSystemInfoWindow = menuItem.IsChecked != false;
+                    dataContext.appConfig.isShowSystemInfoWindow = toggleButton.IsChecked != false;
                 }
 
             }
@@ -1278,7 +1277,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.log_trace(string.Format("Close SecretKeyGrid, Count:{0}, Max:{1}", CurrentCount, MaxCount), System.Reflection.MethodInfo.GetCurrentMethod());
+                    Logger.log_trace(string.Format("Close SecretKeyGrid, Count:{0}, Max:{1}", CurrentCount, MaxCount), MethodInfo.GetCurrentMethod());
                     SecretKeyGrid.Visibility = Visibility.Collapsed;
                 }
             }
@@ -1558,8 +1557,7 @@ namespace RenviLix
                     if (actionTag == AnimationTag_Action.WAM_OMNIAppear || actionTag == AnimationTag_Action.WAM_OMNIMissHit)
                     {
                         double cursorScale = CursorHelper.MascotScaleConverter(dataContext.Scale);
-                        Cursor cs = CursorHelper.CreateCursor(CursorHelper.GetCursorImage("Hammer_Hit", cursorScale), (int)(CursorHelper.hammer_Offset_X * cursorScale), (int)(CursorHelper.hammer_Offset_Y * cursorScale));
-                        Cursor = cs;
+                        Cursor = CursorHelper.CreateCursor(CursorHelper.GetCursorImage("Hammer_Hit", cursorScale), (int)(CursorHelper.hammer_Offset_X * cursorScale), (int)(CursorHelper.hammer_Offset_Y * cursorScale));
                     }
                     PositionBeforeMoved = new Point(Left, Top);
                     if (dataContext.isWalkAround
