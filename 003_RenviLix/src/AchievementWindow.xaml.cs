@@ -76,7 +76,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -132,7 +132,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -176,7 +176,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -211,7 +211,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -255,7 +255,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             finally
             {
@@ -279,7 +279,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion -----UI EventHandler-----
@@ -306,7 +306,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -332,7 +332,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 animationUserControl = null;
             }
             return animationUserControl;
@@ -376,7 +376,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return animation_CombinedData;
@@ -398,7 +398,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -436,7 +436,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion ----Private Function-----
@@ -480,7 +480,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Enum_ErrorLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion -----Public Function-----

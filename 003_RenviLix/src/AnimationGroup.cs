@@ -80,7 +80,7 @@ namespace RenviLix
                 }
                 //DLL not found -> use original path(eventName/action)
                 string dllPath = System.IO.Path.Combine(basePath, directory, "Image_Dll", fileName) + ".dll";
-                Logger.WriteLog(Logger.LogType.Info, "Use the origin path, dll not exist : {0}. Return unconverted path : {1}", pathFromSettings, dllPath);
+                Logger.WriteLog(LogType.INFO_LOG, "Use the origin path, dll not exist : {0}. Return unconverted path : {1}", pathFromSettings, dllPath);
                 return dllPath;
             }
             else if (imageType == ImageType.image)

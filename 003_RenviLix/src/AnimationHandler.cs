@@ -65,7 +65,7 @@ namespace RenviLix
                     this._AnimationFrameList = value;
 
                     if (this._AnimationFrameList == null)
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Set the AnimationFrameList to null", LayerKey.ToString());
+                        Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, Set the AnimationFrameList to null", LayerKey.ToString());
                     else
                     {
 
@@ -90,7 +90,7 @@ namespace RenviLix
                         }
                         catch (Exception e)
                         {
-                            Logger.WriteLog(Logger.LogLevel_Error, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
+                            Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
                         }
                     }
 
@@ -151,7 +151,7 @@ namespace RenviLix
                 }
                 catch (Exception e)
                 {
-                    Logger.WriteLog(Logger.LogLevel_Error, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
                 }
             }
         }
@@ -167,23 +167,23 @@ namespace RenviLix
                 if (isFrozen)
                 {
                     PlayAnimationFrameTimer.Stop();
-                    Logger.WriteLog(Logger.LogLevel_Debug, "isFrozen : {0}, Stop the timer.", LayerKey.ToString());
+                    Logger.WriteLog(LogType.DEBUG_LOG, "isFrozen : {0}, Stop the timer.", LayerKey.ToString());
                     return;
                 }
                 else if (AnimationFrameList == null || AnimationFrameList.Frames.Count() == 0)
                 {
-                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, AnimationFrameList is null : {1}, or Frame count is 0. Try to get next animation", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
+                    Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, AnimationFrameList is null : {1}, or Frame count is 0. Try to get next animation", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
                     // Loading an animation uses up this tick. Playback advances from the current
                     // index on the next tick.
                     if (!TryGetNextAnimation())
                     {
                         PlayAnimationFrameTimer.Stop();
-                        Logger.WriteLog(Logger.LogLevel_Error, "Layer : {0}, AnimationFrameList is null : {1}, Fail to get the next animation. Stop the timer.", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
+                        Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, AnimationFrameList is null : {1}, Fail to get the next animation. Stop the timer.", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
                         return;
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Get next animation sucess", LayerKey.ToString());
+                        Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, Get next animation sucess", LayerKey.ToString());
                         return;
                     }
                 }
@@ -265,7 +265,7 @@ namespace RenviLix
             {
                 if (isFrozen)
                 {
-                    Logger.WriteLog(Logger.LogLevel_Debug, "isFrozen : {0}", LayerKey.ToString());
+                    Logger.WriteLog(LogType.DEBUG_LOG, "isFrozen : {0}", LayerKey.ToString());
                     return;
                 }
 
@@ -291,7 +291,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel_Error, "Invalid type : {0}", parameter.GetType().ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Invalid type : {0}", parameter.GetType().ToString());
                     return;
                 }
 
@@ -311,7 +311,7 @@ namespace RenviLix
                 {
                     if (isForceUpdate == true)
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                        Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, Force update Animation : {1} ({2}).(Old Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     }
                     newEmotion_Combined = this.AnimationLibraryHandler.GetAnimation_Combined(newEmotion_Combined);
 
@@ -344,7 +344,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
+                    Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, Animation : {1} ({2}), level is lower. Add to queue. (Current Animation : {3} ({4}))", LayerKey.ToString(), newEmotion_Combined.Event_Parameter.AnimationGroupParameter.Character_Action, newEmotion_Combined.Event_Parameter.Level.ToString(), this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action, this.AnimationFrameList.Event_Parameter.Level);
                     AnimationLibraryHandler.AddAnimationToQueue(LayerKey, emotion_Parameter);
                 }
             }
@@ -446,7 +446,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, Error : {1}", LayerKey.ToString(), e.ToString());
                 Handle_PlayAnimationFrameTimer();
             }
         }

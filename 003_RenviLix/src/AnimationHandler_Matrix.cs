@@ -74,21 +74,21 @@ namespace RenviLix
                 if (isFrozen)
                 {
                     PlayAnimationFrameTimer.Stop();
-                    Logger.WriteLog(Logger.LogLevel_Debug, "isFrozen : {0}, Stop the timer.", LayerKey.ToString());
+                    Logger.WriteLog(LogType.DEBUG_LOG, "isFrozen : {0}, Stop the timer.", LayerKey.ToString());
                     return;
                 }
                 else if(AnimationFrameList == null  || AnimationFrameList.Frames.Count() == 0)
                 {
-                    Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, AnimationFrameList is null : {1}, or Frame count is 0. Try to get next animation", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
+                    Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, AnimationFrameList is null : {1}, or Frame count is 0. Try to get next animation", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
                     if (!TryGetNextAnimation())
                     {
                         PlayAnimationFrameTimer.Stop();
-                        Logger.WriteLog(Logger.LogLevel_Error, "Layer : {0}, AnimationFrameList is null : {1}, Fail to get the next animation. Stop the timer.", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
+                        Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, AnimationFrameList is null : {1}, Fail to get the next animation. Stop the timer.", LayerKey.ToString(), AnimationFrameList == null ? "True" : "False");
                         return;
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "Layer : {0}, Get next animation sucess", LayerKey.ToString());
+                        Logger.WriteLog(LogType.INFO_LOG, "Layer : {0}, Get next animation sucess", LayerKey.ToString());
                         return;
                     }
                 }

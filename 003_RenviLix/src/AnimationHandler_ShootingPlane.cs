@@ -29,7 +29,7 @@ namespace RenviLix
                 if (AnimationFrameList == null || AnimationFrameList.Frames.Count() == 0)
                 {
                     PlayAnimationFrameTimer.Stop();
-                    Logger.WriteLog(LogLevel.Error, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.",
+                    Logger.WriteLog(LogType.ERROR_LOG, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.",
                         AnimationFrameList == null ? "True" : "False");
                     return;
                 }
@@ -69,7 +69,7 @@ namespace RenviLix
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -99,7 +99,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Error, "Layer : {0}, Error : Can not get the animation", LayerKey.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, Error : Can not get the animation", LayerKey.ToString());
                     }
                     PlayAnimationFrameTimer.Interval = TimeSpan.FromMilliseconds(0);
                     PlayAnimationFrameTimer.Start();
@@ -111,7 +111,7 @@ namespace RenviLix
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
                 Handle_PlayAnimationFrameTimer();
             }
         }

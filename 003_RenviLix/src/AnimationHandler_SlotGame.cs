@@ -73,7 +73,7 @@ namespace RenviLix
                 if (AnimationFrameList == null || AnimationFrameList.Frames.Count() == 0)
                 {
                     PlayAnimationFrameTimer.Stop();
-                    Logger.WriteLog(LogType.ERROR, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.", AnimationFrameList == null ? "True" : "False");
+                    Logger.WriteLog(LogType.ERROR_LOG, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.", AnimationFrameList == null ? "True" : "False");
                 }
                 else
                 {

@@ -59,7 +59,7 @@ namespace RenviLix
                 if (AnimationFrameList == null || AnimationFrameList.Frames.Count() == 0)
                 {
                     PlayAnimationFrameTimer.Stop();
-                    Logger.WriteLog(LoggerEvent.Error, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.",
+                    Logger.WriteLog(LogType.ERROR_LOG, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.",
                         AnimationFrameList == null ? "True" : "False");
                     return;
                 }
@@ -98,7 +98,7 @@ namespace RenviLix
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(LoggerEvent.Error, "Error : {0}",
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}",
                     exc.ToString());
             }
         }
@@ -116,12 +116,12 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(LoggerEvent.Error, "Error : Some matrix images of the WAM are missing");
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error : Some matrix images of the WAM are missing");
                 }
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(LoggerEvent.Error, "Error : {0}",
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}",
                     exc.ToString());
             }
         }
@@ -148,7 +148,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LoggerEvent.Error, "Layer : {0}, Error : Can not get the animation",
+                        Logger.WriteLog(LogType.ERROR_LOG, "Layer : {0}, Error : Can not get the animation",
                             LayerKey.ToString());
                     }
                     // A zero interval makes the next tick come as soon as the timer allows. If the
@@ -158,14 +158,14 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(LoggerEvent.DebugInfo, "Layer : {0}, Animation : {1}, level is lower. Add to queue",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Layer : {0}, Animation : {1}, level is lower. Add to queue",
                         LayerKey.ToString(), result.Event_Parameter.AnimationGroupParameter.Character_Action.ToString());
                     AnimationLibraryHandler.AddAnimationToQueue(LayerKey, eventParameter);
                 }
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(LoggerEvent.Error, "Error : {0}",
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}",
                     exc.ToString());
 
                 Handle_PlayAnimationFrameTimer();

@@ -82,7 +82,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         public AnimationHelper(MainWindowViewModel mainWindowViewModel)
@@ -100,7 +100,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -165,7 +165,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -489,7 +489,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel_Info, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
+                        Logger.WriteLog(LogType.INFO_LOG, "({0}) Change the animation type : {1} => {2}", Method_Name, _CurrentAnimationType, newAnimationType);
                         _CurrentAnimationType = newAnimationType;
                     }
                     if (newAnimationType == AnimationTag_CurrentPosture.WalkAround)
@@ -566,7 +566,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return isInQueue;
         }
@@ -596,7 +596,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel_Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

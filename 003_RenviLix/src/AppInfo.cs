@@ -266,7 +266,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 return false;
             }
         }
@@ -275,15 +275,15 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog(Logger.LogLevel.DEBUG, "Start UnregisterPowerSettingNotification");
+                Logger.WriteLog(LogType.DEBUG_LOG, "Start UnregisterPowerSettingNotification");
                 WinApiHelper.UnregisterPowerSettingNotification(_hMonitorPower);
 
-                Logger.WriteLog(Logger.LogLevel.DEBUG, "Start UnregisterSuspendResumeNotification");
+                Logger.WriteLog(LogType.DEBUG_LOG, "Start UnregisterSuspendResumeNotification");
                 WinApiHelper.UnregisterSuspendResumeNotification(_hModernStandby);
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
         }
@@ -311,7 +311,7 @@ namespace RenviLix
                                 // The log line is cut to the first 1000 characters, followed by
                                 // "...". The full text still goes to the handler.
                                 string command = string.Format("Sender: {0:X} Size: {1} Data: {2}\n", cs.sender, cs.data.Length, cs.data.Length <= 1000 ? cs.data : string.Format("{0}...", cs.data.Substring(0, 1000)));
-                                Logger.WriteLog(Logger.LogLevel.DEBUG, command);
+                                Logger.WriteLog(LogType.DEBUG_LOG, command);
 
                                 // Input that is not a JSON object throws here, so no event is
                                 // raised and the message stays unhandled. A missing "Sender"
@@ -331,7 +331,7 @@ namespace RenviLix
                         }
                         catch (Exception ex)
                         {
-                            Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                            Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                         }
                         break;
                     #endregion
@@ -349,7 +349,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return IntPtr.Zero;
@@ -369,22 +369,22 @@ namespace RenviLix
                         PowerBroadcastEventArgs powerBroadcastEventArgs = new PowerBroadcastEventArgs();
                         if (ps.Data.Equals(0))
                         {
-                            Logger.WriteLog(Logger.LogLevel.INFO, "The display is off. ({0})", ps.Data);
+                            Logger.WriteLog(LogType.INFO_LOG, "The display is off. ({0})", ps.Data);
                             powerBroadcastEventArgs.monitorPowerState = MonitorPowerState.Off;
                         }
                         else if (ps.Data.Equals(1))
                         {
-                            Logger.WriteLog(Logger.LogLevel.INFO, "The display is on. ({0})", ps.Data);
+                            Logger.WriteLog(LogType.INFO_LOG, "The display is on. ({0})", ps.Data);
                             powerBroadcastEventArgs.monitorPowerState = MonitorPowerState.On;
                         }
                         else if (ps.Data.Equals(2))
                         {
-                            Logger.WriteLog(Logger.LogLevel.INFO, "The display is dimmed. ({0})", ps.Data);
+                            Logger.WriteLog(LogType.INFO_LOG, "The display is dimmed. ({0})", ps.Data);
                             powerBroadcastEventArgs.monitorPowerState = MonitorPowerState.Dimmed;
                         }
                         else
                         {
-                            Logger.WriteLog(Logger.LogLevel.INFO, "Other status");
+                            Logger.WriteLog(LogType.INFO_LOG, "Other status");
                         }
                         // Raised for every display-state change. An unrecognised value is reported
                         // with state none.
@@ -394,7 +394,7 @@ namespace RenviLix
                 else if (wParam.ToInt32() == PBT_APMSUSPEND)
                 {
                     // https://docs.microsoft.com/en-us/windows/win32/power/power-management-events
-                    Logger.WriteLog(Logger.LogLevel.INFO, "PBT_APMSUSPEND");
+                    Logger.WriteLog(LogType.INFO_LOG, "PBT_APMSUSPEND");
                     PowerBroadcastEventArgs powerBroadcastEventArgs = new PowerBroadcastEventArgs();
                     powerBroadcastEventArgs.powerModes = Microsoft.Win32.PowerModes.Suspend;
                     PowerBroadcastEventHandler("SUSPEND_RESUME", powerBroadcastEventArgs);
@@ -403,11 +403,11 @@ namespace RenviLix
                 {
                     // Only logged. The Resume event is raised for PBT_APMRESUMESUSPEND alone, and
                     // both suspend and resume events leave monitorPowerState as none.
-                    Logger.WriteLog(Logger.LogLevel.INFO, "PBT_APMRESUMEAUTOMATIC");
+                    Logger.WriteLog(LogType.INFO_LOG, "PBT_APMRESUMEAUTOMATIC");
                 }
                 else if (wParam.ToInt32() == PBT_APMRESUMESUSPEND)
                 {
-                    Logger.WriteLog(Logger.LogLevel.INFO, "PBT_APMRESUMESUSPEND");
+                    Logger.WriteLog(LogType.INFO_LOG, "PBT_APMRESUMESUSPEND");
                     PowerBroadcastEventArgs powerBroadcastEventArgs = new PowerBroadcastEventArgs();
                     powerBroadcastEventArgs.powerModes = Microsoft.Win32.PowerModes.Resume;
                     PowerBroadcastEventHandler("SUSPEND_RESUME", powerBroadcastEventArgs);
@@ -415,7 +415,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -451,38 +451,38 @@ namespace RenviLix
                             {
                                 if (CertificatesHelper.IsSignLegal(sourcePath, AppInfo.CN_BRIVERIA_List))
                                 {
-                                    Logger.WriteLog(Logger.LogLevel.DEBUG, "The version of the target TXControl.dll file is old. Copy the dll from the source folder.");
+                                    Logger.WriteLog(LogType.DEBUG_LOG, "The version of the target TXControl.dll file is old. Copy the dll from the source folder.");
                                     needCopy = true;
                                 }
                                 else
                                 {
-                                    Logger.WriteLog(Logger.LogLevel.DEBUG, "The sign of the TXControl.dll file in the source folder is not legal. Keep the old dll in the target folder");
+                                    Logger.WriteLog(LogType.DEBUG_LOG, "The sign of the TXControl.dll file in the source folder is not legal. Keep the old dll in the target folder");
                                     return false;
                                 }
                             }
                         }
                         else
                         {
-                            Logger.WriteLog(Logger.LogLevel.DEBUG, "The the source TXControl.dll file is not exsit. Do nothing.");
+                            Logger.WriteLog(LogType.DEBUG_LOG, "The the source TXControl.dll file is not exsit. Do nothing.");
                         }
                     }
                     else
                     {
                         if (CertificatesHelper.IsSignLegal(sourcePath, AppInfo.CN_BRIVERIA_List))
                         {
-                            Logger.WriteLog(Logger.LogLevel.DEBUG, "The sign of the target TXControl.dll file is not legal. Copy the dll from the source folder.");
+                            Logger.WriteLog(LogType.DEBUG_LOG, "The sign of the target TXControl.dll file is not legal. Copy the dll from the source folder.");
                             needCopy = true;
                         }
                         else
                         {
-                            Logger.WriteLog(Logger.LogLevel.DEBUG, "The sign of the TXControl.dll file in both the source path and the target path are not legal");
+                            Logger.WriteLog(LogType.DEBUG_LOG, "The sign of the TXControl.dll file in both the source path and the target path are not legal");
                             return false;
                         }
                     }
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.DEBUG, "The the target TXControl.dll file is not exsit. Copy the dll from the source folder.");
+                    Logger.WriteLog(LogType.DEBUG_LOG, "The the target TXControl.dll file is not exsit. Copy the dll from the source folder.");
                     needCopy = true;
                 }
 
@@ -493,7 +493,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 return false;
             }
             return true;
@@ -511,12 +511,12 @@ namespace RenviLix
                 if (WinApiHelper.ChangeWindowMessageFilterEx(helper.Handle, WM_FINDTX, WinApiHelper.ChangeWindowMessageFilterExAction.Allow, ref cfs) == false)
                 {
                     var lastError = Marshal.GetLastWin32Error(); // MSDN建議使用GetLastWin32Error取得錯誤訊息
-                    Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0} occurred", lastError);
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error : {0} occurred", lastError);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

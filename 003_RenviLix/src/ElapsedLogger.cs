@@ -89,7 +89,7 @@ namespace RenviLix
                         double elapsedMs = Math.Round(ElapsedLogger.elapsedWatch[tag].Stopwatch.Elapsed.TotalMilliseconds, 5);
                         if (Floor > elapsedMs || Ceiling < elapsedMs)
                         {
-                            Logger.WriteLog(LOG_LEVEL.DEBUG, "[{0}] Invalid Elapsed Time: {1}", tag, elapsedMs);
+                            Logger.WriteLog(LogType.DEBUG_LOG, "[{0}] Invalid Elapsed Time: {1}", tag, elapsedMs);
                         }
                         ElapsedLogger.elapsedWatch[tag].Add(elapsedMs);
 
@@ -100,13 +100,13 @@ namespace RenviLix
                         break;
                     case Stage.PrintAvg:
                         string output = string.Join(", ", ElapsedLogger.elapsedWatch.Select(kvp => string.Format("{0}: {1}", kvp.Key, kvp.Value.Average())));
-                        Logger.WriteLog(LOG_LEVEL.DEBUG, "[{0}] Average Elapsed Time, {1}", tag, output);
+                        Logger.WriteLog(LogType.DEBUG_LOG, "[{0}] Average Elapsed Time, {1}", tag, output);
                         break;
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             ElapsedLogger.mutex?.ReleaseMutex();
         }

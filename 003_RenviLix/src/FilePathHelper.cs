@@ -30,7 +30,7 @@ namespace RenviLix
 
                         if (allFiles.Count() == 0)
                         {
-                            Logger.WriteLog(LogLevel.Error, "Error : No acceptable file in the folder.");
+                            Logger.WriteLog(LogType.ERROR_LOG, "Error : No acceptable file in the folder.");
                             return path;
                         }
 
@@ -42,7 +42,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}" , e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}" , e.ToString());
             }
 
             return path;
@@ -70,7 +70,7 @@ namespace RenviLix
                     }
                     catch (Exception e)
                     {
-                        Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
                         continue;
                     }
 
@@ -87,7 +87,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
 
             return files;
@@ -132,7 +132,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Debug, "Unknown key : {0}" , key);
+                        Logger.WriteLog(LogType.DEBUG_LOG, "Unknown key : {0}" , key);
                     }
 
                     if (i < 0)
@@ -149,7 +149,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}" , e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}" , e.ToString());
             }
 
             CurrentStaticImage = path;
@@ -511,7 +511,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}" , e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}" , e.ToString());
             }
 
             return result;
@@ -533,7 +533,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}" , e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}" , e.ToString());
                 return false;
             }
 

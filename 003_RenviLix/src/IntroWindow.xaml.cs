@@ -72,7 +72,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -248,7 +248,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return animation_CombinedData;

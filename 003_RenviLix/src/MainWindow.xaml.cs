@@ -146,7 +146,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(LogLevel.Error, "Init fullscreenchangedNotifyHelper fail");
+                    Logger.WriteLog(LogType.ERROR_LOG, "Init fullscreenchangedNotifyHelper fail");
                 }
                 #endregion
                 #region 右鍵菜單初始化
@@ -300,7 +300,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Error, "ACNotify dllCheck fail");
+                        Logger.WriteLog(LogType.ERROR_LOG, "ACNotify dllCheck fail");
                     }
                 }
                 else
@@ -330,7 +330,7 @@ namespace RenviLix
         /// </summary>
         private async void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            Logger.WriteLog(LogLevel.Stop, "Start");
+            Logger.WriteLog(LogType.INFO_LOG, "Start");
             try
             {
                 dataContext.userRecordTimer.Stop();
@@ -345,7 +345,7 @@ namespace RenviLix
                     // clears the saved simple mode; null leaves it as configured.
                     if (dataContext.isSimpleModeBeforeDisplayOff != null && dataContext.isSimpleModeBeforeDisplayOff == false)
                     {
-                        Logger.WriteLog(LogLevel.Stop, "!isSimpleModeBeforeDisplayOff => Set the isSimpleMode to false");
+                        Logger.WriteLog(LogType.INFO_LOG, "!isSimpleModeBeforeDisplayOff => Set the isSimpleMode to false");
                         dataContext.appConfig.isSimpleMode = false;
                     }
                     // In simple mode the config is saved (with true) before SimpleModeOnOff
@@ -358,11 +358,11 @@ namespace RenviLix
                 {
                     JsonHelper.SaveAppConfig(false);
                 }
-                Logger.WriteLog(LogLevel.Stop, "dataContext.Uninitialize");
+                Logger.WriteLog(LogType.INFO_LOG, "dataContext.Uninitialize");
                 dataContext.Uninitialize();
-                Logger.WriteLog(LogLevel.Stop, "powerNotifyHelper.Uninitialize");
+                Logger.WriteLog(LogType.INFO_LOG, "powerNotifyHelper.Uninitialize");
                 powerNotifyHelper.Uninitialize();
-                Logger.WriteLog(LogLevel.Stop, "myNotifyIconHelper.Uninitialize");
+                Logger.WriteLog(LogType.INFO_LOG, "myNotifyIconHelper.Uninitialize");
                 myNotifyIconHelper.Dispose();
 
 
@@ -375,8 +375,8 @@ namespace RenviLix
 
                 if (dataContext.isRestartMascot)
                 {
-                    Logger.WriteLog(LogLevel.Stop, string.Format("Path of the exe : {0}", AppInfo.BaseExe));
-                    Logger.WriteLog(LogLevel.Operate, "----------------------------Log End----------------------------");
+                    Logger.WriteLog(LogType.INFO_LOG, string.Format("Path of the exe : {0}", AppInfo.BaseExe));
+                    Logger.WriteLog(LogType.INFO_LOG, "----------------------------Log End----------------------------");
                     // The log is closed before the new instance starts, so the old process writes
                     // nothing more to it.
                     Logger.close();
@@ -393,13 +393,13 @@ namespace RenviLix
                 else
                 {
                     dataContext.AnimationHandler_Character_Matrix.matrixHelper.StopControlMatrix();
-                    Logger.WriteLog(LogLevel.Operate, "----------------------------Log End----------------------------");
+                    Logger.WriteLog(LogType.INFO_LOG, "----------------------------Log End----------------------------");
                     Logger.close();
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             finally
             {
@@ -409,7 +409,7 @@ namespace RenviLix
                 // nothing placed after this in the finally runs.
                 Environment.Exit(0);
             }
-            Logger.WriteLog(LogLevel.Stop, "End");
+            Logger.WriteLog(LogType.INFO_LOG, "End");
         }
 
         private void Window_Deactivated(object sender, EventArgs e)
@@ -422,19 +422,19 @@ namespace RenviLix
                     // value before UpdateAppTopmost reasserts it.
                     if ((WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & WinApiHelper.WS_EX_TOPMOST) != 0)
                     {
-                        Logger.WriteLog(LogLevel.Stop, "isTopmost");
+                        Logger.WriteLog(LogType.INFO_LOG, "isTopmost");
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Stop, "Not Topmost");
+                        Logger.WriteLog(LogType.INFO_LOG, "Not Topmost");
                     }
                 }
                 dataContext.UpdateAppTopmost();
-                Logger.WriteLog(LogLevel.Stop, "Update the state of the Topmost : {0}", dataContext.isTopmost);
+                Logger.WriteLog(LogType.INFO_LOG, "Update the state of the Topmost : {0}", dataContext.isTopmost);
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -461,8 +461,8 @@ namespace RenviLix
             try
             {
                 MenuItem menuItem = sender as MenuItem;
-                Logger.WriteLog(LogLevel.Debug, "{0} clicked.", menuItem.Name);
-                Logger.WriteLog(LogLevel.Debug, "Set {0} to {1}", menuItem.Name, menuItem.IsChecked);
+                Logger.WriteLog(LogType.DEBUG_LOG, "{0} clicked.", menuItem.Name);
+                Logger.WriteLog(LogType.DEBUG_LOG, "Set {0} to {1}", menuItem.Name, menuItem.IsChecked);
                 // WPF toggles IsChecked on a checkable MenuItem before raising Click, so every
                 // IsChecked read below is the new state.
                 if (!menuItem.StaysOpenOnClick)
@@ -683,7 +683,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -705,7 +705,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -748,7 +748,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -769,7 +769,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void Slider_MouseWheel(object sender, MouseWheelEventArgs e)
@@ -791,7 +791,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
            
         }
@@ -812,7 +812,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -824,7 +824,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void Window_KeyUp(object sender, KeyEventArgs e)
@@ -835,7 +835,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -881,7 +881,7 @@ namespace RenviLix
                     double cWindowCenterYHalfTop = Top + Height / 3;
                     double cWindowCenterYHalfBottom = Top + Height * 2 / 3;
                     AnimationTag_Action anime = AnimationTag_Action.none;
-                    Logger.WriteLog(LogLevel.Stop, "Current Animation : {0}", actionTag.ToString());
+                    Logger.WriteLog(LogType.INFO_LOG, "Current Animation : {0}", actionTag.ToString());
                     if (actionTag == AnimationTag_Action.WalkAround_Left || actionTag == AnimationTag_Action.WalkAround_Left_Run)
                     {
 
@@ -951,7 +951,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void Window_MouseLeave(object sender, MouseEventArgs e)
@@ -967,7 +967,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -1024,7 +1024,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -1055,7 +1055,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1079,7 +1079,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1090,7 +1090,7 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog(LogLevel.Stop, "WasCurrentProcessToastActivated => {0}. (App is notified to open)", ToastNotificationManagerCompat.WasCurrentProcessToastActivated());
+                Logger.WriteLog(LogType.INFO_LOG, "WasCurrentProcessToastActivated => {0}. (App is notified to open)", ToastNotificationManagerCompat.WasCurrentProcessToastActivated());
                 // The toast argument is passed on to select the matching achievement item.
                 // BeginInvoke is used because activation may come from a background thread.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { OpenSubWindow("Menu_Achievement", e.Argument); }));
@@ -1098,7 +1098,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1309,7 +1309,7 @@ namespace RenviLix
                     if (dataContext.isWalkAround
                         && dataContext.AnimationLibraryHandler.CurrentAnimationType == AnimationTag_CurrentPosture.WalkAround)
                     {
-                        Logger.WriteLog(LogLevel.Stop, "Stop walk around. (Set to stand)");
+                        Logger.WriteLog(LogType.INFO_LOG, "Stop walk around. (Set to stand)");
                         dataContext.ChangeCurrentAnimationType(AnimationTag_CurrentPosture.Stand);
                     }
                 }
@@ -1415,12 +1415,12 @@ namespace RenviLix
 
         private void AcIsConnected(object sender, EventArgs e)
         {
-            Logger.WriteLog(LogLevel.Operate, "AC Connect Success, Initial Apply Effect");
+            Logger.WriteLog(LogType.INFO_LOG, "AC Connect Success, Initial Apply Effect");
             _ = Task.Run(() =>
             {
                 // Waits up to 2000 ms for the config and both firmware values. If time runs out it
                 // logs a Warning, and initialApplyEffect still runs.
-                Logger.WriteLog(SpinWait.SpinUntil(() => { return configLoaded == true && socketClient.FwSupport != null && socketClient.FwStatus != null; }, 2000) != true ? LogLevel.Warning : LogLevel.Stop,
+                Logger.WriteLog(SpinWait.SpinUntil(() => { return configLoaded == true && socketClient.FwSupport != null && socketClient.FwStatus != null; }, 2000) != true ? LogType.WARNING_LOG : LogType.INFO_LOG,
                     "Config Loaded: {0}, FW Support: {1}, FW Status: {2}", configLoaded, socketClient.FwSupport, socketClient.FwStatus);
                 dataContext.initialApplyEffect();
             });
@@ -1490,7 +1490,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #region OpenSubWindow
@@ -1534,7 +1534,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return isSwitchPage;
         }
@@ -1563,7 +1563,7 @@ namespace RenviLix
                     if (dataContext.isWalkAround
                         && dataContext.AnimationLibraryHandler.CurrentAnimationType == AnimationTag_CurrentPosture.WalkAround)
                     {
-                        Logger.WriteLog(LogLevel.Stop, "Stop walk around");
+                        Logger.WriteLog(LogType.INFO_LOG, "Stop walk around");
                         dataContext.ChangeCurrentAnimationType(AnimationTag_CurrentPosture.Stand);
                     }
                     isHold = true;
@@ -1576,7 +1576,7 @@ namespace RenviLix
                     // updates the current screen and DPI.
                     if (PositionBeforeMoved != posionAfterMoved)
                     {
-                        Logger.WriteLog(LogLevel.Stop, "Window moved from : {0} to {1}", PositionBeforeMoved, posionAfterMoved);
+                        Logger.WriteLog(LogType.INFO_LOG, "Window moved from : {0} to {1}", PositionBeforeMoved, posionAfterMoved);
                         UpdateCurrentScreen();
 
 
@@ -1601,14 +1601,14 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Stop, "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
+                        Logger.WriteLog(LogType.INFO_LOG, "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
                             dataContext.isMouseDoubleClicking, dataContext.isProcessing_SimpleMode_Info, lastMouseUpTask == null ? "null" : lastMouseUpTask.Status.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1628,7 +1628,7 @@ namespace RenviLix
                 e.Handled = true;
                 if (e.ChangedButton == MouseButton.Left)
                 {
-                    Logger.WriteLog(LogLevel.Stop, "Double Click Left");
+                    Logger.WriteLog(LogType.INFO_LOG, "Double Click Left");
 
                     //simpleMode
                     if (dataContext.isSimpleMode)
@@ -1650,7 +1650,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1664,7 +1664,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1680,7 +1680,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1733,14 +1733,14 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.Stop, "Position moved. Point : {0}", PositionBeforeMoved);
+                        Logger.WriteLog(LogType.INFO_LOG, "Position moved. Point : {0}", PositionBeforeMoved);
                     }
                 }
 
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1779,7 +1779,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1800,7 +1800,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1839,7 +1839,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1916,7 +1916,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -1930,7 +1930,7 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog(LogLevel.Operate, "Available Update Packages: [{0}]", string.Join(", ", packages.ToArray()));
+                Logger.WriteLog(LogType.INFO_LOG, "Available Update Packages: [{0}]", string.Join(", ", packages.ToArray()));
                 // An empty list means no update. The dialog is dispatched to the UI thread because
                 // this callback may run elsewhere.
                 if (packages.Count == 0)
@@ -1954,7 +1954,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1970,7 +1970,7 @@ namespace RenviLix
                 // name.
                 if (progress % 10 == 0)
                 {
-                    Logger.WriteLog(LogLevel.Operate, "Download Progress Changed: {0}%", progress);
+                    Logger.WriteLog(LogType.INFO_LOG, "Download Progress Changed: {0}%", progress);
                 }
 
                 if (progress == 100)
@@ -1986,7 +1986,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1995,7 +1995,7 @@ namespace RenviLix
         /// </summary>
         private void BeforePackageUpdating()
         {
-            Logger.WriteLog(LogLevel.Operate, "Ready To Invoke Update Packages");
+            Logger.WriteLog(LogType.INFO_LOG, "Ready To Invoke Update Packages");
         }
         #endregion
     }

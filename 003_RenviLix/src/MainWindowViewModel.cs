@@ -566,7 +566,7 @@ namespace RenviLix
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                     }
                 }
             }
@@ -811,7 +811,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -962,7 +962,7 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog((int)LogLevel.MyUILogic, "Power mode : {0}", e.Mode.ToString());
+                Logger.WriteLog(LogType.TRACE_LOG, "Power mode : {0}", e.Mode.ToString());
                 // On resume with a mini game open, the process keeps running. The window is only
                 // minimised back if it was not hidden before suspend. With no game open, the
                 // mascot is closed and restarted.
@@ -971,14 +971,14 @@ namespace RenviLix
                     isSuspended = false;
                     if (slotGame != null || shootingPlane != null || whackAMole != null)
                     {
-                        Logger.WriteLog((int)LogLevel.MyUILogic, "The mini game is open ({0}{1}{2}).", slotGame == null ? "" : "slotGame ", shootingPlane == null ? "" : "shootingPlane ", whackAMole == null ? "" : "whackAMole");
+                        Logger.WriteLog(LogType.TRACE_LOG, "The mini game is open ({0}{1}{2}).", slotGame == null ? "" : "slotGame ", shootingPlane == null ? "" : "shootingPlane ", whackAMole == null ? "" : "whackAMole");
                         if (isHide_Before_Suspend)
                         {
-                            Logger.WriteLog((int)LogLevel.MyUILogic, "The mascot is hidden before Suspend. => Do nothing.");
+                            Logger.WriteLog(LogType.TRACE_LOG, "The mascot is hidden before Suspend. => Do nothing.");
                         }
                         else
                         {
-                            Logger.WriteLog((int)LogLevel.MyUILogic, "Recover the status");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Recover the status");
                             if (!MainWindow.tempWindow.IsVisible)
                             {
                                 MainWindow.tempMainWindow.SetWindowMinimize();
@@ -991,7 +991,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog((int)LogLevel.MyUILogic, "Restart the mascot");
+                        Logger.WriteLog(LogType.TRACE_LOG, "Restart the mascot");
                         // These flags are set before Close, so the closing logic skips the
                         // farewell animation and restarts.
                         isPlayCloseAnimation = false;
@@ -1001,7 +1001,7 @@ namespace RenviLix
                 }
                 else if (e.Mode == PowerModes.Suspend && !isSuspended)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Save the config and hide the window");
+                    Logger.WriteLog(LogType.TRACE_LOG, "Save the config and hide the window");
                     // Suspend arrives twice (SystemEvents and WM_POWERBROADCAST): only the first,
                     // before the window is hidden, saves the config and records the hidden state
                     // for the resume branch.
@@ -1190,7 +1190,7 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog((int)LogLevel.MyUILogic, "Clicked point : {0}", ClikedPoint);
+                Logger.WriteLog(LogType.TRACE_LOG, "Clicked point : {0}", ClikedPoint);
                 AnimationTag_Action currentAction = AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action;
                 // Click reactions depend on the current action. Standing, sitting and alarm use
                 // the click position. Feed, whack-a-mole and destroy actions each have their own
@@ -1296,12 +1296,12 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Character current action : {0}, do not thing.", currentAction);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Character current action : {0}, do not thing.", currentAction);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1313,7 +1313,7 @@ namespace RenviLix
                 int Count = 10;
                 if (!e.IsRepeat)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Key : {0}, IsDown:{1}, IsRepeat:{2}, IsToggled:{3}, IsUp:{4}", e.Key.ToString(), e.IsDown.ToString(), e.IsRepeat.ToString(), e.IsToggled.ToString(), e.IsUp.ToString());
+                    Logger.WriteLog(LogType.TRACE_LOG, "Key : {0}, IsDown:{1}, IsRepeat:{2}, IsToggled:{3}, IsUp:{4}", e.Key.ToString(), e.IsDown.ToString(), e.IsRepeat.ToString(), e.IsToggled.ToString(), e.IsUp.ToString());
                 }
                 // Direction keys and Space clear this flag. They queue behind an identical running
                 // action instead of restarting it.
@@ -1568,7 +1568,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1579,7 +1579,7 @@ namespace RenviLix
                 // Counts one interaction per key release, not per auto-repeat key-down.
                 if (e.OriginalSource.GetType() != typeof(string))
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Key : {0}", e.Key.ToString());
+                    Logger.WriteLog(LogType.TRACE_LOG, "Key : {0}", e.Key.ToString());
                     switch (e.Key)
                     {
                         case Key.Left:
@@ -1594,7 +1594,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1618,7 +1618,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1922,7 +1922,7 @@ namespace RenviLix
                 // No posture changes while hidden or in simple mode.
                 if (isHide || isSimpleMode)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Not change the ChangeAnimationType. isHide : {0}, isSimpleMode : {1}", isHide.ToString(), isSimpleMode.ToString());
+                    Logger.WriteLog(LogType.TRACE_LOG, "Not change the ChangeAnimationType. isHide : {0}, isSimpleMode : {1}", isHide.ToString(), isSimpleMode.ToString());
                     return;
                 }
 
@@ -1955,25 +1955,25 @@ namespace RenviLix
                     animationType = AnimationTag_CurrentPosture.WalkAround;
                 }
 
-                Logger.WriteLog((int)LogLevel.MyUILogic, "Change the ChangeAnimationType to {0}", animationType.ToString());
+                Logger.WriteLog(LogType.TRACE_LOG, "Change the ChangeAnimationType to {0}", animationType.ToString());
                 ChangeCurrentAnimationType(animationType);
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
         public void RandomAnimationChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Enter");
-            Logger.WriteLog((int)LogLevel.MyUILogic, "CurrentAnimationType : {0}, Character_Action : {1}", AnimationLibraryHandler.CurrentAnimationType, AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action);
+            Logger.WriteLog(LogType.TRACE_LOG, "Enter");
+            Logger.WriteLog(LogType.TRACE_LOG, "CurrentAnimationType : {0}, Character_Action : {1}", AnimationLibraryHandler.CurrentAnimationType, AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action);
             try
             {
                 //Step 1 : Skip the event.
                 if (isSimpleMode || isHide)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Is in the simple mode({0}) or is hide({1}). => Skip", isSimpleMode ? "true" : "false", isHide ? "true" : "false");
+                    Logger.WriteLog(LogType.TRACE_LOG, "Is in the simple mode({0}) or is hide({1}). => Skip", isSimpleMode ? "true" : "false", isHide ? "true" : "false");
                     return;
                 }
                 int rnd = (int)e.NewValue;
@@ -1997,7 +1997,7 @@ namespace RenviLix
 
                         AnimationHandler_Character.UpdateAnimationImmediately(dialogContentItem);
                         AnimationHandler_Character_Matrix.UpdateAnimationImmediately(dialogContentItem2);
-                        Logger.WriteLog((int)LogLevel.MyUILogic, "Trigger the noraml random animation event Character_Action : {0}, Matrix action : {1}", dialogContentItem.Action, dialogContentItem2.Action);
+                        Logger.WriteLog(LogType.TRACE_LOG, "Trigger the noraml random animation event Character_Action : {0}, Matrix action : {1}", dialogContentItem.Action, dialogContentItem2.Action);
                     }
                 }
                 else if (AnimationLibraryHandler.CurrentAnimationType == AnimationTag_CurrentPosture.WalkAround)
@@ -2008,37 +2008,37 @@ namespace RenviLix
                     }
                     else if (rnd <= 8)
                     {
-                        Logger.WriteLog((int)LogLevel.MyUILogic, "WAM event start");
+                        Logger.WriteLog(LogType.TRACE_LOG, "WAM event start");
                         if (!SupportedModeHelper.isSupport_WAM)
                         {
-                            Logger.WriteLog((int)LogLevel.MyUILogic, "Not support the WAM function");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Not support the WAM function");
                             return;
                         }
                         // No whack-a-mole during feeding time.
                         if (MascotFeedHelper.FeedingTimeCheck_List(DateTime.MinValue))
                         {
-                            Logger.WriteLog((int)LogLevel.MyUILogic, "Is in the feeding time => Stop WAM");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Is in the feeding time => Stop WAM");
                             return;
                         }
                         ReleaseDiglett();
                     }
                     else
                     {
-                        Logger.WriteLog((int)LogLevel.MyUILogic, "Bad luck!({0}) Skip this random event in the WalkAround mode", rnd);
+                        Logger.WriteLog(LogType.TRACE_LOG, "Bad luck!({0}) Skip this random event in the WalkAround mode", rnd);
                     }
                 }
                 else
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "Not trigger any random event. CurrentAnimationType : {0}, Character_Action : {1}", AnimationLibraryHandler.CurrentAnimationType, AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Not trigger any random event. CurrentAnimationType : {0}, Character_Action : {1}", AnimationLibraryHandler.CurrentAnimationType, AnimationHandler_Character.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             finally
             {
-                Logger.WriteLog((int)LogLevel.MyUILogic, "Exit");
+                Logger.WriteLog(LogType.TRACE_LOG, "Exit");
             }
         }
         #endregion
@@ -2097,10 +2097,10 @@ namespace RenviLix
                 jObject["hmonitor"] = (int)e.hmonitor;
                 jObject["hwnd"] = (int)e.hwnd;
                 jObject["WinEvent"] = e.WinEvent;
-                Logger.WriteLog((int)LogLevel.Foreground, "{0}", jObject.ToString(Formatting.None));
+                Logger.WriteLog(LogType.TRACE_LOG, "{0}", jObject.ToString(Formatting.None));
 
                 IntPtr hmonitor = DpiHelper.GethmonitorFromScreen(currentScreen.screen);
-                Logger.WriteLog((int)LogLevel.Foreground, "Current monitor hmonitor : {0}", hmonitor);
+                Logger.WriteLog(LogType.TRACE_LOG, "Current monitor hmonitor : {0}", hmonitor);
                 // Only a full-screen window on the mascot's own monitor hides it, and only when
                 // the mascot is topmost and not hidden by the user. Full-screen windows on other
                 // monitors fall into the show branch.
@@ -2112,7 +2112,7 @@ namespace RenviLix
                         // used only from their own thread.
                         Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                         {
-                            Logger.WriteLog((int)LogLevel.Foreground, "Hide the Mascot");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Hide the Mascot");
                             MainWindow.tempMainWindow.Hide();
                             if (dialogBlockWindow != null && dialogBlockWindow.IsVisible)
                             {
@@ -2130,7 +2130,7 @@ namespace RenviLix
                         // made meanwhile is respected.
                         if (appConfig.isTopMost && !isHide && !MainWindow.tempMainWindow.IsVisible)
                         {
-                            Logger.WriteLog((int)LogLevel.Foreground, "Show the Mascot");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Show the Mascot");
                             MainWindow.tempMainWindow.Show();
                         }
                     }));
@@ -2143,7 +2143,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2151,13 +2151,13 @@ namespace RenviLix
         {
             try
             {
-                Logger.WriteLog((int)LogLevel.Foreground, "FullScreenChangedNotifyEvent: {0}", e.isFullScreen);
+                Logger.WriteLog(LogType.TRACE_LOG, "FullScreenChangedNotifyEvent: {0}", e.isFullScreen);
 
                 // Full-screen changes of the mascot's own slot and shooting games are ignored,
                 // matched by window caption.
                 if ((slotGame != null && e.caption.Equals(slotGame.Title)) || (shootingPlane != null && e.caption.Equals(shootingPlane.Title)))
                 {
-                    Logger.WriteLog((int)LogLevel.Warning, "The full screen window is the subwindow of the mascot. caption : {0}", e.caption);
+                    Logger.WriteLog(LogType.WARNING_LOG, "The full screen window is the subwindow of the mascot. caption : {0}", e.caption);
                     return;
                 }
 
@@ -2167,7 +2167,7 @@ namespace RenviLix
                     {
                         Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                         {
-                            Logger.WriteLog((int)LogLevel.Foreground, "Hide the Mascot");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Hide the Mascot");
                             MainWindow.tempMainWindow.Hide();
                             // Sub-windows are hidden together with the mascot, and shown again in
                             // the branch below.
@@ -2181,7 +2181,7 @@ namespace RenviLix
                     {
                         if (appConfig.isTopMost && !isHide && !MainWindow.tempMainWindow.IsVisible)
                         {
-                            Logger.WriteLog((int)LogLevel.Foreground, "Show the Mascot");
+                            Logger.WriteLog(LogType.TRACE_LOG, "Show the Mascot");
                             MainWindow.tempMainWindow.Show();
                             FullScreenHelper.SubWindowHandler(false);
                         }
@@ -2195,7 +2195,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2219,7 +2219,7 @@ namespace RenviLix
                                 isSimpleModeBeforeDisplayOff = isSimpleMode;
                                 if (!isSimpleMode)
                                 {
-                                    Logger.WriteLog((int)LogLevel.MyUILogic, "Is not the simple mode => Set to the simple mode");
+                                    Logger.WriteLog(LogType.TRACE_LOG, "Is not the simple mode => Set to the simple mode");
                                     // Switches to simple mode without animation while the display
                                     // is off. The switch can be refused while another one is
                                     // running, but the saved mode is still kept.
@@ -2227,7 +2227,7 @@ namespace RenviLix
                                 }
                                 else
                                 {
-                                    Logger.WriteLog((int)LogLevel.MyUILogic, "Is the simple mode => Do nothing");
+                                    Logger.WriteLog(LogType.TRACE_LOG, "Is the simple mode => Do nothing");
                                 }
                             }
                             break;
@@ -2235,16 +2235,16 @@ namespace RenviLix
                             {
                                 if (isSimpleModeBeforeDisplayOff == null)
                                 {
-                                    Logger.WriteLog((int)LogLevel.MyUILogic, "The isSimpleModeBeforeDisplayOff is null.");
+                                    Logger.WriteLog(LogType.TRACE_LOG, "The isSimpleModeBeforeDisplayOff is null.");
                                 }
                                 else
                                 {
-                                    Logger.WriteLog((int)LogLevel.MyUILogic, "isSimpleModeBeforeDisplayOff : {0}, isSimpleMode : {1}", isSimpleModeBeforeDisplayOff.Value ? "True" : "False", isSimpleMode ? "True" : "False");
+                                    Logger.WriteLog(LogType.TRACE_LOG, "isSimpleModeBeforeDisplayOff : {0}, isSimpleMode : {1}", isSimpleModeBeforeDisplayOff.Value ? "True" : "False", isSimpleMode ? "True" : "False");
                                     // The mode is changed only if it now differs from the mode
                                     // before the display went off.
                                     if ((isSimpleModeBeforeDisplayOff.Value && !isSimpleMode) || (!isSimpleModeBeforeDisplayOff.Value && isSimpleMode))
                                     {
-                                        Logger.WriteLog((int)LogLevel.MyUILogic, "Change the mascot mode to : {0}", isSimpleMode ? "Normal mode" : "Simple mode");
+                                        Logger.WriteLog(LogType.TRACE_LOG, "Change the mascot mode to : {0}", isSimpleMode ? "Normal mode" : "Simple mode");
                                         if (isSimpleMode)
                                         {
                                             SimpleModeOnOff(false, true, false);
@@ -2257,7 +2257,7 @@ namespace RenviLix
                                     }
                                     else
                                     {
-                                        Logger.WriteLog((int)LogLevel.MyUILogic, "Do nothing");
+                                        Logger.WriteLog(LogType.TRACE_LOG, "Do nothing");
                                     }
                                     // Cleared after every restore attempt, so RecordUseTime goes
                                     // back to normal accounting.
@@ -2291,7 +2291,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
         }
@@ -2317,12 +2317,12 @@ namespace RenviLix
 
                 if (WindowHelper.IsOnScreen(windowRectangle, true, dpiScale))
                 {
-                    Logger.WriteLog((int)LogLevel.Warning, "On the screen : X : {0}, Y : {1}", windowRectangle.X, windowRectangle.Y);
+                    Logger.WriteLog(LogType.WARNING_LOG, "On the screen : X : {0}, Y : {1}", windowRectangle.X, windowRectangle.Y);
                 }
                 else
                 {
-                    Logger.WriteLog((int)LogLevel.Warning, "Is not on the screen : X : {0}, Y : {1}", windowRectangle.X, windowRectangle.Y);
-                    Logger.WriteLog((int)LogLevel.Warning, "Update the location of the mascot.");
+                    Logger.WriteLog(LogType.WARNING_LOG, "Is not on the screen : X : {0}, Y : {1}", windowRectangle.X, windowRectangle.Y);
+                    Logger.WriteLog(LogType.WARNING_LOG, "Update the location of the mascot.");
                     // The mascot is moved only when its rectangle is no longer on a screen.
                     // Otherwise the window stays where it is.
                     ChangePositionOnCurrentDisplay(windowLeftProportion, windowTopProportion);
@@ -2361,7 +2361,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -2442,7 +2442,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2454,7 +2454,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2492,7 +2492,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2644,7 +2644,7 @@ namespace RenviLix
                 info += string.Format("VirtualScreenWidth : {0}, VirtualScreenHeight : {1}\n", SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenHeight);
                 info += string.Format("VirtualScreenLeft : {0}, VirtualScreenTop : {1}\n", SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop);
                 info += string.Format("Is simple mode : {0}", isSimpleMode ? "True" : "False");
-                Logger.WriteLog((int)LogLevel.MyUILogic, info);
+                Logger.WriteLog(LogType.TRACE_LOG, info);
                 if (isShowMessageBox)
                 {
                     MessageBox.Show(info);
@@ -2652,7 +2652,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -2680,7 +2680,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2698,7 +2698,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog((int)LogLevel.Error, "SettingApplyEffect Fail, _isApplyEffect: {0}, settingApplyEffect: {1}", _isApplyEffect, settingApplyEffect);
+                    Logger.WriteLog(LogType.ERROR_LOG, "SettingApplyEffect Fail, _isApplyEffect: {0}, settingApplyEffect: {1}", _isApplyEffect, settingApplyEffect);
                 }
             }
             catch (Exception ex)
@@ -2725,7 +2725,7 @@ namespace RenviLix
                     {
                         if (animation_Handler.PlayAnimationFrameTimer.IsEnabled)
                         {
-                            Logger.WriteLog((int)LogLevel.Foreground, "Running animation timer : {0}", animation_Handler.LayerKey.ToString());
+                            Logger.WriteLog(LogType.TRACE_LOG, "Running animation timer : {0}", animation_Handler.LayerKey.ToString());
 
                             animation_Handler.PlayAnimationFrameTimer.Stop();
                             FrozenList.Add(animation_Handler);
@@ -2737,7 +2737,7 @@ namespace RenviLix
                 {
                     foreach (AnimationHandler_Main animation_Handler in FrozenList)
                     {
-                        Logger.WriteLog((int)LogLevel.Foreground, "Restart animation timer : {0}", animation_Handler.LayerKey.ToString());
+                        Logger.WriteLog(LogType.TRACE_LOG, "Restart animation timer : {0}", animation_Handler.LayerKey.ToString());
                         animation_Handler.PlayAnimationFrameTimer.Start();
                     }
                     FrozenList.Clear();
@@ -2751,7 +2751,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2767,12 +2767,12 @@ namespace RenviLix
             {
                 if (isMouseDoubleClicking)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "isMouseDoubleClicking");
+                    Logger.WriteLog(LogType.TRACE_LOG, "isMouseDoubleClicking");
                     return isSwitchStarted;
                 }
                 if (isProcessing_SimpleMode_Info)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "isProcessing_SimpleMode_Info");
+                    Logger.WriteLog(LogType.TRACE_LOG, "isProcessing_SimpleMode_Info");
                     return isSwitchStarted;
                 }
 
@@ -2788,7 +2788,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return isSwitchStarted;
@@ -2818,7 +2818,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2832,7 +2832,7 @@ namespace RenviLix
                 // keys are ignored.
                 if (moveHelper.currentMoveType == MoveHelper.MoveType.PressDirectionKey)
                 {
-                    Logger.WriteLog((int)LogLevel.MyUILogic, "In the PressDirectionKey mode, not change the type of the animation");
+                    Logger.WriteLog(LogType.TRACE_LOG, "In the PressDirectionKey mode, not change the type of the animation");
                     return;
                 }
 
@@ -2878,7 +2878,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2906,7 +2906,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2947,7 +2947,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -2958,11 +2958,11 @@ namespace RenviLix
                 // The code picks the cleanup branch. It must match the numbers in typeCodes.
                 if (!typeCodes.TryGetValue(sender.GetType(), out int typeCode))
                 {
-                    Logger.WriteLog((int)LogLevel.Error, "Invalid Type : {0}", sender.GetType());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Invalid Type : {0}", sender.GetType());
                     return;
                 }
 
-                Logger.WriteLog((int)LogLevel.Foreground, "Close Window : {0} ({1})", sender.GetType(), typeCode);
+                Logger.WriteLog(LogType.TRACE_LOG, "Close Window : {0} ({1})", sender.GetType(), typeCode);
                 switch (typeCode)
                 {
                     //Slot game
@@ -3020,7 +3020,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -3134,14 +3134,14 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
         #region function
         public void TriggerDestroyMode()
         {
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Start Destroy Signal");
+            Logger.WriteLog(LogType.TRACE_LOG, "Start Destroy Signal");
             try
             {
                 // Turning destroy mode on creates and shows the destructible overlay through the
@@ -3182,14 +3182,14 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
-            Logger.WriteLog((int)LogLevel.MyUILogic, "End Destroy Signal");
+            Logger.WriteLog(LogType.TRACE_LOG, "End Destroy Signal");
         }
 
         public void ReleaseDiglett()
         {
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Start release the Diglett");
+            Logger.WriteLog(LogType.TRACE_LOG, "Start release the Diglett");
             try
             {
                 AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.PI_WalkAround_WAM_TriggerTimes, 1);
@@ -3218,15 +3218,15 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Stop release the Diglett");
+            Logger.WriteLog(LogType.TRACE_LOG, "Stop release the Diglett");
 
         }
 
         public void TriggerFeedEvent()
         {
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Start trigger Feed event");
+            Logger.WriteLog(LogType.TRACE_LOG, "Start trigger Feed event");
             try
             {
                 AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.PI_FeedMode_TriggerTimes, 1);
@@ -3250,9 +3250,9 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
-            Logger.WriteLog((int)LogLevel.MyUILogic, "Stop trigger Feed event");
+            Logger.WriteLog(LogType.TRACE_LOG, "Stop trigger Feed event");
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace RenviLix
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Establish ServiceMediator Fail : {0}", ex.ToString());
                     }
                 });
             }
@@ -217,7 +217,7 @@ namespace RenviLix
             {
                 if (bitmap == null && bufferBitmap == null)
                 {
-                    Logger.WriteLog(Logger.LogLevel.Info, "No buffer bitmap");
+                    Logger.WriteLog(LogType.INFO_LOG, "No buffer bitmap");
                 }
                 else if (bitmap == null)
                 {
@@ -230,7 +230,7 @@ namespace RenviLix
                         {
                             if (isOutputBuffer)
                             {
-                                Logger.WriteLog(Logger.LogLevel.Debug, "Already output bufferBitmap");
+                                Logger.WriteLog(LogType.DEBUG_LOG, "Already output bufferBitmap");
                                 return;
                             }
                             isOutputBuffer = true;
@@ -240,7 +240,7 @@ namespace RenviLix
                             bool isOutputed = false;
                             Bitmap tempBitmap = null;
                             Stopwatch stopwatch = new Stopwatch();
-                            Logger.WriteLog(Logger.LogLevel.Debug, "Try output bufferBitmap");
+                            Logger.WriteLog(LogType.DEBUG_LOG, "Try output bufferBitmap");
                             // Resends the buffered frame once a second for up to ten seconds. The
                             // loop ends as soon as ShowMatrix stores a different Bitmap object
                             // into bufferBitmap, since Equals compares references here. If that
@@ -260,12 +260,12 @@ namespace RenviLix
                                     stopwatch.Stop();
                                     if (isOutputed)
                                     {
-                                        Logger.WriteLog(Logger.LogLevel.Debug, "Break output bufferBitmap");
+                                        Logger.WriteLog(LogType.DEBUG_LOG, "Break output bufferBitmap");
                                         break;
                                     }
                                     else
                                     {
-                                        Logger.WriteLog(Logger.LogLevel.Info, "Ignore output bufferBitmap");
+                                        Logger.WriteLog(LogType.INFO_LOG, "Ignore output bufferBitmap");
                                         break;
                                     }
                                 }
@@ -273,7 +273,7 @@ namespace RenviLix
                                 {
                                     if (isOutputed == false)
                                     {
-                                        Logger.WriteLog(Logger.LogLevel.Info, "Start output bufferBitmap");
+                                        Logger.WriteLog(LogType.INFO_LOG, "Start output bufferBitmap");
                                     }
                                     isOutputed = true;
                                     OutputBitmapToMatrix(bufferBitmap);
@@ -282,12 +282,12 @@ namespace RenviLix
                             }
                             if (isOutputed)
                             {
-                                Logger.WriteLog(Logger.LogLevel.Info, string.Format("Stop output bufferBitmap, Elapsed: {0}", stopwatch.ElapsedMilliseconds));
+                                Logger.WriteLog(LogType.INFO_LOG, string.Format("Stop output bufferBitmap, Elapsed: {0}", stopwatch.ElapsedMilliseconds));
                             }
                         }
                         catch (Exception e)
                         {
-                            Logger.WriteLog(Logger.LogLevel.Error, "Try output bufferBitmap fail, Reason:\n{0}", e.ToString());
+                            Logger.WriteLog(LogType.ERROR_LOG, "Try output bufferBitmap fail, Reason:\n{0}", e.ToString());
                         }
                         isOutputBuffer = false;
                     });
@@ -325,16 +325,16 @@ namespace RenviLix
                     registryMonitor.RegChanged += new EventHandler(OnRegChanged);
                     registryMonitor.Error += new ErrorEventHandler(OnError);
                     registryMonitor.Start();
-                    Logger.WriteLog(Logger.LogLevel.Info, "Start Tracking Matrix Changed Success");
+                    Logger.WriteLog(LogType.INFO_LOG, "Start Tracking Matrix Changed Success");
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.Debug, "Already Tracking Matrix Changed");
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Already Tracking Matrix Changed");
                 }
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Start Tracking Matrix Changed Fail, Reason:\n{0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Start Tracking Matrix Changed Fail, Reason:\n{0}", e.ToString());
             }
         }
         private void StopRegistryMonitor()
@@ -380,7 +380,7 @@ namespace RenviLix
                 // Keeps only letters, digits, whitespace and '-' before the owner is compared with
                 // the names below.
                 m_matrixOwner = new string(((RegistryMonitor.StringEventArgs)e).value.ToString().Where(c => Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c) || (c == '-')).ToArray());
-                Logger.WriteLog(Logger.LogLevel.Info, "Matrix owner change to {0}, SettingApplyEffect: {1}, IsApplyEffect: {2}", m_matrixOwner, m_mainWindowViewModel != null, m_mainWindowViewModel != null ? m_mainWindowViewModel.isApplyEffect : false);
+                Logger.WriteLog(LogType.INFO_LOG, "Matrix owner change to {0}, SettingApplyEffect: {1}, IsApplyEffect: {2}", m_matrixOwner, m_mainWindowViewModel != null, m_mainWindowViewModel != null ? m_mainWindowViewModel.isApplyEffect : false);
                 // Until SettingApplyEffect supplies a view model, a change only records the owner.
                 if (m_mainWindowViewModel == null)
                 {
@@ -594,7 +594,7 @@ namespace RenviLix
                 }
                 catch (Exception e)
                 {
-                    Logger.WriteLog(Logger.LogLevel.Error, "Acquire Matrix Fail : {0}, Control : {1}, Retry : {2}", e.ToString(), control, retry);
+                    Logger.WriteLog(LogType.ERROR_LOG, "Acquire Matrix Fail : {0}, Control : {1}, Retry : {2}", e.ToString(), control, retry);
                 }
                 if (retry > 0)
                 {
@@ -604,7 +604,7 @@ namespace RenviLix
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog(Logger.LogLevel.Error, "Establish ServiceMediator Fail : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Establish ServiceMediator Fail : {0}", ex.ToString());
                     }
                 }
             }
@@ -633,7 +633,7 @@ namespace RenviLix
                     if(lastLedMatrixFailHResult != e.HResult)
                     {
                         lastLedMatrixFailHResult = e.HResult;
-                        Logger.WriteLog(Logger.LogLevel.Error, "Set Matrix Fail : {0}", e.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Set Matrix Fail : {0}", e.ToString());
                     }
                 }
             });

@@ -174,7 +174,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -203,7 +203,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -255,7 +255,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 // Returns null on any failure, so callers must check the result.
                 return null;
             }
@@ -303,7 +303,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -361,7 +361,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -377,7 +377,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -393,7 +393,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -456,7 +456,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 return null;
             }
 
@@ -489,12 +489,12 @@ namespace RenviLix
 
                 if (list.Count != 0)
                 {
-                    Logger.WriteLog(Logger.enumLogLevel.Debug, "list.Count : {0}", list.Count.ToString());
+                    Logger.WriteLog(LogType.DEBUG_LOG, "list.Count : {0}", list.Count.ToString());
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -520,7 +520,7 @@ namespace RenviLix
                                 playAudioSuccess = mediaPlayers.PlayAudio(path, isMute);
                             }
 
-                            Logger.WriteLog(Logger.enumLogLevel.Debug, "PlayAudio : {0}", path);
+                            Logger.WriteLog(LogType.DEBUG_LOG, "PlayAudio : {0}", path);
                         }
         
                     }));
@@ -529,7 +529,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return playAudioSuccess;
@@ -558,7 +558,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -587,7 +587,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -616,7 +616,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.enumLogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

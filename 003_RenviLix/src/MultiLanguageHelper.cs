@@ -51,7 +51,7 @@ namespace RenviLix
                 result = (string)System.Windows.Application.Current.Resources[Key];
             } catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -85,7 +85,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }            
             return result;
         }

@@ -33,7 +33,7 @@ namespace RenviLix
             }
             catch(Exception ex) 
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -65,7 +65,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -120,7 +120,7 @@ namespace RenviLix
             }
             catch(Exception ex) 
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return hWnd;

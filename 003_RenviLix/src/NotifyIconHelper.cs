@@ -86,7 +86,7 @@ namespace RenviLix
 
                     // Reached only when the right-click was refused, to record which condition
                     // blocked it.
-                    Logger.WriteLog(Logger.LogLevel.Trace,
+                    Logger.WriteLog(LogType.TRACE_LOG,
                         "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
                         MainWindowViewModel.MainWindowViewModelHelper.isMouseDoubleClicking,
                         MainWindowViewModel.MainWindowViewModelHelper.isProcessing_SimpleMode_Info,
@@ -108,7 +108,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), Logger.LogLevel.Error, System.Reflection.MethodInfo.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, System.Reflection.MethodInfo.GetCurrentMethod());
             }
         }
 
@@ -125,7 +125,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), Logger.LogLevel.Error, System.Reflection.MethodInfo.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, System.Reflection.MethodInfo.GetCurrentMethod());
             }
         }
 
@@ -173,7 +173,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -200,7 +200,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -239,7 +239,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

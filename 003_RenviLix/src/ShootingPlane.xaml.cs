@@ -243,7 +243,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -255,7 +255,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -303,7 +303,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -315,7 +315,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -327,7 +327,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -353,7 +353,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -404,7 +404,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -445,7 +445,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -499,7 +499,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -526,7 +526,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -552,7 +552,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -568,7 +568,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -595,7 +595,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -646,7 +646,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -690,7 +690,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -731,7 +731,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -744,7 +744,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -763,7 +763,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -810,7 +810,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
             finally
             {
@@ -866,7 +866,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -921,7 +921,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -951,7 +951,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -988,7 +988,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1015,7 +1015,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1056,7 +1056,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1075,7 +1075,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1105,7 +1105,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1135,7 +1135,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1156,7 +1156,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1235,7 +1235,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1274,7 +1274,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1350,7 +1350,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1368,7 +1368,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1390,7 +1390,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1423,7 +1423,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1478,7 +1478,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1498,7 +1498,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1533,7 +1533,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1570,7 +1570,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -1597,7 +1597,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
                 return null;
             }
         }
@@ -1673,7 +1673,7 @@ namespace RenviLix
                         {
                             nPCAppearTimes[monster_index]++;
                         }
-                        Logger.WriteLog(LogLevel.Debug, "Monster {0}: x:{1} y:{2}", monster_index.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
+                        Logger.WriteLog(LogType.DEBUG_LOG, "Monster {0}: x:{1} y:{2}", monster_index.ToString(), monsterItem.Moving_X.ToString(), monsterItem.Moving_Y.ToString());
                     }
                 }
 
@@ -1707,7 +1707,7 @@ namespace RenviLix
                             // bosses) and the speed level SettingMonsterLevelPoint picks for later
                             // spawns.
                             nPCAppearTimes[3]++;
-                            Logger.WriteLog(LogLevel.Trace, "BossAppear:" + nPCAppearTimes[3].ToString());
+                            Logger.WriteLog(LogType.TRACE_LOG, "BossAppear:" + nPCAppearTimes[3].ToString());
                         }
                     }
                     else
@@ -1722,7 +1722,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -1748,7 +1748,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
             return retVal;
         }
@@ -1800,7 +1800,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -1874,7 +1874,7 @@ namespace RenviLix
                                 }
                                 //遊戲-怪物被射爆，紀錄玩家獲得多少分
                                 playerScore += monster.MonsterAttribute.Monster_score;
-                                Logger.WriteLog(LogLevel.Trace, "UserGetScore:" + playerScore.ToString());
+                                Logger.WriteLog(LogType.TRACE_LOG, "UserGetScore:" + playerScore.ToString());
                                 MovingItem new_bomb = new MovingItem(monster.Position_X, monster.Position_Y, 0, 0, explosionImage);
                                 bombList.Add(new_bomb);
 
@@ -1929,7 +1929,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2006,7 +2006,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2045,7 +2045,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2091,7 +2091,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2154,7 +2154,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
 
             // ElapsedLogger, 停止計時
@@ -2219,7 +2219,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2307,7 +2307,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2359,7 +2359,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2402,7 +2402,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2426,7 +2426,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2470,7 +2470,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2485,7 +2485,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2511,7 +2511,7 @@ namespace RenviLix
             }
             catch (Exception message)
             {
-                Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
             }
         }
 
@@ -2635,7 +2635,7 @@ namespace RenviLix
                 }
                 catch (Exception message)
                 {
-                    Logger.WriteLog(LogLevel.Error, $"Error : {message.ToString()}");
+                    Logger.WriteLog(LogType.ERROR_LOG, $"Error : {message.ToString()}");
                 }
             }
         }

@@ -204,7 +204,7 @@ namespace RenviLix
                 // exactly and then stops the reconnect cycle.
                 if (RetryWaitResponse == MaxRetryWaitResponse)
                 {
-                    Logger.WriteLog(LOG_LEVEL.LL_ERROR, "Wait Response from AC Fail, Retry: {0}, Start Monitor ACService Registry", RetryWaitResponse);
+                    Logger.WriteLog(LogType.ERROR_LOG, "Wait Response from AC Fail, Retry: {0}, Start Monitor ACService Registry", RetryWaitResponse);
                     RetryWaitResponse = 0;
                     IsExit = true;
                     StartTrackingACServiceConnectChange();
@@ -257,7 +257,7 @@ namespace RenviLix
                         // Keeps the connection loop going, so after the delay below it tries to
                         // connect again.
                         IsExit = false;
-                        Logger.WriteLog(LOG_LEVEL.LL_ERROR, "AC Connection Closed, Reason: {0}", ex.Message.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "AC Connection Closed, Reason: {0}", ex.Message.ToString());
 
                         break;
                     }
@@ -268,14 +268,14 @@ namespace RenviLix
                         // entry.
                         if (commandProcessTable.TryGetValue(msg.What, out MsgCallback callback))
                         {
-                            Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Receive Message From AC, Type: {0}, Message: {1}", msg.What, ASCIIEncoding.ASCII.GetString(msg.Body));
+                            Logger.WriteLog(LogType.TRACE_LOG, "Receive Message From AC, Type: {0}, Message: {1}", msg.What, ASCIIEncoding.ASCII.GetString(msg.Body));
                             try
                             {
                                 callback.Invoke(msg);
                             }
                             catch (Exception ex)
                             {
-                                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "Process Received Message Fail, Error: {0}", ex.ToString());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Process Received Message Fail, Error: {0}", ex.ToString());
                             }
                         }
                     }
@@ -285,7 +285,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "ConnectACService Fail, Error: {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "ConnectACService Fail, Error: {0}", ex.ToString());
             }
 
             // Reached after a closed connection or a failure, so reconnects are at least 3000 ms
@@ -323,7 +323,7 @@ namespace RenviLix
 
                 if (isContinue == 1)
                 {
-                    Logger.WriteLog(LOG_LEVEL.LL_ERROR, "AC Connection Fail, Retry: {0}, LastRetry: {1}", retryCount, lastRetry);
+                    Logger.WriteLog(LogType.ERROR_LOG, "AC Connection Fail, Retry: {0}, LastRetry: {1}", retryCount, lastRetry);
                     if (lastRetry)
                     {
                         break;
@@ -354,13 +354,13 @@ namespace RenviLix
                 }
 
                 IsConnection = true;
-                Logger.WriteLog(LOG_LEVEL.LL_TRACE, "AC Connection Success");
+                Logger.WriteLog(LogType.TRACE_LOG, "AC Connection Success");
                 return;
             }
 
             // Reached only after the last retry fails; the connection loop then idles until the
             // registry key changes.
-            Logger.WriteLog(LOG_LEVEL.LL_ERROR, "AC Connection Fail, Timeout: {0}, Start Monitor ACService Registry", stopWatch.ElapsedMilliseconds);
+            Logger.WriteLog(LogType.ERROR_LOG, "AC Connection Fail, Timeout: {0}, Start Monitor ACService Registry", stopWatch.ElapsedMilliseconds);
             IsExit = true;
             StartTrackingACServiceConnectChange();
         }
@@ -390,7 +390,7 @@ namespace RenviLix
                 return;
             }
 
-            Logger.WriteLog(LOG_LEVEL.LL_ERROR, "No Response from AC, Timeout: {0}", timeout);
+            Logger.WriteLog(LogType.ERROR_LOG, "No Response from AC, Timeout: {0}", timeout);
             ++RetryWaitResponse;
 
             // Closing the socket makes the blocking Receive in the read loop throw, which ends
@@ -422,7 +422,7 @@ namespace RenviLix
             // including an empty one, turns the matrix off.
             if (FwSupport == null)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "Invalid Fw Support");
+                Logger.WriteLog(LogType.ERROR_LOG, "Invalid Fw Support");
 
             }
             else if (FwSupport != "1")
@@ -450,7 +450,7 @@ namespace RenviLix
 
             if (FwStatus == null)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "Invalid Fw Status");
+                Logger.WriteLog(LogType.ERROR_LOG, "Invalid Fw Status");
             }
             else if (FwStatus != "1")
             {
@@ -505,14 +505,14 @@ namespace RenviLix
 
         public void SendToServer(ACMSG_TYPE type)
         {
-            Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Send Message to AC, type: {0}", type);
+            Logger.WriteLog(LogType.TRACE_LOG, "Send Message to AC, type: {0}", type);
 
             SendBodyToServer(type, new byte[0]);
         }
 
         public void SendToServer(ACMSG_TYPE type, int val)
         {
-            Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Send Message to AC, type: {0}, val: {1}", type, val);
+            Logger.WriteLog(LogType.TRACE_LOG, "Send Message to AC, type: {0}, val: {1}", type, val);
 
             // Sends the int as 4 bytes in the machine's byte order.
             byte[] valInByte = BitConverter.GetBytes(val);
@@ -522,7 +522,7 @@ namespace RenviLix
 
         public void SendToServer(ACMSG_TYPE type, string request)
         {
-            Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Send Message to AC, type: {0}, request: {1}", type, request);
+            Logger.WriteLog(LogType.TRACE_LOG, "Send Message to AC, type: {0}, request: {1}", type, request);
 
             byte[] requestInByte = Encoding.Unicode.GetBytes(request);
 
@@ -531,7 +531,7 @@ namespace RenviLix
 
         public void SendToServer(ACMSG_TYPE type, int val, string request)
         {
-            Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Send Message to AC, type: {0}, val: {1}, request: {2}", type, val, request);
+            Logger.WriteLog(LogType.TRACE_LOG, "Send Message to AC, type: {0}, val: {1}, request: {2}", type, val, request);
 
             byte[] valInByte = BitConverter.GetBytes(val);
             byte[] requestInByte = Encoding.Unicode.GetBytes(request);
@@ -547,7 +547,7 @@ namespace RenviLix
             // than thrown.
             if (!IsConnection)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "Send Message to AC Fail, Reason: Not Connected");
+                Logger.WriteLog(LogType.ERROR_LOG, "Send Message to AC Fail, Reason: Not Connected");
                 return;
             }
 
@@ -589,7 +589,7 @@ namespace RenviLix
             // A header with the wrong signature is skipped, and its body is not read.
             if (hr.Signature != SIGNATURE)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "AC Signature Invalid: {0}", hr.Signature);
+                Logger.WriteLog(LogType.ERROR_LOG, "AC Signature Invalid: {0}", hr.Signature);
 
                 return null;
             }
@@ -637,11 +637,11 @@ namespace RenviLix
                 registrySwitchMonitor.Error += new ErrorEventHandler(ACServiceRegistryError);
                 registrySwitchMonitor.Start();
 
-                Logger.WriteLog(LOG_LEVEL.LL_TRACE, "Start Tracking ACService Connect Change");
+                Logger.WriteLog(LogType.TRACE_LOG, "Start Tracking ACService Connect Change");
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "StartTrackingMatrixChange Fail, Error: {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "StartTrackingMatrixChange Fail, Error: {0}", ex.ToString());
             }
         }
         private void ACServiceRegChanged(Object sender, EventArgs e)
@@ -657,7 +657,7 @@ namespace RenviLix
                 }
 
                 lastRegistryEventArgs = (RegistryMonitor.StringEventArgs)e;
-                Logger.WriteLog(LOG_LEVEL.LL_TRACE, "ACService Connect Changed, Start Connect");
+                Logger.WriteLog(LogType.TRACE_LOG, "ACService Connect Changed, Start Connect");
 
                 // Clearing IsExit releases the wait in ACSConnnectionLoop, which starts a new
                 // connection cycle.
@@ -668,7 +668,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "ACServiceRegChanged Fail, Error: {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "ACServiceRegChanged Fail, Error: {0}", ex.ToString());
             }
         }
         private void ACServiceRegistryError(Object sender, ErrorEventArgs e)
@@ -681,7 +681,7 @@ namespace RenviLix
                     return;
                 }
 
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "Tracking ACService Connect Fail, Error: {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Tracking ACService Connect Fail, Error: {0}", e.ToString());
 
                 // With no monitor left to clear IsExit, the connection loop tries again itself.
                 IsExit = false;
@@ -691,7 +691,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "ACServiceRegistryError Fail, Error: {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "ACServiceRegistryError Fail, Error: {0}", ex.ToString());
             }
         }
         private void StopACServiceRegistryMonitor()
@@ -707,11 +707,11 @@ namespace RenviLix
                     registrySwitchMonitor = null;
                 }
 
-                Logger.WriteLog(LOG_LEVEL.LL_LED, "Stop Tracking ACService Connect Change");
+                Logger.WriteLog(LogType.TRACE_LOG, "Stop Tracking ACService Connect Change");
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_EXCEPTION, "StopACServiceRegistryMonitor Fail, Error: {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "StopACServiceRegistryMonitor Fail, Error: {0}", ex.ToString());
             }
 
         }

@@ -67,7 +67,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void StartGame()
@@ -87,7 +87,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -103,7 +103,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

@@ -49,7 +49,7 @@ namespace RenviLix
             // throws.
             try
             {
-                Logger.WriteLog(LoggerEvent.DebugInfo, "Event : {0}, UserUsageRecord_Tag : {1}", e.Event, e.Usage_Dictionary_Key);
+                Logger.WriteLog(LogType.DEBUG_LOG, "Event : {0}, UserUsageRecord_Tag : {1}", e.Event, e.Usage_Dictionary_Key);
             }
             catch (Exception exc)
             {

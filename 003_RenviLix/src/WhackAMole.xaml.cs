@@ -143,7 +143,7 @@ namespace RenviLix {
                 //分批載入，加快啟動速度
                 LoadSoundPlayers();
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         private void Cursor_Ticker(object sender, System.Timers.ElapsedEventArgs e) {
@@ -196,7 +196,7 @@ namespace RenviLix {
                         }
                     }
                 } catch (Exception ex) {
-                    Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 }
             }));
         }
@@ -265,7 +265,7 @@ namespace RenviLix {
                     }
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void RemainingTime_Ticker(object sender, System.Timers.ElapsedEventArgs e) {
@@ -275,7 +275,7 @@ namespace RenviLix {
                 Current_playing_time -= 1000;
                 AchievementHelper.UserRecord.UpdateItem(UserUsageRecord_Tag.WAM_AccPlayingTime, 1);
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void StartGame() {
@@ -305,7 +305,7 @@ namespace RenviLix {
                     LoadSoundPlayers();
                 }
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         public override void GamePause() {
@@ -314,7 +314,7 @@ namespace RenviLix {
                 mainWindowViewModel?.RecentMatrixDisplay.RemoveAll((x) => { return x == "WAM"; });
                 MainWindow.tempMainWindow.ShowHideMainWindow(windowStatus, true);
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         /// <summary>
@@ -327,7 +327,7 @@ namespace RenviLix {
                 mainWindowViewModel?.RecentMatrixDisplay.Add("WAM");
                 windowStatus = MainWindow.tempMainWindow.ShowHideMainWindow(false, true, false);
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         #region Event
@@ -335,14 +335,14 @@ namespace RenviLix {
             try {
                 StartGame();
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void CloseBTN_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             try {
                 this.Close();
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void WhackAMoleWindow_loaded(object sender, RoutedEventArgs e) {
@@ -356,14 +356,14 @@ namespace RenviLix {
 
                 StartGame();
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void WhackAMoleWindow_Unloaded(object sender, RoutedEventArgs e) {
             try {
                 MainWindow.tempMainWindow.ShowHideMainWindow(windowStatus, true);
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -383,7 +383,7 @@ namespace RenviLix {
                             Mouse.Capture((WhackAMole)sender);
                         }
                     } catch (Exception ex) {
-                        Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                     }
                 }));
             });
@@ -421,7 +421,7 @@ namespace RenviLix {
                             }
                         }
                     } catch (Exception ex) {
-                        Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                     }
                 }));
             });
@@ -444,7 +444,7 @@ namespace RenviLix {
                 AnimationHandler_WAM_Matrix.PlayAnimationFrameTimer.Stop();
                 ClearAllMole();
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             } finally {
 
                 this.Cursor = Cursors.Arrow;
@@ -489,7 +489,7 @@ namespace RenviLix {
                 ClearAllMole();
                 tutorial_WhackAMole?.Close();
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void Animation_UC_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
@@ -535,7 +535,7 @@ namespace RenviLix {
                             HitAnimation_Delay = Math.Max(HitAnimation_Delay - HitAnimation_Delay_Decrease, HitAnimation_Delay_Min);
                         }
                     } catch (Exception ex) {
-                        Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                     }
                 }));
             });
@@ -552,7 +552,7 @@ namespace RenviLix {
                     MoleArea.Children.Remove(temp_uc);
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void TutorialClick(object sender, RoutedEventArgs e) {
@@ -576,7 +576,7 @@ namespace RenviLix {
                 tutorial_WhackAMole.Show();
                 tutorial_WhackAMole.Topmost = true;
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void TutorialClosed(object sender, EventArgs e) {
@@ -589,7 +589,7 @@ namespace RenviLix {
                 mainWindowViewModel.appConfig.isMuteWAM = isMute;
                 SoundMute(isMute);
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void InputKeyDown(object sender, KeyEventArgs e) {
@@ -598,7 +598,7 @@ namespace RenviLix {
                     this.Close();
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion Event
@@ -628,7 +628,7 @@ namespace RenviLix {
 
                 SoundPlay("WAM_HammerStart");
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void Stop_Game() {
@@ -638,7 +638,7 @@ namespace RenviLix {
                 RemainingTime_timer.Stop();
                 WhackAMolePlayInfo.Visibility = Visibility.Hidden;
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void SetScoreBoard() {
@@ -668,7 +668,7 @@ namespace RenviLix {
 
                 SoundPlay("SFX_UI_Leaderboard");
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         //Window初始大小調整
@@ -682,7 +682,7 @@ namespace RenviLix {
                 MoleArea.Width = this.Width;
                 MoleArea.Height = this.Height;
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         private void InitCursor() {
@@ -712,7 +712,7 @@ namespace RenviLix {
                 SoundPlay("WAM_Background");
                 UpdateTotalScore(moleType);
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         /// <summary>
@@ -737,7 +737,7 @@ namespace RenviLix {
                     MoleArea.Children.Clear();
                 }
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
         /// <summary>
@@ -767,7 +767,7 @@ namespace RenviLix {
                     SingleGameHitCounts++;
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         private void UpdateTotalScore(AnimationTag_Action animationTag_Action) {
@@ -780,7 +780,7 @@ namespace RenviLix {
                     TotalMole += Point_WAM_OMNIMissHit;
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         /// <summary>
@@ -797,7 +797,7 @@ namespace RenviLix {
                 // 0.8) = 36. If the screen query throws, the default of 20 is returned.
                 changeNumber = Math.Min((int)Math.Floor(changeNumber * rate * 0.8), moneyTime_MaxNumber);
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
             return changeNumber;
         }
@@ -817,7 +817,7 @@ namespace RenviLix {
                     outResult = true;
                 }
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
             return outResult;
 
@@ -877,7 +877,7 @@ namespace RenviLix {
                         break;
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return animation_Combined;
         }
@@ -894,7 +894,7 @@ namespace RenviLix {
                 outUC.MouseLeftButtonDown += Animation_UC_MouseLeftButtonDown;
                 outUC.AnimationEndEventHandler += AnimationEnd;
             } catch (Exception e) {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
                 outUC = null;
             }
             return outUC;

@@ -52,13 +52,13 @@ namespace RenviLix
                 if (Logger.init("Mascot_" + DateTime.Now.ToString("yyyyMMdd"), targetPath) != 0)
                 {
                     Logger.init("Mascot_" + DateTime.Now.ToString("yyyyMMdd-HH-mm-ss"), targetPath);
-                    Logger.enable(Logger.LogLevel.DETAIL);
+                    Logger.enable(LogType.ALL_LOG);
                     Logger.log_info("The log file been occupied => Create new", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 }
 
                 // Runs on both paths. SetLogLevel afterwards may still change the level from the
                 // registry.
-                Logger.enable(Logger.LogLevel.DETAIL);
+                Logger.enable(LogType.ALL_LOG);
                 Logger.log_info("----------------------------Log Start----------------------------", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 Logger.log_info("Version : " + Assembly.GetExecutingAssembly().GetName().Version.ToString(), MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                 RegistryHelper.SetLogLevel();
@@ -68,7 +68,7 @@ namespace RenviLix
                 {
                     foreach (var arg in args)
                     {
-                        Logger.WriteLog(Logger.LogLevel.DEBUG, "arg : {0}", arg);
+                        Logger.WriteLog(LogType.DEBUG_LOG, "arg : {0}", arg);
                     }
                 }
             }
@@ -94,14 +94,14 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel.INFO, "The StartUp flag is Off, start data collection if necessary");
+                        Logger.WriteLog(LogType.INFO_LOG, "The StartUp flag is Off, start data collection if necessary");
 
                         var dataCollecionHelper = new RenviLix.Helper.DataCollectionHelper();
 
                         dataCollecionHelper.Startup();
                         dataCollecionHelper.Uninitial();
 
-                        Logger.WriteLog(Logger.LogLevel.DETAIL, "The StartUp flag is Off, shutdown the app");
+                        Logger.WriteLog(LogType.ALL_LOG, "The StartUp flag is Off, shutdown the app");
                         Current.Shutdown();
                         Environment.Exit(0);
                     }
@@ -135,7 +135,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel.DETAIL, "The app is opened duplicate, shutdown the app");
+                        Logger.WriteLog(LogType.ALL_LOG, "The app is opened duplicate, shutdown the app");
                         MutexHelper.FindMascot();
                         Current.Shutdown();
                         Environment.Exit(0);
@@ -222,7 +222,7 @@ namespace RenviLix
                     MainWindowViewModel vm = (MainWindowViewModel)MainWindow.DataContext;
                     vm.UpdateAppTopmost();
 
-                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Update the state of the Topmost : {0}", vm.isTopmost);
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Update the state of the Topmost : {0}", vm.isTopmost);
                     // The synthetic Left key-up needs a presentation source, so it is skipped when
                     // none is active. Its Source "AppDeactivated" distinguishes it from a real
                     // keystroke.
@@ -240,7 +240,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -257,17 +257,17 @@ namespace RenviLix
                 var gpuPreference = RegistryHelper.Get(AppInfo.UserGpuPreferencesRegSubKey, Microsoft.Win32.RegistryHive.CurrentUser, AppInfo.BaseExe);
                 if (gpuPreference == null)
                 {
-                    Logger.WriteLog(Logger.LogLevel.DETAIL, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
+                    Logger.WriteLog(LogType.ALL_LOG, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
                     RegistryHelper.Set(AppInfo.UserGpuPreferencesRegSubKey, Microsoft.Win32.RegistryHive.CurrentUser, AppInfo.BaseExe, AppInfo.GpuPreferencesMode);
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.DETAIL, "GpuPreference is not null. (current : {0})", (string)gpuPreference);
+                    Logger.WriteLog(LogType.ALL_LOG, "GpuPreference is not null. (current : {0})", (string)gpuPreference);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

@@ -131,7 +131,7 @@ namespace RenviLix
 
         public DestructibleWindow(MainWindowViewModel.ScreenInfo mainWindowScreenInfo)
         {
-            Logger.WriteLog(LogLevel.DEBUG, "Init start");
+            Logger.WriteLog(LogType.DEBUG_LOG, "Init start");
 
             InitializeComponent();
 
@@ -194,7 +194,7 @@ namespace RenviLix
                 })
             };
 
-            Logger.WriteLog(LogLevel.DEBUG, "Init end");
+            Logger.WriteLog(LogType.DEBUG_LOG, "Init end");
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -238,7 +238,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -258,7 +258,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -283,7 +283,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -362,7 +362,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -375,7 +375,7 @@ namespace RenviLix
 
                 if (isNeedUpdateWindow(mainWindowScreenInfo))
                 {
-                    Logger.WriteLog(LogLevel.INFO, "Change the window location. Screen of the main window : {0}, this window : {1}", mainWindowScreenInfo.screen.DeviceName, screen.DeviceName);
+                    Logger.WriteLog(LogType.INFO_LOG, "Change the window location. Screen of the main window : {0}, this window : {1}", mainWindowScreenInfo.screen.DeviceName, screen.DeviceName);
 
                     // Damage rects are relative to the old working area. They are cleared and the
                     // empty overlay is drawn before the window moves, so no damage shows in the
@@ -389,7 +389,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -402,7 +402,7 @@ namespace RenviLix
                 if (mainWindowScreenInfo.screen == null
                     || mainWindowScreenInfo.mDpiScale.DpiScaleX == 0 || mainWindowScreenInfo.mDpiScale.DpiScaleY == 0)
                 {
-                    Logger.WriteLog(LogLevel.WARN, "UpdateWindowRect fail. mainWindowScreenInfo.screen is null : {0}, DpiScaleX : {1}, DpiScaleY : {2}",
+                    Logger.WriteLog(LogType.WARNING_LOG, "UpdateWindowRect fail. mainWindowScreenInfo.screen is null : {0}, DpiScaleX : {1}, DpiScaleY : {2}",
                         mainWindowScreenInfo.screen == null ? "True" : "False", mainWindowScreenInfo.mDpiScale.DpiScaleX, mainWindowScreenInfo.mDpiScale.DpiScaleY);
                     return;
                 }
@@ -420,7 +420,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -436,7 +436,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -463,7 +463,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -498,7 +498,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -527,7 +527,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return isNeedUpdate;

@@ -114,7 +114,7 @@ namespace RenviLix.TestTool
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

@@ -70,7 +70,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -91,7 +91,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -116,7 +116,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return returnValue;
@@ -137,7 +137,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return ImageHelper.BitmapImage_IgnoreImageCache(imagePath);
@@ -165,7 +165,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return returnValue;
         }
@@ -193,7 +193,7 @@ namespace RenviLix.UserControl_Mascot.Achievement
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return returnValue;
         }
