@@ -97,7 +97,7 @@ namespace RenviLix
             // The static references are set before InitializeComponent so code reached during XAML
             // loading can already find this window.
             tempWindow = this; tempMainWindow = this;
-            this.Title = "BRIVERIAMascot";
+            this.Title = AppInfo.AppTitle;
             // The language dictionary is merged before InitializeComponent, so string resources
             // resolve against it when the XAML is parsed.
             LoadMultiLanguage();

@@ -722,7 +722,7 @@ namespace RenviLix
                 }
 
                 secretKeyHelper = new SecretKeyHelper();
-                secretKeyHelper.EventParameter_DllChanged += new DependencyPropertyChangedEventHandler(this.mySecretTimer_Tick);
+                secretKeyHelper.SecretKeyChanged += new DependencyPropertyChangedEventHandler(this.mySecretTimer_Tick);
 
                 moveHelper = new MoveHelper(this);
 

@@ -22,7 +22,7 @@ namespace RenviLix
             { "SQTEST", "TestWindow_Entrance" },
         };
 
-        public event DependencyPropertyChangedEventHandler EventParameter_DllChanged;
+        public event DependencyPropertyChangedEventHandler SecretKeyChanged;
 
         private readonly DispatcherTimer timeoutTimer = new DispatcherTimer();
         private readonly List<string> keys = new List<string>();
@@ -83,7 +83,7 @@ namespace RenviLix
 
         private void Raise(string name)
         {
-            EventParameter_DllChanged?.Invoke(this, new DependencyPropertyChangedEventArgs(SecretKeyProperty, lastEvent, name));
+            SecretKeyChanged?.Invoke(this, new DependencyPropertyChangedEventArgs(SecretKeyProperty, lastEvent, name));
             lastEvent = name;
         }
     }
