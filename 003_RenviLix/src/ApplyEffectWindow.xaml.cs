@@ -27,7 +27,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, System.Reflection.MethodInfo.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, System.Reflection.MethodInfo.GetCurrentMethod());
             }
         }
     }

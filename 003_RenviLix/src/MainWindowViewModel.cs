@@ -783,7 +783,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, System.Reflection.MethodBase.GetCurrentMethod());
             }
         }
 
@@ -2703,7 +2703,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, System.Reflection.MethodBase.GetCurrentMethod());
             }
             return false;
         }

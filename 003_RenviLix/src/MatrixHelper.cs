@@ -133,7 +133,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error("OutputBitmapToMatrix: " + e.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OutputBitmapToMatrix: " + e.Message, 0, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -174,7 +174,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error("OutputBitmapToMatrix: " + e.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OutputBitmapToMatrix: " + e.Message, 0, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -305,7 +305,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error("ShowMatrix: " + e.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("ShowMatrix: " + e.Message, 0, MethodBase.GetCurrentMethod());
                 Logger.log_error("ShowMatrix: isApplyEffect: " + isApplyEffect.ToString(), 0, MethodBase.GetCurrentMethod());
             }
         }
@@ -359,7 +359,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.log_error("StopRegistryMonitor: " + e.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("StopRegistryMonitor: " + e.Message, 0, MethodBase.GetCurrentMethod());
             }
         }
         /// <summary>
@@ -448,7 +448,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("OnRegChanged: " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OnRegChanged: " + ex.Message, 0, MethodBase.GetCurrentMethod());
             }
         }
         private void OnError(object sender, ErrorEventArgs e)
@@ -466,7 +466,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("OnError: " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("OnError: " + ex.Message, 0, MethodBase.GetCurrentMethod());
             }
         }
         [HandleProcessCorruptedStateExceptions]
@@ -487,7 +487,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, MethodBase.GetCurrentMethod());
             }
 
         }
@@ -536,7 +536,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, MethodBase.GetCurrentMethod());
             }
             return false;
         }
@@ -572,7 +572,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.Message.ToString(), 0, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.Message, 0, MethodBase.GetCurrentMethod());
             }
             return false;
         }
