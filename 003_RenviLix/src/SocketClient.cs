@@ -257,7 +257,7 @@ namespace RenviLix
                         // Keeps the connection loop going, so after the delay below it tries to
                         // connect again.
                         IsExit = false;
-                        Logger.WriteLog(LogType.ERROR_LOG, "AC Connection Closed, Reason: {0}", ex.Message.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "AC Connection Closed, Reason: {0}", ex.Message);
 
                         break;
                     }
@@ -576,14 +576,8 @@ namespace RenviLix
 
         private Message ReadMessageFromACS()
         {
-            byte[] receiveBuffer = new byte[HeaderSize];
-            ReceiveAll(receiveBuffer);
-
             byte[] headerBuffer = new byte[HeaderSize];
-            for (int i = 0; i < HeaderSize; ++i)
-            {
-                headerBuffer[i] = receiveBuffer[i];
-            }
+            ReceiveAll(headerBuffer);
 
             Header hr = new Header(headerBuffer);
             // A header with the wrong signature is skipped, and its body is not read.
@@ -597,13 +591,8 @@ namespace RenviLix
             byte[] bodyBuffer = null;
             if (hr.ContentSize > 0)
             {
-                receiveBuffer = new byte[hr.ContentSize];
-                ReceiveAll(receiveBuffer);
                 bodyBuffer = new byte[hr.ContentSize];
-                for (int i = 0; i < hr.ContentSize; ++i)
-                {
-                    bodyBuffer[i] = receiveBuffer[i];
-                }
+                ReceiveAll(bodyBuffer);
             }
 
             // A message with no body gets a null buffer here, which Message turns into an empty
