@@ -1,4 +1,3 @@
-using Extension = RenviLix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +39,7 @@ namespace RenviLix
             LoadCustomizeConfig();
 
             // Both timers take this one random seconds value for their first interval.
-            int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+            int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
             // Background priority makes ticks wait behind input and rendering work.
             RandomAnimationTimer = new DispatcherTimer(DispatcherPriority.Background);
             RandomAnimationTimer.Interval = new TimeSpan(0, 0, randomAnimationInterval, randomValue, 0);
@@ -78,12 +77,12 @@ namespace RenviLix
         {
             try
             {
-                int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 // A new gap is drawn every tick, so the timing keeps varying instead of settling
                 // on one period.
                 RandomAnimationTimer.Interval = new TimeSpan(0, 0, randomAnimationInterval, randomValue, 0);
 
-                int randomResult = Extension.MathExtension.GetRandomValue(1, 100);
+                int randomResult = MathExtension.GetRandomValue(1, 100);
                 // The property raises its callback only when the value changes. Drawing the same
                 // number as last time, about 1 in 100, fires no RandomAnimationChanged for that
                 // tick.
@@ -130,11 +129,11 @@ namespace RenviLix
         {
             try
             {
-                int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
                 Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
 
-                int randomResult = Extension.MathExtension.GetRandomValue(1, 100);
+                int randomResult = MathExtension.GetRandomValue(1, 100);
                 RunningOnChangeAnimationType = randomResult;
             }
             catch (Exception ex)
@@ -152,7 +151,7 @@ namespace RenviLix
                 if (changeAnimationInterval != newValue)
                 {
                     Logger.WriteLog((int)Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
-                    int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                    int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                     changeAnimationInterval = newValue;
                     ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
                     Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
@@ -366,7 +365,7 @@ namespace RenviLix
                     total += dialogContentItem.Weights;
                 }
 
-                int value = Extension.MathExtension.GetRandomValue(1, total);//1 ~ total
+                int value = MathExtension.GetRandomValue(1, total);//1 ~ total
 
                 //Choose item
                 foreach (DialogContentItem dialogContentItem in list)
