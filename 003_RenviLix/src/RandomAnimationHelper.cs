@@ -48,7 +48,7 @@ namespace RenviLix
             ChangeAnimationTypeTimer = new DispatcherTimer(DispatcherPriority.Background);
             ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
             ChangeAnimationTypeTimer.Tick += ChangeAnimationType_Tick;
-            Logger.WriteLog((int)Logger.LogLevel.Trace, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+            Logger.WriteLog(Logger.LogLevel.Trace, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
         }
 
         #region Method
@@ -66,7 +66,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -90,7 +90,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -131,14 +131,14 @@ namespace RenviLix
             {
                 int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
 
                 int randomResult = MathExtension.GetRandomValue(1, 100);
                 RunningOnChangeAnimationType = randomResult;
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -150,11 +150,11 @@ namespace RenviLix
                 // DispatcherTimer restarts its countdown from now.
                 if (changeAnimationInterval != newValue)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
+                    Logger.WriteLog(Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
                     int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                     changeAnimationInterval = newValue;
                     ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                    Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
                 }
             }
             catch (Exception ex)
@@ -162,7 +162,7 @@ namespace RenviLix
                 // After a failed update the field falls back to 5, matching
                 // changeAnimationInterval_Default.
                 changeAnimationInterval = 5;
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -317,7 +317,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return _list;
         }
@@ -338,7 +338,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return value;
         }
@@ -383,7 +383,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return item;
         }
@@ -402,7 +402,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -511,7 +511,7 @@ namespace RenviLix
             catch (Exception ex)
             {
                 // A failure part way through returns whatever was gathered up to that point.
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
 
             return _list;
