@@ -159,9 +159,8 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                // After a failed update the field falls back to 5, matching
-                // changeAnimationInterval_Default.
-                changeAnimationInterval = 5;
+                // After a failed update the field falls back to changeAnimationInterval_Default.
+                changeAnimationInterval = changeAnimationInterval_Default;
                 Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
