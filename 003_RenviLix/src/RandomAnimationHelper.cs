@@ -431,8 +431,7 @@ namespace RenviLix
                         _list.InsertRange(0, dialogContentPackage.DialogContent_Dictionary[EventType.Random]);
                     }
 
-                    var list = AchievementHelper.GetUnlockedAnimation(RandomAnimation_AchievementList, RandomAnimation_BadgeItemList);
-                    _list.InsertRange(0, list);
+                    _list.InsertRange(0, AchievementHelper.GetUnlockedAnimation(RandomAnimation_AchievementList, RandomAnimation_BadgeItemList));
                 }
                 else if (listType == AnimationTag_CurrentPosture.WalkAround)
                 {
