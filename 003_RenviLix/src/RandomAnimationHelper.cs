@@ -491,15 +491,15 @@ namespace RenviLix
 
                         if (isIncludeTime)
                         {
-                            foreach (var item2 in item.CustomizeAnimationList)
+                            foreach (var customizeAnimation in item.CustomizeAnimationList)
                             {
                                 // An animation is added only when its file exists under
                                 // AppInfo.BaseDir. Missing ones are skipped without a log entry.
                                 if (System.IO.File.Exists(AnimationGroup.GetAnimationPath(
-                                    new AnimationGroup(AnimationLayer.Character, item2.Action, 0),
-                                    ImageType.dll, AppInfo.BaseDir, item2.ActionPar)))
+                                    new AnimationGroup(AnimationLayer.Character, customizeAnimation.Action, 0),
+                                    ImageType.dll, AppInfo.BaseDir, customizeAnimation.ActionPar)))
                                 {
-                                    _list.Add(new DialogContentItem(item2));
+                                    _list.Add(new DialogContentItem(customizeAnimation));
                                 }
                             }
                         }
