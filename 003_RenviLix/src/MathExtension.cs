@@ -8,16 +8,16 @@ namespace RenviLix
 	{
 		public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
 		{
-			bool flag = val.CompareTo(min) < 0;
+			bool isBelowMin = val.CompareTo(min) < 0;
 			T result;
-			if (flag)
+			if (isBelowMin)
 			{
 				result = min;
 			}
 			else
 			{
-				bool flag2 = val.CompareTo(max) > 0;
-				if (flag2)
+				bool isAboveMax = val.CompareTo(max) > 0;
+				if (isAboveMax)
 				{
 					result = max;
 				}
@@ -31,8 +31,8 @@ namespace RenviLix
 
 		public static int GetRandomValue(this int startValue, int endValue)
 		{
-			bool flag = MathExtension.randomNumber == null;
-			if (flag)
+			bool isRandomUnset = MathExtension.randomNumber == null;
+			if (isRandomUnset)
 			{
 				MathExtension.randomNumber = new Random();
 			}
@@ -50,22 +50,22 @@ namespace RenviLix
 			List<bool> list = new List<bool>();
 			try
 			{
-				bool flag = desireCount > totalCount;
-				if (flag)
+				bool isDesireOverTotal = desireCount > totalCount;
+				if (isDesireOverTotal)
 				{
 					desireCount = totalCount;
 				}
-				int num = 0;
+				int trueCount = 0;
 				for (int i = 1; i <= totalCount; i++)
 				{
-					bool flag2 = totalCount - list.Count > desireCount - num;
-					if (flag2)
+					bool hasSpareSlots = totalCount - list.Count > desireCount - trueCount;
+					if (hasSpareSlots)
 					{
-						bool flag3 = MathExtension.GetRandomValue(1, 100) >= 50;
-						if (flag3)
+						bool isTrueDrawn = MathExtension.GetRandomValue(1, 100) >= 50;
+						if (isTrueDrawn)
 						{
 							list.Add(true);
-							num++;
+							trueCount++;
 						}
 						else
 						{
@@ -75,7 +75,7 @@ namespace RenviLix
 					else
 					{
 						list.Add(true);
-						num++;
+						trueCount++;
 					}
 				}
 			}
