@@ -31,13 +31,13 @@ namespace RenviLix
 
 		public static int GetRandomValue(this int startValue, int endValue)
 		{
-			bool isRandomUnset = MathExtension.randomNumber == null;
+			bool isRandomUnset = randomNumber == null;
 			if (isRandomUnset)
 			{
-				MathExtension.randomNumber = new Random();
+				randomNumber = new Random();
 			}
 			// endValue is inclusive: GetRandomValue(1, 100) can return 100.
-			return MathExtension.randomNumber.Next(startValue, endValue + 1);
+			return randomNumber.Next(startValue, endValue + 1);
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace RenviLix
 					bool hasSpareSlots = totalCount - list.Count > desireCount - trueCount;
 					if (hasSpareSlots)
 					{
-						bool isTrueDrawn = MathExtension.GetRandomValue(1, 100) >= 50;
+						bool isTrueDrawn = GetRandomValue(1, 100) >= 50;
 						if (isTrueDrawn)
 						{
 							list.Add(true);
@@ -96,9 +96,9 @@ namespace RenviLix
 		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo window)
 		{
 			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(window);
-			int x = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
-			int y = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
-			return new Point((double)x, (double)y);
+			int x = GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
+			int y = GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
+			return new Point(x, y);
 		}
 
 		private static Random randomNumber;
