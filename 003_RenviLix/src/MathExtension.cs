@@ -81,10 +81,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
-				{
-					ex.ToString()
-				});
+				Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
 			}
 			return list;
 		}
