@@ -389,15 +389,14 @@ namespace RenviLix
                 Rect avatarRect = new Rect(MainWindowViewModel.MainWindowViewModelHelper.Windows_Left, MainWindowViewModel.MainWindowViewModelHelper.Windows_Top,
                     MainWindowViewModel.MainWindowViewModelHelper.Windows_Width, MainWindowViewModel.MainWindowViewModelHelper.Windows_Height);   
 
-                // left holds the distance to the top edge and top holds the distance to the left
-                // edge. The checks below use them in that sense: RU needs room above and to the
-                // right.
-                double left = Math.Abs( avatarRect.Top - workingArea.Top );
+                // Distances from the window to each working-area edge. RU needs room above and to
+                // the right.
+                double top = Math.Abs( avatarRect.Top - workingArea.Top );
                 double right = Math.Abs(workingArea.Right - avatarRect.Right);
                 double bottom = Math.Abs(workingArea.Bottom - avatarRect.Bottom);
-                double top = Math.Abs(avatarRect.Left - workingArea.Left);
+                double left = Math.Abs(avatarRect.Left - workingArea.Left);
 
-                if( left > distanceMin && right > distanceMin ) 
+                if( top > distanceMin && right > distanceMin ) 
                 {
                     canMoveToDirectionList.Add( AnimationTag_Action.WalkAround_RU);
                 }
@@ -412,17 +411,17 @@ namespace RenviLix
                     canMoveToDirectionList.Add( AnimationTag_Action.WalkAround_RD);
                 }
 
-                if( top > distanceMin  && bottom > distanceMin ) 
+                if( left > distanceMin  && bottom > distanceMin ) 
                 {
                    canMoveToDirectionList.Add( AnimationTag_Action.WalkAround_LD);
                 }
 
-                if( top > distanceMin  ) 
+                if( left > distanceMin  ) 
                 {
                     canMoveToDirectionList.Add( AnimationTag_Action.WalkAround_Left);
                 }
 
-                if( top > distanceMin  && left > distanceMin ) 
+                if( left > distanceMin  && top > distanceMin ) 
                 {
                      canMoveToDirectionList.Add( AnimationTag_Action.WalkAround_LU);
                 }
