@@ -154,8 +154,8 @@ namespace RenviLix
             Top = top;
             FrameDelay = frameDelay;
             MoveDelay = moveDelay;
-            // Next(3, 7) gives 3..6, matching the RepeatTimes limits.
-            RepeatTimes = _rnd.Next(3, 7);
+            // Drawn from 3..6 within the RepeatTimes limits.
+            RepeatTimes = _rnd.Next(RepeatTimesLower, RepeatTimesUpper);
             MoveDirection = GetAnimation();
         }
 
