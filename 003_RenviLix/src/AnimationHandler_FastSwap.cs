@@ -165,7 +165,7 @@ namespace RenviLix
             {
                 AnimationTag_Action currentAction = this.AnimationFrameList.Event_Parameter.AnimationGroupParameter.Character_Action;
 
-                if (((int)animationTag_Action == (int)AnimationTag_Action.none) ||
+                if ((animationTag_Action == AnimationTag_Action.none) ||
                     (currentAction == animationTag_Action))
                 {
                     Animation_CombinedData AnimationFrameList = AnimationLibraryHandler.GetNormalAnimation(this.LayerKey);
