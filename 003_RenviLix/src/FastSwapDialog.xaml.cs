@@ -116,8 +116,8 @@ namespace RenviLix
             {
                 int distanceYOffset = 5;
 
-                var rightScreen = default(Rect);
-                var leftScreen = default(Rect);
+                var belowPosition = default(Rect);
+                var abovePosition = default(Rect);
 
                 // Slots sit 90 px apart from Left - 15. For example, keynum 3 with the bar at Left
                 // 100, Top 500, Height 60 gives below (265, 555) and above (265, 295), since 500 -
@@ -126,28 +126,28 @@ namespace RenviLix
                 switch (keynum)
                 {
                     case 1:
-                        rightScreen = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 2:
-                        rightScreen = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 3:
-                        rightScreen = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 4:
-                        rightScreen = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                 }
 
 
                 List<Rect> source = new List<Rect>();
 
-                source.Add(rightScreen);
-                source.Add(leftScreen);
+                source.Add(belowPosition);
+                source.Add(abovePosition);
 
                 // Below the bar is tried first, then above. window_Position_Flag counts rejected
                 // candidates: 0 means below fits, 1 means above is used, and 2 means neither fits,
