@@ -109,7 +109,6 @@ namespace RenviLix
             int window_Position_Flag = 0;
             Keynum = keynum;
             this.fastSwapWindow = (FastSwapWindow)fastSwapWindow;
-            fastSwapWindow = (FastSwapWindow)fastSwapWindow;
 
             Rect nextGuideWindowPosition = Rect.Empty;
             try
