@@ -16,10 +16,10 @@ using RenviLix.UserControl_Mascot.Achievement;
 
 namespace RenviLix
 {
-    public class FastSwapDialogActionTagConverter : System.Windows.Data.IValueConverter
+    public class FastSwapDialogActionTagConverter : IValueConverter
     {
         #region value converter
-        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var outValue = string.Empty;
 
@@ -36,10 +36,10 @@ namespace RenviLix
             return outValue;
         }
 
-        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The binding is one-way, so there is nothing to convert back.
-            throw new System.NotSupportedException();
+            throw new NotSupportedException();
         }
         #endregion
     }
@@ -95,10 +95,10 @@ namespace RenviLix
 
                 // With the IME off, key presses arrive at Window_KeyDown as plain keys rather than
                 // being taken into text composition.
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, System.Windows.Input.InputMethodState.Off);
+                InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -166,7 +166,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -212,7 +212,7 @@ namespace RenviLix
                         break;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -237,7 +237,7 @@ namespace RenviLix
                     FastSwapActionTag.Text = MultiLanguageHelper.AnimationTag_Action_TranslationConverter(mainWindowViewModel.appConfig.FastSwapInfowindowData.DisplayPetActionList[Keynum - 1].action);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -249,7 +249,7 @@ namespace RenviLix
             {
                 this.Hide();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -266,7 +266,7 @@ namespace RenviLix
             {
                 fastSwapWindow.KeyDownAction(e.Key);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -332,7 +332,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -366,7 +366,7 @@ namespace RenviLix
                     hover_leave_timer.Stop();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -391,7 +391,7 @@ namespace RenviLix
                     hover_leave_timer.Stop();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -415,7 +415,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -432,7 +432,7 @@ namespace RenviLix
                     mainWindow.fastSwapWindow.FastSwapVisibleChange(mainWindowViewModel.appConfig.FastSwapInfowindowData.DisplayPetActionList[Keynum - 1], Keynum - 1, 0);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -447,7 +447,7 @@ namespace RenviLix
                 mouseEnterActionButton = sender as Button;
                 hover_enter_timer.Start();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -463,7 +463,7 @@ namespace RenviLix
                 isMouseEnter = false;
                 hover_leave_timer.Start();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -488,7 +488,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -504,7 +504,7 @@ namespace RenviLix
                     parentWindow.Focus();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }

@@ -53,10 +53,10 @@ namespace RenviLix
 
 
                 //言語欄OFF
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetIsInputMethodEnabled(this, false);
                 // With the IME off, the digit keys arrive at Window_KeyDown as Key.D1–D4 rather
                 // than being taken by the input method.
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, InputMethodState.Off);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
 
             }
             catch (Exception e)
