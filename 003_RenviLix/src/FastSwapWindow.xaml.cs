@@ -149,7 +149,6 @@ namespace RenviLix
             try
             {
                 this.recent_settingkey = sender as Button;
-                string ButtonName = recent_settingkey.Name.ToString();
                 // The slot number is the last character of the control name, so FastSwapSetting3
                 // gives 3. Buttons must keep the single-digit 1–4 suffix; renaming them or adding
                 // a tenth slot breaks this parse. Keynum is 1-based, hence every index below is
@@ -186,7 +185,6 @@ namespace RenviLix
             try
             {
                 this.recent_settingkey = sender as Button;
-                string ButtonName = recent_settingkey.Name.ToString();
                 // The same name-suffix rule applies here: FastSwapSetting_Edit2 gives 2.
                 Keynum = System.Convert.ToInt32(recent_settingkey.Name.ToString().Substring(recent_settingkey.Name.ToString().Length - 1, 1));
                 bool isShowDialog = false;
