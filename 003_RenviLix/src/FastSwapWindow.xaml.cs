@@ -347,13 +347,13 @@ namespace RenviLix
             Rect rect = Rect.Empty;
             try
             {
-                Rect mwra = new Rect(window.Left, window.Top, window.Width, window.Height);
+                Rect windowRect = new Rect(window.Left, window.Top, window.Width, window.Height);
                 int padding = 5;
                 List<Rect> positionCandidateList = new List<Rect>() {
-                new Rect(mwra.Left - width - padding, mwra.Top, width, height),
-                new Rect(mwra.Left, mwra.Top - height - padding, width, height),
-                new Rect(mwra.Left + mwra.Width + padding, mwra.Top, width, height),
-                new Rect(mwra.Left, mwra.Top + mwra.Height + padding, width, height) };
+                new Rect(windowRect.Left - width - padding, windowRect.Top, width, height),
+                new Rect(windowRect.Left, windowRect.Top - height - padding, width, height),
+                new Rect(windowRect.Left + windowRect.Width + padding, windowRect.Top, width, height),
+                new Rect(windowRect.Left, windowRect.Top + windowRect.Height + padding, width, height) };
 
                 // Candidates are tried in the order left, above, right, below, and the first one
                 // that lies on screen wins. For example, with the reference window at Left=100,
