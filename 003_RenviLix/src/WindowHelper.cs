@@ -57,10 +57,10 @@ namespace RenviLix
 
         public static bool IsOnScreen(Rect rect, bool limitInBounds, DpiScale dpiScale)
         {
-            var r = ToPixels(rect, dpiScale);
+            var pixelRect = ToPixels(rect, dpiScale);
             foreach (var screen in System.Windows.Forms.Screen.AllScreens)
             {
-                if (limitInBounds ? screen.WorkingArea.Contains(r) : screen.WorkingArea.IntersectsWith(r))
+                if (limitInBounds ? screen.WorkingArea.Contains(pixelRect) : screen.WorkingArea.IntersectsWith(pixelRect))
                     return true;
             }
             return false;
@@ -69,11 +69,11 @@ namespace RenviLix
         /// <summary>Like IsOnScreen but only the vertical extent is checked, on a screen the rectangle overlaps.</summary>
         public static bool IsOnUpDownScreen(Rect rect, bool limitInBounds, DpiScale dpiScale)
         {
-            var r = ToPixels(rect, dpiScale);
+            var pixelRect = ToPixels(rect, dpiScale);
             foreach (var screen in System.Windows.Forms.Screen.AllScreens)
             {
-                var wa = screen.WorkingArea;
-                if (r.Right > wa.Left && r.Left < wa.Right && (limitInBounds ? r.Top >= wa.Top && r.Bottom <= wa.Bottom : r.Bottom > wa.Top && r.Top < wa.Bottom))
+                var workingArea = screen.WorkingArea;
+                if (pixelRect.Right > workingArea.Left && pixelRect.Left < workingArea.Right && (limitInBounds ? pixelRect.Top >= workingArea.Top && pixelRect.Bottom <= workingArea.Bottom : pixelRect.Bottom > workingArea.Top && pixelRect.Top < workingArea.Bottom))
                     return true;
             }
             return false;
@@ -82,15 +82,15 @@ namespace RenviLix
         /// <summary>Mouse position in WPF units.</summary>
         public static Point MousePosition(DpiScale dpiScale)
         {
-            var p = System.Windows.Forms.Control.MousePosition;
-            return new Point(p.X / dpiScale.DpiScaleX, p.Y / dpiScale.DpiScaleY);
+            var cursorPosition = System.Windows.Forms.Control.MousePosition;
+            return new Point(cursorPosition.X / dpiScale.DpiScaleX, cursorPosition.Y / dpiScale.DpiScaleY);
         }
 
         public static IntPtr GethmonitorFromScreen(System.Windows.Forms.Screen screen)
         {
             const uint MONITOR_DEFAULTTONEAREST = 2;
-            var b = screen.Bounds;
-            return WinApiHelper.MonitorFromPoint(new System.Drawing.Point(b.Left + b.Width / 2, b.Top + b.Height / 2), MONITOR_DEFAULTTONEAREST);
+            var bounds = screen.Bounds;
+            return WinApiHelper.MonitorFromPoint(new System.Drawing.Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2), MONITOR_DEFAULTTONEAREST);
         }
 
         public static System.Windows.Forms.Screen GetScreenFromWindow(Window window)

@@ -12,16 +12,16 @@ namespace RenviLix
         {
             Rect area = DpiHelper.GetScreenRectFromScreenInfo(screen);
             var pos = new NewWindowPostion { X = window.Left + dX, Y = window.Top + dY };
-            double w = window.ActualWidth;
-            double h = window.ActualHeight;
+            double width = window.ActualWidth;
+            double height = window.ActualHeight;
             if (pos.X < area.Left - allowableError.Width)
             {
                 pos.X = area.Left - allowableError.Width;
                 pos.WindowSide_X = WindowPosition.Left;
             }
-            else if (pos.X + w > area.Right + allowableError.Width)
+            else if (pos.X + width > area.Right + allowableError.Width)
             {
-                pos.X = area.Right + allowableError.Width - w;
+                pos.X = area.Right + allowableError.Width - width;
                 pos.WindowSide_X = WindowPosition.Right;
             }
             if (pos.Y < area.Top - allowableError.Height)
@@ -29,15 +29,15 @@ namespace RenviLix
                 pos.Y = area.Top - allowableError.Height;
                 pos.WindowSide_Y = WindowPosition.Top;
             }
-            else if (pos.Y + h > area.Bottom + allowableError.Height)
+            else if (pos.Y + height > area.Bottom + allowableError.Height)
             {
-                pos.Y = area.Bottom + allowableError.Height - h;
+                pos.Y = area.Bottom + allowableError.Height - height;
                 pos.WindowSide_Y = WindowPosition.Buttom;
             }
             if (target != null)
             {
-                Point t = target.TargetPoint;
-                pos.isReachTarget = (dX > 0 ? pos.X >= t.X : dX < 0 ? pos.X <= t.X : true) && (dY > 0 ? pos.Y >= t.Y : dY < 0 ? pos.Y <= t.Y : true);
+                Point targetPoint = target.TargetPoint;
+                pos.isReachTarget = (dX > 0 ? pos.X >= targetPoint.X : dX < 0 ? pos.X <= targetPoint.X : true) && (dY > 0 ? pos.Y >= targetPoint.Y : dY < 0 ? pos.Y <= targetPoint.Y : true);
             }
             return pos;
         }
@@ -71,8 +71,8 @@ namespace RenviLix
         /// <summary>The screen's working area in WPF units.</summary>
         public static Rect GetScreenRectFromScreenInfo(MainWindowViewModel.ScreenInfo screenInfo)
         {
-            var wa = screenInfo.screen.WorkingArea;
-            return new Rect(wa.X / screenInfo.mDpiScale.DpiScaleX, wa.Y / screenInfo.mDpiScale.DpiScaleY, wa.Width / screenInfo.mDpiScale.DpiScaleX, wa.Height / screenInfo.mDpiScale.DpiScaleY);
+            var workingArea = screenInfo.screen.WorkingArea;
+            return new Rect(workingArea.X / screenInfo.mDpiScale.DpiScaleX, workingArea.Y / screenInfo.mDpiScale.DpiScaleY, workingArea.Width / screenInfo.mDpiScale.DpiScaleX, workingArea.Height / screenInfo.mDpiScale.DpiScaleY);
         }
     }
 }
