@@ -90,9 +90,9 @@ namespace RenviLix
 		/// The pet's size is subtracted so the pet stays fully on screen. If the screen is narrower
 		/// or shorter than size, Random.Next throws.
 		/// </summary>
-		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo window)
+		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo screen)
 		{
-			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(window);
+			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(screen);
 			int x = GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
 			int y = GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
 			return new Point(x, y);
