@@ -16,10 +16,10 @@ using RenviLix.UserControl_Mascot.Achievement;
 
 namespace RenviLix
 {
-    public class FastSwapDialogActionTagConverter : System.Windows.Data.IValueConverter
+    public class FastSwapDialogActionTagConverter : IValueConverter
     {
         #region value converter
-        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var outValue = string.Empty;
 
@@ -36,10 +36,10 @@ namespace RenviLix
             return outValue;
         }
 
-        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The binding is one-way, so there is nothing to convert back.
-            throw new System.NotSupportedException();
+            throw new NotSupportedException();
         }
         #endregion
     }
@@ -95,10 +95,10 @@ namespace RenviLix
 
                 // With the IME off, key presses arrive at Window_KeyDown as plain keys rather than
                 // being taken into text composition.
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, System.Windows.Input.InputMethodState.Off);
+                InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -109,15 +109,14 @@ namespace RenviLix
             int window_Position_Flag = 0;
             Keynum = keynum;
             this.fastSwapWindow = (FastSwapWindow)fastSwapWindow;
-            fastSwapWindow = (FastSwapWindow)fastSwapWindow;
 
             Rect nextGuideWindowPosition = Rect.Empty;
             try
             {
                 int distanceYOffset = 5;
 
-                var rightScreen = default(Rect);
-                var leftScreen = default(Rect);
+                var belowPosition = default(Rect);
+                var abovePosition = default(Rect);
 
                 // Slots sit 90 px apart from Left - 15. For example, keynum 3 with the bar at Left
                 // 100, Top 500, Height 60 gives below (265, 555) and above (265, 295), since 500 -
@@ -126,28 +125,28 @@ namespace RenviLix
                 switch (keynum)
                 {
                     case 1:
-                        rightScreen = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left - 15, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 2:
-                        rightScreen = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 75, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 3:
-                        rightScreen = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 165, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                     case 4:
-                        rightScreen = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
-                        leftScreen = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
+                        belowPosition = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top + fastSwapWindow.Height - distanceYOffset, Width, Height);
+                        abovePosition = new Rect(fastSwapWindow.Left + 255, fastSwapWindow.Top - Height - distanceYOffset, Width, Height);
                         break;
                 }
 
 
                 List<Rect> source = new List<Rect>();
 
-                source.Add(rightScreen);
-                source.Add(leftScreen);
+                source.Add(belowPosition);
+                source.Add(abovePosition);
 
                 // Below the bar is tried first, then above. window_Position_Flag counts rejected
                 // candidates: 0 means below fits, 1 means above is used, and 2 means neither fits,
@@ -167,7 +166,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -213,7 +212,7 @@ namespace RenviLix
                         break;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -238,7 +237,7 @@ namespace RenviLix
                     FastSwapActionTag.Text = MultiLanguageHelper.AnimationTag_Action_TranslationConverter(mainWindowViewModel.appConfig.FastSwapInfowindowData.DisplayPetActionList[Keynum - 1].action);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -250,7 +249,7 @@ namespace RenviLix
             {
                 this.Hide();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -267,7 +266,7 @@ namespace RenviLix
             {
                 fastSwapWindow.KeyDownAction(e.Key);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -333,7 +332,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -367,7 +366,7 @@ namespace RenviLix
                     hover_leave_timer.Stop();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -392,7 +391,7 @@ namespace RenviLix
                     hover_leave_timer.Stop();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -416,7 +415,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -433,7 +432,7 @@ namespace RenviLix
                     mainWindow.fastSwapWindow.FastSwapVisibleChange(mainWindowViewModel.appConfig.FastSwapInfowindowData.DisplayPetActionList[Keynum - 1], Keynum - 1, 0);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -448,7 +447,7 @@ namespace RenviLix
                 mouseEnterActionButton = sender as Button;
                 hover_enter_timer.Start();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -464,7 +463,7 @@ namespace RenviLix
                 isMouseEnter = false;
                 hover_leave_timer.Start();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -489,7 +488,7 @@ namespace RenviLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }
@@ -505,7 +504,7 @@ namespace RenviLix
                     parentWindow.Focus();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
             }

@@ -53,10 +53,10 @@ namespace RenviLix
 
 
                 //言語欄OFF
-                System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
+                InputMethod.SetIsInputMethodEnabled(this, false);
                 // With the IME off, the digit keys arrive at Window_KeyDown as Key.D1–D4 rather
                 // than being taken by the input method.
-                System.Windows.Input.InputMethod.SetPreferredImeState(this, InputMethodState.Off);
+                InputMethod.SetPreferredImeState(this, InputMethodState.Off);
 
             }
             catch (Exception e)
@@ -149,7 +149,6 @@ namespace RenviLix
             try
             {
                 this.recent_settingkey = sender as Button;
-                string ButtonName = recent_settingkey.Name.ToString();
                 // The slot number is the last character of the control name, so FastSwapSetting3
                 // gives 3. Buttons must keep the single-digit 1–4 suffix; renaming them or adding
                 // a tenth slot breaks this parse. Keynum is 1-based, hence every index below is
@@ -186,7 +185,6 @@ namespace RenviLix
             try
             {
                 this.recent_settingkey = sender as Button;
-                string ButtonName = recent_settingkey.Name.ToString();
                 // The same name-suffix rule applies here: FastSwapSetting_Edit2 gives 2.
                 Keynum = System.Convert.ToInt32(recent_settingkey.Name.ToString().Substring(recent_settingkey.Name.ToString().Length - 1, 1));
                 bool isShowDialog = false;
@@ -349,13 +347,13 @@ namespace RenviLix
             Rect rect = Rect.Empty;
             try
             {
-                Rect mwra = new Rect(window.Left, window.Top, window.Width, window.Height);
+                Rect windowRect = new Rect(window.Left, window.Top, window.Width, window.Height);
                 int padding = 5;
                 List<Rect> positionCandidateList = new List<Rect>() {
-                new Rect(mwra.Left - width - padding, mwra.Top, width, height),
-                new Rect(mwra.Left, mwra.Top - height - padding, width, height),
-                new Rect(mwra.Left + mwra.Width + padding, mwra.Top, width, height),
-                new Rect(mwra.Left, mwra.Top + mwra.Height + padding, width, height) };
+                new Rect(windowRect.Left - width - padding, windowRect.Top, width, height),
+                new Rect(windowRect.Left, windowRect.Top - height - padding, width, height),
+                new Rect(windowRect.Left + windowRect.Width + padding, windowRect.Top, width, height),
+                new Rect(windowRect.Left, windowRect.Top + windowRect.Height + padding, width, height) };
 
                 // Candidates are tried in the order left, above, right, below, and the first one
                 // that lies on screen wins. For example, with the reference window at Left=100,

@@ -8,16 +8,16 @@ namespace RenviLix
 	{
 		public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
 		{
-			bool flag = val.CompareTo(min) < 0;
+			bool isBelowMin = val.CompareTo(min) < 0;
 			T result;
-			if (flag)
+			if (isBelowMin)
 			{
 				result = min;
 			}
 			else
 			{
-				bool flag2 = val.CompareTo(max) > 0;
-				if (flag2)
+				bool isAboveMax = val.CompareTo(max) > 0;
+				if (isAboveMax)
 				{
 					result = max;
 				}
@@ -31,13 +31,13 @@ namespace RenviLix
 
 		public static int GetRandomValue(this int startValue, int endValue)
 		{
-			bool flag = MathExtension.randomNumber == null;
-			if (flag)
+			bool isRandomUnset = randomNumber == null;
+			if (isRandomUnset)
 			{
-				MathExtension.randomNumber = new Random();
+				randomNumber = new Random();
 			}
 			// endValue is inclusive: GetRandomValue(1, 100) can return 100.
-			return MathExtension.randomNumber.Next(startValue, endValue + 1);
+			return randomNumber.Next(startValue, endValue + 1);
 		}
 
 		/// <summary>
@@ -50,22 +50,22 @@ namespace RenviLix
 			List<bool> list = new List<bool>();
 			try
 			{
-				bool flag = desireCount > totalCount;
-				if (flag)
+				bool isDesireOverTotal = desireCount > totalCount;
+				if (isDesireOverTotal)
 				{
 					desireCount = totalCount;
 				}
-				int num = 0;
+				int trueCount = 0;
 				for (int i = 1; i <= totalCount; i++)
 				{
-					bool flag2 = totalCount - list.Count > desireCount - num;
-					if (flag2)
+					bool hasSpareSlots = totalCount - list.Count > desireCount - trueCount;
+					if (hasSpareSlots)
 					{
-						bool flag3 = MathExtension.GetRandomValue(1, 100) >= 50;
-						if (flag3)
+						bool isTrueDrawn = GetRandomValue(1, 100) >= 50;
+						if (isTrueDrawn)
 						{
 							list.Add(true);
-							num++;
+							trueCount++;
 						}
 						else
 						{
@@ -75,16 +75,13 @@ namespace RenviLix
 					else
 					{
 						list.Add(true);
-						num++;
+						trueCount++;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(1, "Error : {0}", new object[]
-				{
-					ex.ToString()
-				});
+				Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
 			}
 			return list;
 		}
@@ -93,12 +90,12 @@ namespace RenviLix
 		/// The pet's size is subtracted so the pet stays fully on screen. If the screen is narrower
 		/// or shorter than size, Random.Next throws.
 		/// </summary>
-		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo window)
+		public static Point GetRandomPosition(Size size, MainWindowViewModel.ScreenInfo screen)
 		{
-			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(window);
-			int x = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
-			int y = MathExtension.GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
-			return new Point((double)x, (double)y);
+			Rect screenRectFromScreenInfo = DpiHelper.GetScreenRectFromScreenInfo(screen);
+			int x = GetRandomValue((int)screenRectFromScreenInfo.Left, (int)(screenRectFromScreenInfo.Right - size.Width));
+			int y = GetRandomValue((int)screenRectFromScreenInfo.Top, (int)(screenRectFromScreenInfo.Bottom - size.Height));
+			return new Point(x, y);
 		}
 
 		private static Random randomNumber;

@@ -1,4 +1,3 @@
-using Extension = RenviLix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +39,7 @@ namespace RenviLix
             LoadCustomizeConfig();
 
             // Both timers take this one random seconds value for their first interval.
-            int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+            int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
             // Background priority makes ticks wait behind input and rendering work.
             RandomAnimationTimer = new DispatcherTimer(DispatcherPriority.Background);
             RandomAnimationTimer.Interval = new TimeSpan(0, 0, randomAnimationInterval, randomValue, 0);
@@ -49,7 +48,7 @@ namespace RenviLix
             ChangeAnimationTypeTimer = new DispatcherTimer(DispatcherPriority.Background);
             ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
             ChangeAnimationTypeTimer.Tick += ChangeAnimationType_Tick;
-            Logger.WriteLog((int)Logger.LogLevel.Trace, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+            Logger.WriteLog(Logger.LogLevel.Trace, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
         }
 
         #region Method
@@ -67,7 +66,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -78,12 +77,12 @@ namespace RenviLix
         {
             try
             {
-                int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 // A new gap is drawn every tick, so the timing keeps varying instead of settling
                 // on one period.
                 RandomAnimationTimer.Interval = new TimeSpan(0, 0, randomAnimationInterval, randomValue, 0);
 
-                int randomResult = Extension.MathExtension.GetRandomValue(1, 100);
+                int randomResult = MathExtension.GetRandomValue(1, 100);
                 // The property raises its callback only when the value changes. Drawing the same
                 // number as last time, about 1 in 100, fires no RandomAnimationChanged for that
                 // tick.
@@ -91,7 +90,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -130,16 +129,16 @@ namespace RenviLix
         {
             try
             {
-                int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
 
-                int randomResult = Extension.MathExtension.GetRandomValue(1, 100);
+                int randomResult = MathExtension.GetRandomValue(1, 100);
                 RunningOnChangeAnimationType = randomResult;
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -151,19 +150,18 @@ namespace RenviLix
                 // DispatcherTimer restarts its countdown from now.
                 if (changeAnimationInterval != newValue)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
-                    int randomValue = Extension.MathExtension.GetRandomValue(randomMin, randomMax);
+                    Logger.WriteLog(Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
+                    int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                     changeAnimationInterval = newValue;
                     ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                    Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
                 }
             }
             catch (Exception ex)
             {
-                // After a failed update the field falls back to 5, matching
-                // changeAnimationInterval_Default.
-                changeAnimationInterval = 5;
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                // After a failed update the field falls back to changeAnimationInterval_Default.
+                changeAnimationInterval = changeAnimationInterval_Default;
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -318,7 +316,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return _list;
         }
@@ -339,7 +337,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return value;
         }
@@ -366,7 +364,7 @@ namespace RenviLix
                     total += dialogContentItem.Weights;
                 }
 
-                int value = Extension.MathExtension.GetRandomValue(1, total);//1 ~ total
+                int value = MathExtension.GetRandomValue(1, total);//1 ~ total
 
                 //Choose item
                 foreach (DialogContentItem dialogContentItem in list)
@@ -384,7 +382,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
             return item;
         }
@@ -403,7 +401,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
         }
 
@@ -433,8 +431,7 @@ namespace RenviLix
                         _list.InsertRange(0, dialogContentPackage.DialogContent_Dictionary[EventType.Random]);
                     }
 
-                    var list = AchievementHelper.GetUnlockedAnimation(RandomAnimation_AchievementList, RandomAnimation_BadgeItemList);
-                    _list.InsertRange(0, list);
+                    _list.InsertRange(0, AchievementHelper.GetUnlockedAnimation(RandomAnimation_AchievementList, RandomAnimation_BadgeItemList));
                 }
                 else if (listType == AnimationTag_CurrentPosture.WalkAround)
                 {
@@ -494,15 +491,15 @@ namespace RenviLix
 
                         if (isIncludeTime)
                         {
-                            foreach (var item2 in item.CustomizeAnimationList)
+                            foreach (var customizeAnimation in item.CustomizeAnimationList)
                             {
                                 // An animation is added only when its file exists under
                                 // AppInfo.BaseDir. Missing ones are skipped without a log entry.
                                 if (System.IO.File.Exists(AnimationGroup.GetAnimationPath(
-                                    new AnimationGroup(AnimationLayer.Character, item2.Action, 0),
-                                    ImageType.dll, AppInfo.BaseDir, item2.ActionPar)))
+                                    new AnimationGroup(AnimationLayer.Character, customizeAnimation.Action, 0),
+                                    ImageType.dll, AppInfo.BaseDir, customizeAnimation.ActionPar)))
                                 {
-                                    _list.Add(new DialogContentItem(item2));
+                                    _list.Add(new DialogContentItem(customizeAnimation));
                                 }
                             }
                         }
@@ -512,7 +509,7 @@ namespace RenviLix
             catch (Exception ex)
             {
                 // A failure part way through returns whatever was gathered up to that point.
-                Logger.WriteLog((int)Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
             }
 
             return _list;
