@@ -37,7 +37,7 @@ namespace RenviLix
                 {
                     this.PlayAnimationFrameTimer.Stop();
 
-                    Logger.WriteLog(LogLevel.Error, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.", (this.AnimationFrameList == null ? "True" : "False"));
+                    Logger.WriteLog(LogType.ERROR_LOG, "AnimationFrameList is null : {0}, or Frame count is 0. Stop the timer.", (this.AnimationFrameList == null ? "True" : "False"));
                     return;
                 }
 

@@ -104,7 +104,7 @@ namespace RenviLix
             catch (Exception error)
             {
                 // The error is logged and swallowed, leaving Repeat_Count at 0.
-                Logger.WriteLog(LogLevel.ERROR, @"Error : {0}", error.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, @"Error : {0}", error.ToString());
             }
         }
         #endregion

@@ -31,7 +31,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return outValue;
         }
@@ -100,7 +100,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -168,7 +168,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             SetTrianglePosition(window_Position_Flag);
@@ -214,7 +214,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -239,7 +239,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -251,7 +251,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -268,7 +268,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -315,7 +315,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -334,7 +334,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -368,7 +368,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -393,7 +393,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -417,7 +417,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -434,7 +434,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -449,7 +449,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -465,7 +465,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
         #endregion
@@ -490,7 +490,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -506,7 +506,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

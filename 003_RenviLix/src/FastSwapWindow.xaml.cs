@@ -61,7 +61,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -104,7 +104,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -137,7 +137,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -171,7 +171,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
         }
@@ -215,7 +215,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -244,7 +244,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -263,7 +263,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -284,7 +284,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -307,7 +307,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -330,7 +330,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -371,7 +371,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
             // Rect.Empty is returned when no candidate is on screen or an exception occurred.
             return rect;
@@ -395,7 +395,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -415,7 +415,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -437,7 +437,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -452,7 +452,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -467,7 +467,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -501,7 +501,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

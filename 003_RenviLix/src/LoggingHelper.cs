@@ -19,31 +19,12 @@ namespace RenviLix
         public const int DEBUG_LOG  = 0x10;
         public const int FATAL_LOG  = 0x20;
         public const int ALL_LOG    = ~0;
-        // The other spellings of these levels used across the code (WriteLog takes an int).
-        public const int ERROR = ERROR_LOG, Error = ERROR_LOG, LL_ERROR = ERROR_LOG, LL_EXCEPTION = ERROR_LOG;
-        public const int WARN = WARNING_LOG, Warning = WARNING_LOG;
-        public const int INFO = INFO_LOG, Info = INFO_LOG, Stop = INFO_LOG, Operate = INFO_LOG;
-        public const int Trace = TRACE_LOG, LL_TRACE = TRACE_LOG, LL_LED = TRACE_LOG, MyUILogic = TRACE_LOG, Foreground = TRACE_LOG;
-        public const int DEBUG = DEBUG_LOG, Debug = DEBUG_LOG, DebugInfo = DEBUG_LOG;
-        public const int DETAIL = ALL_LOG;
     }
-    class LogLevel : LogType { }
-    class Level : LogType { }
-    class LOG_LEVEL : LogType { }
-    class LoggerEvent : LogType { }
-    class Enum_ErrorLevel : LogType { }
     /// <summary>
     /// Static entry points that forward to LoggerObject and fill in the class and method names.
     /// </summary>
     static class Logger
     {
-        internal class LogLevel : RenviLix.LogType { }
-        internal class Level : RenviLix.LogType { }
-        internal class LogType : RenviLix.LogType { }
-        internal class Log_Type : RenviLix.LogType { }
-        internal class enumLogLevel : RenviLix.LogType { }
-        public const int LogLevel_Error = RenviLix.LogType.ERROR_LOG, LogLevel_Info = RenviLix.LogType.INFO_LOG, LogLevel_Debug = RenviLix.LogType.DEBUG_LOG;
-
         public static void PlugInLog_init(string pluginName, string folderName)
         {
             // Only the first call sets up the log. Later calls only write a trace line.

@@ -81,7 +81,7 @@ namespace RenviLix
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 			return list;
 		}

@@ -43,7 +43,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -62,7 +62,7 @@ namespace RenviLix
                     // for this tick.
                     if( !MoveParameterCheck(currentAnimation , currentMoveParameters) ) 
                     {
-                        Logger.WriteLog(Level.Error, "Error : Wrong move direction. Current animation {0}, move direction : {1}, X : {2}, Y : {3}", currentAnimation , currentMoveParameters.MoveDirection ,currentMoveParameters.Left , currentMoveParameters.Top );
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong move direction. Current animation {0}, move direction : {1}, X : {2}, Y : {3}", currentAnimation , currentMoveParameters.MoveDirection ,currentMoveParameters.Left , currentMoveParameters.Top );
                     }
 
                     // Per-tick step in screen units. Example: Left 3 at Scale 1.5 gives 4.5 per
@@ -157,7 +157,7 @@ namespace RenviLix
                 
             } catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             
@@ -177,7 +177,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -194,7 +194,7 @@ namespace RenviLix
             }
             catch(Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -207,7 +207,7 @@ namespace RenviLix
 
             } catch (Exception ex) 
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -243,7 +243,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -276,7 +276,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -338,7 +338,7 @@ namespace RenviLix
 
             } catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return NewMoveAnimation_List;
@@ -362,7 +362,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return animation;
@@ -433,7 +433,7 @@ namespace RenviLix
             } 
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return filterWalkAroundList;
@@ -454,14 +454,14 @@ namespace RenviLix
 
                 if( RegistryHelper.isDebugMode) 
                 {
-                    Logger.WriteLog(Level.DEBUG, "Direction:{0}, Distance_X:{1}, Distance_Y:{2}, TargetPoint X:{3}, TargetPoint Y:{4}",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Direction:{0}, Distance_X:{1}, Distance_Y:{2}, TargetPoint X:{3}, TargetPoint Y:{4}",
                         moveParameters.MoveDirection.ToString(), moveParameters.Distance_X, moveParameters.Distance_Y , moveParameters.TargetPoint.X , moveParameters.TargetPoint.Y );
 
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return moveParameters;
@@ -499,7 +499,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return newMoveParameters;
@@ -522,7 +522,7 @@ namespace RenviLix
                 );
             } catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return activitySpace;
@@ -573,7 +573,7 @@ namespace RenviLix
                         maxRatio = GetVectorMaxRatio(baseDirectionVector, (sourcePoint - new Point(activitySpace.Left, sourcePoint.Y)).Length  , (sourcePoint - new Point(sourcePoint.X , activitySpace.Top) ).Length );
                         break;
                     default:
-                        Logger.WriteLog(Level.Error, "Invalid AnimationTag_Action : {0}, use the default maxRatio :{1}" , moveParameters.MoveDirection.ToString() , maxRatio);
+                        Logger.WriteLog(LogType.ERROR_LOG, "Invalid AnimationTag_Action : {0}, use the default maxRatio :{1}" , moveParameters.MoveDirection.ToString() , maxRatio);
                         break;
                 }
 
@@ -581,7 +581,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return targetPoint;
@@ -603,7 +603,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;
@@ -658,7 +658,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return targetPoint;
@@ -679,7 +679,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;
@@ -705,7 +705,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;

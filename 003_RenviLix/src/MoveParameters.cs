@@ -213,7 +213,7 @@ namespace RenviLix
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -244,13 +244,13 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.ERROR, "Wrong AnimationTag_Action : {0}",
+                    Logger.WriteLog(LogType.ERROR_LOG, "Wrong AnimationTag_Action : {0}",
                                             directionAnimtion.ToString());
                 }
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }                     
         }
 

@@ -48,7 +48,7 @@ namespace RenviLix
             ChangeAnimationTypeTimer = new DispatcherTimer(DispatcherPriority.Background);
             ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
             ChangeAnimationTypeTimer.Tick += ChangeAnimationType_Tick;
-            Logger.WriteLog(Logger.LogLevel.Trace, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+            Logger.WriteLog(LogType.TRACE_LOG, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
         }
 
         #region Method
@@ -66,7 +66,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -90,7 +90,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -131,14 +131,14 @@ namespace RenviLix
             {
                 int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                 ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                Logger.WriteLog(LogType.TRACE_LOG, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
 
                 int randomResult = MathExtension.GetRandomValue(1, 100);
                 RunningOnChangeAnimationType = randomResult;
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -150,18 +150,18 @@ namespace RenviLix
                 // DispatcherTimer restarts its countdown from now.
                 if (changeAnimationInterval != newValue)
                 {
-                    Logger.WriteLog(Logger.LogLevel.Trace, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Old interval : {0} (min), New interval : {1} (min)", changeAnimationInterval, newValue);
                     int randomValue = MathExtension.GetRandomValue(randomMin, randomMax);
                     changeAnimationInterval = newValue;
                     ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, randomValue, 0);
-                    Logger.WriteLog(Logger.LogLevel.Trace, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Next time : {0}, TimeSpan : {1}", DateTime.Now.Add(ChangeAnimationTypeTimer.Interval), ChangeAnimationTypeTimer.Interval);
                 }
             }
             catch (Exception ex)
             {
                 // After a failed update the field falls back to changeAnimationInterval_Default.
                 changeAnimationInterval = changeAnimationInterval_Default;
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -306,7 +306,7 @@ namespace RenviLix
                     }
                     else
                     {
-                        Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), Logger.LogLevel.Error, MethodInfo.GetCurrentMethod());
+                        Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LogType.ERROR_LOG, MethodInfo.GetCurrentMethod());
                     }
                 }
                 else
@@ -316,7 +316,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return _list;
         }
@@ -337,7 +337,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return value;
         }
@@ -382,7 +382,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return item;
         }
@@ -401,7 +401,7 @@ namespace RenviLix
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -439,7 +439,7 @@ namespace RenviLix
                 }
                 else
                 {
-                    Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), Logger.LogLevel.Error, MethodInfo.GetCurrentMethod());
+                    Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LogType.ERROR_LOG, MethodInfo.GetCurrentMethod());
                 }
 
                 foreach (var item in JsonHelper.LoadCustomizeConfig())
@@ -509,7 +509,7 @@ namespace RenviLix
             catch (Exception ex)
             {
                 // A failure part way through returns whatever was gathered up to that point.
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return _list;

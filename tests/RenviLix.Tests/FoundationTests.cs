@@ -13,12 +13,12 @@ public class FoundationTests
         string dir = NewDir();
         Assert.Equal(0, Logger.init("Mascot_test", dir));
         Logger.disable(LogType.ALL_LOG);
-        Logger.enable(LogLevel.Error);
-        Logger.WriteLog(LogLevel.Error, "first {0}", 1);
-        Logger.WriteLog(Logger.LogLevel.DEBUG, "hidden debug");
+        Logger.enable(LogType.ERROR_LOG);
+        Logger.WriteLog(LogType.ERROR_LOG, "first {0}", 1);
+        Logger.WriteLog(LogType.DEBUG_LOG, "hidden debug");
         Logger.disable(LogType.ERROR_LOG);
         Logger.log_error("hidden error", 5, "C", "F");
-        Logger.enable((int)Logger.LogLevel.DETAIL);
+        Logger.enable(LogType.ALL_LOG);
         Logger.log_info("shown info", "C", "F");
         Logger.close();
         string text = File.ReadAllText(Path.Combine(dir, "Mascot_test.log"));
@@ -34,8 +34,8 @@ public class FoundationTests
         string dir = NewDir();
         Logger.init("Mascot_big", dir, 1, 3);
         Logger.enable(LogType.ALL_LOG);
-        Logger.WriteLog(LogLevel.INFO, new string('x', 1024 * 1024));
-        Logger.WriteLog(LogLevel.INFO, "after");
+        Logger.WriteLog(LogType.INFO_LOG, new string('x', 1024 * 1024));
+        Logger.WriteLog(LogType.INFO_LOG, "after");
         Logger.close();
         Assert.True(new FileInfo(Path.Combine(dir, "Mascot_big_1.log")).Length > 1024 * 1024);
         Assert.EndsWith("after" + Environment.NewLine, File.ReadAllText(Path.Combine(dir, "Mascot_big.log")));
